@@ -2,6 +2,7 @@ namespace FensaTor.Desktop;
 
 using Microsoft.AspNetCore.Builder;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -25,6 +26,29 @@ public static partial class Hosting
         {
             listener.Stop();
         }
+    }
+
+    internal static bool portIsFree(int port) => canBind(IPAddress.Loopback, port);
+
+    // Starts the app on the first port that binds and returns its loopback URL; a port taken
+    // between the probe and the bind moves on to the next one.
+    internal static string bindFreePort(IEnumerable<int> ports, WebApplication app)
+    {
+        foreach (var port in ports)
+        {
+            var url = $"http://127.0.0.1:{port}";
+            app.Urls.Clear();
+            app.Urls.Add(url);
+            try
+            {
+                app.StartAsync().GetAwaiter().GetResult();
+                return url;
+            }
+            catch (System.IO.IOException)
+            {
+            }
+        }
+        throw new InvalidOperationException("No free loopback port in 8000-8099.");
     }
 
     public static string startOnFreePort(WebApplication app)

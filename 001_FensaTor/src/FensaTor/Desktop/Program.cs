@@ -8,7 +8,7 @@ using Velopack;
 
 namespace FensaTor.Desktop
 {
-  public static class Program
+  public static partial class Program
   {
     // ── Logging ──────────────────────────────────────────────────────────
     internal static void ConfigureLogging(ILoggingBuilder builder)

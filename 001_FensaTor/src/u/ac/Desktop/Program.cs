@@ -1,7 +1,7 @@
 using System.Text.Json;
 using System.Diagnostics;
 using System.Net.Sockets;
-using PhotinoNET;
+using Photino.NET;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
