@@ -50,6 +50,7 @@ namespace Photino.NET
         public Point Location { get => location; set => SetLocation(value); }
         public Size Size { get => size; set => SetSize(value); }
         public bool Maximized { get => maximized; set => SetMaximized(value); }
+        public bool Minimized { get; set; }
 
         public PhotinoWindow SetTitle(string t) => this;
 

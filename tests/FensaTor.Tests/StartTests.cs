@@ -1,8 +1,12 @@
 using System.Diagnostics;
+using System.Drawing;
+using FensaTor.Desktop;
+using Photino.NET;
 using Xunit;
 
 namespace FensaTor.Tests;
 
+[Collection("console")]
 public class StartTests
 {
     // Runs the program as the README starts it, with the stand-in window fed on standard input.
@@ -34,5 +38,40 @@ public class StartTests
         Assert.Matches(@"window: loaded http://127\.0\.0\.1:80\d\d -> 200", output);
         Assert.Contains("window: closed", output);
         Assert.Equal(0, exit);
+    }
+
+    // Closes the stand-in window: with no page input it runs its closing handlers at once.
+    internal static void Close(PhotinoWindow window)
+    {
+        var (stdin, stdout) = (Console.In, Console.Out);
+        Console.SetIn(new StringReader(""));
+        Console.SetOut(TextWriter.Null);
+        try { window.WaitForClose(); }
+        finally { Console.SetIn(stdin); Console.SetOut(stdout); }
+    }
+
+    [Fact]
+    public void Window_geometry_saved_on_close_is_restored_and_an_off_screen_one_is_refitted()
+    {
+        var prefs = PrefsStoreModule.createAt(Path.Combine(Directory.CreateTempSubdirectory().FullName, "prefs.litedb"));
+
+        // A fresh profile opens at the default: 960 x 600 centred on the 1920 x 1040 work area.
+        var first = WindowGeometryModule.attach(prefs, new PhotinoWindow());
+        Assert.Equal(new Point(480, 220), first.Location);
+        first.Location = new Point(100, 50);
+        Close(first);
+
+        var second = WindowGeometryModule.attach(prefs, new PhotinoWindow());
+        Assert.Equal(new Point(100, 50), second.Location);
+        Assert.Equal(new Size(960, 600), second.Size);
+        second.Size = new Size(1200, 700);
+        Close(second);
+        Assert.Equal(new Size(1200, 700), WindowGeometryModule.attach(prefs, new PhotinoWindow()).Size);
+
+        // Saved on a display that is gone: back to the default on the one there is.
+        WindowGeometryModule.save(prefs, new WindowGeometry(4000, 3000, 800, 500, false));
+        var moved = WindowGeometryModule.attach(prefs, new PhotinoWindow());
+        Assert.Equal(new Point(480, 220), moved.Location);
+        Assert.Equal(new Size(960, 600), moved.Size);
     }
 }

@@ -17,7 +17,7 @@ internal static partial class ArtifactComparers
     {
         // unitVar carries no data, and every call in this chain passes null for it. The first
         // field whose comparison is nonzero decides, and its sign is the result.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.ScaleGain, objTemp.ScaleGain);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.bwg, objTemp.bwg);
         // Each field's comparison is repeated in the branch that returns it rather than stored.
         // Adding a field means adding both the < 0 and the > 0 arm, or a tie on the new field will
         // skip the fields after it.
@@ -27,65 +27,65 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                      comp,
-                    thisR.StackedFrames,
-                     objTemp.StackedFrames) < 0
+                    thisR.bwh,
+                     objTemp.bwh) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                          comp,
-                        thisR.StackedFrames,
-                         objTemp.StackedFrames)
+                        thisR.bwh,
+                         objTemp.bwh)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                          comp,
-                        thisR.StackedFrames,
-                         objTemp.StackedFrames) > 0
+                        thisR.bwh,
+                         objTemp.bwh) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                              comp,
-                            thisR.StackedFrames,
-                             objTemp.StackedFrames)
+                            thisR.bwh,
+                             objTemp.bwh)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                              comp,
-                            thisR.DroppedFrames,
-                             objTemp.DroppedFrames) < 0
+                            thisR.bwi,
+                             objTemp.bwi) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                  comp,
-                                thisR.DroppedFrames,
-                                 objTemp.DroppedFrames)
+                                thisR.bwi,
+                                 objTemp.bwi)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                  comp,
-                                thisR.DroppedFrames,
-                                 objTemp.DroppedFrames) > 0
+                                thisR.bwi,
+                                 objTemp.bwi) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                      comp,
-                                    thisR.DroppedFrames,
-                                     objTemp.DroppedFrames)
+                                    thisR.bwi,
+                                     objTemp.bwi)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.PixelScale,
-                                     objTemp.PixelScale) < 0
+                                    thisR.bwj,
+                                     objTemp.bwj) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.PixelScale,
-                                         objTemp.PixelScale)
+                                        thisR.bwj,
+                                         objTemp.bwj)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.PixelScale,
-                                         objTemp.PixelScale) > 0
+                                        thisR.bwj,
+                                         objTemp.bwj) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                              comp,
-                                            thisR.PixelScale,
-                                             objTemp.PixelScale)
+                                            thisR.bwj,
+                                             objTemp.bwj)
                                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                              comp,
-                                            thisR.Label,
-                                             objTemp.Label) < 0
+                                            thisR.bwk,
+                                             objTemp.bwk) < 0
                                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                                  comp,
-                                                thisR.Label,
-                                                 objTemp.Label)
+                                                thisR.bwk,
+                                                 objTemp.bwk)
                                              : CompareRangesAndDates(
                                                  comp,
                                                 thisR,
                                                  objTemp,
-                                                 LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.Label, objTemp.Label),
+                                                 LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bwk, objTemp.bwk),
                                                 null);
     }
 
@@ -104,7 +104,7 @@ internal static partial class ArtifactComparers
 
         // Site name is compared before the coordinates. Two records from differently named sites
         // order by name even if their latitudes would order them the other way.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.SiteName, objTemp.SiteName);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bwc, objTemp.bwc);
         // As in the other tiers, a field's result is returned as soon as it is nonzero, and only a
         // tie moves on to the next field.
         return num < 0
@@ -113,52 +113,52 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                      comp,
-                    thisR.SiteLatitude,
-                     objTemp.SiteLatitude) < 0
+                    thisR.bwd,
+                     objTemp.bwd) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.SiteLatitude,
-                         objTemp.SiteLatitude)
+                        thisR.bwd,
+                         objTemp.bwd)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.SiteLatitude,
-                         objTemp.SiteLatitude) > 0
+                        thisR.bwd,
+                         objTemp.bwd) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.SiteLatitude,
-                             objTemp.SiteLatitude)
+                            thisR.bwd,
+                             objTemp.bwd)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.SiteLongitude,
-                             objTemp.SiteLongitude) < 0
+                            thisR.bwe,
+                             objTemp.bwe) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.SiteLongitude,
-                                 objTemp.SiteLongitude)
+                                thisR.bwe,
+                                 objTemp.bwe)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.SiteLongitude,
-                                 objTemp.SiteLongitude) > 0
+                                thisR.bwe,
+                                 objTemp.bwe) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.SiteLongitude,
-                                     objTemp.SiteLongitude)
+                                    thisR.bwe,
+                                     objTemp.bwe)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                      comp,
-                                    thisR.Comment,
-                                     objTemp.Comment) < 0
+                                    thisR.bwf,
+                                     objTemp.bwf) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                          comp,
-                                        thisR.Comment,
-                                         objTemp.Comment)
+                                        thisR.bwf,
+                                         objTemp.bwf)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                          comp,
-                                        thisR.Comment,
-                                         objTemp.Comment) > 0
+                                        thisR.bwf,
+                                         objTemp.bwf) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                              comp,
-                                            thisR.Comment,
-                                             objTemp.Comment)
+                                            thisR.bwf,
+                                             objTemp.bwf)
                                          : CompareMeasurementsAndLabel(comp, thisR, objTemp, null);
     }
 
@@ -171,7 +171,7 @@ internal static partial class ArtifactComparers
     {
         // An empty TrackingLatitude sorts before any value, because None comes before Some in
         // option comparison.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.TrackingLatitude, objTemp.TrackingLatitude);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.bvx, objTemp.bvx);
         // Offset and Exposure are optional ints. A record that has an Offset sorts after one with
         // none, whatever the Offset's size.
         return num < 0
@@ -180,68 +180,68 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                      comp,
-                    thisR.TrackingLatitudeRa,
-                     objTemp.TrackingLatitudeRa) < 0
+                    thisR.bvy,
+                     objTemp.bvy) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.TrackingLatitudeRa,
-                         objTemp.TrackingLatitudeRa)
+                        thisR.bvy,
+                         objTemp.bvy)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.TrackingLatitudeRa,
-                         objTemp.TrackingLatitudeRa) > 0
+                        thisR.bvy,
+                         objTemp.bvy) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                              comp,
-                            thisR.TrackingLatitudeRa,
-                             objTemp.TrackingLatitudeRa)
+                            thisR.bvy,
+                             objTemp.bvy)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.TrackingLatitudeDec,
-                             objTemp.TrackingLatitudeDec) < 0
+                            thisR.bvz,
+                             objTemp.bvz) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.TrackingLatitudeDec,
-                                 objTemp.TrackingLatitudeDec)
+                                thisR.bvz,
+                                 objTemp.bvz)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.TrackingLatitudeDec,
-                                 objTemp.TrackingLatitudeDec) > 0
+                                thisR.bvz,
+                                 objTemp.bvz) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.TrackingLatitudeDec,
-                                     objTemp.TrackingLatitudeDec)
+                                    thisR.bvz,
+                                     objTemp.bvz)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                      comp,
-                                    thisR.Offset,
-                                     objTemp.Offset) < 0
+                                    thisR.bwa,
+                                     objTemp.bwa) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                          comp,
-                                        thisR.Offset,
-                                         objTemp.Offset)
+                                        thisR.bwa,
+                                         objTemp.bwa)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                          comp,
-                                        thisR.Offset,
-                                         objTemp.Offset) > 0
+                                        thisR.bwa,
+                                         objTemp.bwa) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                              comp,
-                                            thisR.Offset,
-                                             objTemp.Offset)
+                                            thisR.bwa,
+                                             objTemp.bwa)
                                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                              comp,
-                                            thisR.Exposure,
-                                             objTemp.Exposure) < 0
+                                            thisR.bwb,
+                                             objTemp.bwb) < 0
                                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                                  comp,
-                                                thisR.Exposure,
-                                                 objTemp.Exposure)
+                                                thisR.bwb,
+                                                 objTemp.bwb)
                                              : CompareTextAndMeasurements(
                                                  comp,
                                                 thisR,
                                                  objTemp,
                                                  LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                                      comp,
-                                                    thisR.Exposure,
-                                                     objTemp.Exposure),
+                                                    thisR.bwb,
+                                                     objTemp.bwb),
                                                 null);
     }
 
@@ -260,7 +260,7 @@ internal static partial class ArtifactComparers
 
         // Names are compared as optional strings through comp, so a missing telescope name sorts
         // before any given name.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.TelescopeName, objTemp.TelescopeName);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bvt, objTemp.bvt);
         // Eccentricity and SignalToNoise are compared as doubles, so a difference in the smallest
         // digit is enough to decide the order.
         return num < 0
@@ -269,52 +269,52 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                      comp,
-                    thisR.ObjectName,
-                     objTemp.ObjectName) < 0
+                    thisR.bvu,
+                     objTemp.bvu) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.ObjectName,
-                         objTemp.ObjectName)
+                        thisR.bvu,
+                         objTemp.bvu)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.ObjectName,
-                         objTemp.ObjectName) > 0
+                        thisR.bvu,
+                         objTemp.bvu) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                              comp,
-                            thisR.ObjectName,
-                             objTemp.ObjectName)
+                            thisR.bvu,
+                             objTemp.bvu)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.Eccentricity,
-                             objTemp.Eccentricity) < 0
+                            thisR.bvv,
+                             objTemp.bvv) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.Eccentricity,
-                                 objTemp.Eccentricity)
+                                thisR.bvv,
+                                 objTemp.bvv)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.Eccentricity,
-                                 objTemp.Eccentricity) > 0
+                                thisR.bvv,
+                                 objTemp.bvv) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.Eccentricity,
-                                     objTemp.Eccentricity)
+                                    thisR.bvv,
+                                     objTemp.bvv)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.SignalToNoise,
-                                     objTemp.SignalToNoise) < 0
+                                    thisR.bvw,
+                                     objTemp.bvw) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.SignalToNoise,
-                                         objTemp.SignalToNoise)
+                                        thisR.bvw,
+                                         objTemp.bvw)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.SignalToNoise,
-                                         objTemp.SignalToNoise) > 0
+                                        thisR.bvw,
+                                         objTemp.bvw) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                              comp,
-                                            thisR.SignalToNoise,
-                                             objTemp.SignalToNoise)
+                                            thisR.bvw,
+                                             objTemp.bvw)
                                          : CompareReadingsAndCounts(comp, thisR, objTemp, null);
     }
 
@@ -327,7 +327,7 @@ internal static partial class ArtifactComparers
     {
         // Filter is the first field of this tier and outranks every focuser and star reading after
         // it.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.Filter, objTemp.Filter);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bvo, objTemp.bvo);
         // Focuser position is compared as a double, so 1000.0 sorts before 1000.5 no matter what
         // temperature either record carries.
         return num < 0
@@ -336,61 +336,61 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                      comp,
-                    thisR.FocuserPosition,
-                     objTemp.FocuserPosition) < 0
+                    thisR.bvp,
+                     objTemp.bvp) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.FocuserPosition,
-                         objTemp.FocuserPosition)
+                        thisR.bvp,
+                         objTemp.bvp)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.FocuserPosition,
-                         objTemp.FocuserPosition) > 0
+                        thisR.bvp,
+                         objTemp.bvp) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.FocuserPosition,
-                             objTemp.FocuserPosition)
+                            thisR.bvp,
+                             objTemp.bvp)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.FocuserTemperature,
-                             objTemp.FocuserTemperature) < 0
+                            thisR.bvq,
+                             objTemp.bvq) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.FocuserTemperature,
-                                 objTemp.FocuserTemperature)
+                                thisR.bvq,
+                                 objTemp.bvq)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                  comp,
-                                thisR.FocuserTemperature,
-                                 objTemp.FocuserTemperature) > 0
+                                thisR.bvq,
+                                 objTemp.bvq) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.FocuserTemperature,
-                                     objTemp.FocuserTemperature)
+                                    thisR.bvq,
+                                     objTemp.bvq)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                      comp,
-                                    thisR.StarHfr,
-                                     objTemp.StarHfr) < 0
+                                    thisR.bvr,
+                                     objTemp.bvr) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.StarHfr,
-                                         objTemp.StarHfr)
+                                        thisR.bvr,
+                                         objTemp.bvr)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                          comp,
-                                        thisR.StarHfr,
-                                         objTemp.StarHfr) > 0
+                                        thisR.bvr,
+                                         objTemp.bvr) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                              comp,
-                                            thisR.StarHfr,
-                                             objTemp.StarHfr)
+                                            thisR.bvr,
+                                             objTemp.bvr)
                                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                              comp,
-                                            thisR.StarFwhm,
-                                             objTemp.StarFwhm) < 0
+                                            thisR.bvs,
+                                             objTemp.bvs) < 0
                                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                                                  comp,
-                                                thisR.StarFwhm,
-                                                 objTemp.StarFwhm)
-                                             : CompareNamesAndScores(comp, thisR, objTemp, LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.StarFwhm, objTemp.StarFwhm), null);
+                                                thisR.bvs,
+                                                 objTemp.bvs)
+                                             : CompareNamesAndScores(comp, thisR, objTemp, LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, thisR.bvs, objTemp.bvs), null);
     }
 
     /// <summary>
@@ -409,7 +409,7 @@ internal static partial class ArtifactComparers
 
         // Target is compared as text before sensor temperature. Frames of the same target group
         // together only when everything compared before Target ties.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.Target, objTemp.Target);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bvk, objTemp.bvk);
         // SensorTemperature ties are exact double equality. -10.0 and -10.01 are different, and
         // -10.01 sorts first.
         return num < 0
@@ -418,52 +418,52 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                      comp,
-                    thisR.SensorTemperature,
-                     objTemp.SensorTemperature) < 0
+                    thisR.bvl,
+                     objTemp.bvl) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.SensorTemperature,
-                         objTemp.SensorTemperature)
+                        thisR.bvl,
+                         objTemp.bvl)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                          comp,
-                        thisR.SensorTemperature,
-                         objTemp.SensorTemperature) > 0
+                        thisR.bvl,
+                         objTemp.bvl) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(
                              comp,
-                            thisR.SensorTemperature,
-                             objTemp.SensorTemperature)
+                            thisR.bvl,
+                             objTemp.bvl)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(
                              comp,
-                            thisR.ObservationDate,
-                             objTemp.ObservationDate) < 0
+                            thisR.bvm,
+                             objTemp.bvm) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(
                                  comp,
-                                thisR.ObservationDate,
-                                 objTemp.ObservationDate)
+                                thisR.bvm,
+                                 objTemp.bvm)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(
                                  comp,
-                                thisR.ObservationDate,
-                                 objTemp.ObservationDate) > 0
+                                thisR.bvm,
+                                 objTemp.bvm) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(
                                      comp,
-                                    thisR.ObservationDate,
-                                     objTemp.ObservationDate)
+                                    thisR.bvm,
+                                     objTemp.bvm)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                      comp,
-                                    thisR.FrameType,
-                                     objTemp.FrameType) < 0
+                                    thisR.bvn,
+                                     objTemp.bvn) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                          comp,
-                                        thisR.FrameType,
-                                         objTemp.FrameType)
+                                        thisR.bvn,
+                                         objTemp.bvn)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                          comp,
-                                        thisR.FrameType,
-                                         objTemp.FrameType) > 0
+                                        thisR.bvn,
+                                         objTemp.bvn) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                                              comp,
-                                            thisR.FrameType,
-                                             objTemp.FrameType)
+                                            thisR.bvn,
+                                             objTemp.bvn)
                                          : CompareSensorValues(
                                                  comp,
                                                 thisR,
@@ -483,7 +483,7 @@ internal static partial class ArtifactComparers
         // Dec is compared before Ra, and both are optional strings. They order by text, not by
         // angle, so "10" sorts before "9". In an option comparison None sorts before any Some
         // value, so records with no value come first.
-        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.DecPrecise, objTemp.DecPrecise);
+        var num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(comp, thisR.bvf, objTemp.bvf);
         // Every field here is optional, so a missing value always sorts ahead of a present one of
         // the same field.
         return num < 0
@@ -492,65 +492,65 @@ internal static partial class ArtifactComparers
             ? num
             : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                      comp,
-                    thisR.RaPrecise,
-                     objTemp.RaPrecise) < 0
+                    thisR.bvg,
+                     objTemp.bvg) < 0
                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.RaPrecise,
-                         objTemp.RaPrecise)
+                        thisR.bvg,
+                         objTemp.bvg)
                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                          comp,
-                        thisR.RaPrecise,
-                         objTemp.RaPrecise) > 0
+                        thisR.bvg,
+                         objTemp.bvg) > 0
                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(
                              comp,
-                            thisR.RaPrecise,
-                             objTemp.RaPrecise)
+                            thisR.bvg,
+                             objTemp.bvg)
                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                              comp,
-                            thisR.Height,
-                             objTemp.Height) < 0
+                            thisR.bvh,
+                             objTemp.bvh) < 0
                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                  comp,
-                                thisR.Height,
-                                 objTemp.Height)
+                                thisR.bvh,
+                                 objTemp.bvh)
                              : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                  comp,
-                                thisR.Height,
-                                 objTemp.Height) > 0
+                                thisR.bvh,
+                                 objTemp.bvh) > 0
                                  ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                      comp,
-                                    thisR.Height,
-                                     objTemp.Height)
+                                    thisR.bvh,
+                                     objTemp.bvh)
                                  : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                      comp,
-                                    thisR.BitDepth,
-                                     objTemp.BitDepth) < 0
+                                    thisR.bvi,
+                                     objTemp.bvi) < 0
                                      ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                          comp,
-                                        thisR.BitDepth,
-                                         objTemp.BitDepth)
+                                        thisR.bvi,
+                                         objTemp.bvi)
                                      : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                          comp,
-                                        thisR.BitDepth,
-                                         objTemp.BitDepth) > 0
+                                        thisR.bvi,
+                                         objTemp.bvi) > 0
                                          ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                              comp,
-                                            thisR.BitDepth,
-                                             objTemp.BitDepth)
+                                            thisR.bvi,
+                                             objTemp.bvi)
                                          : LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                              comp,
-                                            thisR.Width,
-                                             objTemp.Width) < 0
+                                            thisR.bvj,
+                                             objTemp.bvj) < 0
                                              ? LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(
                                                  comp,
-                                                thisR.Width,
-                                                 objTemp.Width)
+                                                thisR.bvj,
+                                                 objTemp.bvj)
                                              : CompareTimestampedLabels(
                                                      comp,
                                                     thisR,
                                                      objTemp,
-                                                     LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, thisR.Width, objTemp.Width),
+                                                     LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, thisR.bvj, objTemp.bvj),
                                                     null);
     }
 
@@ -573,7 +573,7 @@ internal static partial class ArtifactComparers
 
         // DateTime.Compare looks only at ticks and ignores Kind. A UTC time and a local time with
         // the same ticks count as equal, even though they describe different instants.
-        var num = DateTime.Compare(thisR.CaptureTime, objTemp.CaptureTime);
+        var num = DateTime.Compare(thisR.bvb, objTemp.bvb);
         // Ordinal comparison goes by UTF-16 code unit, so the order does not change with the
         // current culture and upper case sorts before lower case ("Z" before "a"). A null string
         // sorts before any non-null string, and two nulls are equal. Each comparison is evaluated
@@ -582,18 +582,18 @@ internal static partial class ArtifactComparers
             ? num
             : num > 0
             ? num
-            : string.CompareOrdinal(thisR.CameraName, objTemp.CameraName) < 0
-                     ? string.CompareOrdinal(thisR.CameraName, objTemp.CameraName)
-                     : string.CompareOrdinal(thisR.CameraName, objTemp.CameraName) > 0
-                         ? string.CompareOrdinal(thisR.CameraName, objTemp.CameraName)
-                         : string.CompareOrdinal(thisR.CameraRunInstance, objTemp.CameraRunInstance) < 0
-                             ? string.CompareOrdinal(thisR.CameraRunInstance, objTemp.CameraRunInstance)
-                             : string.CompareOrdinal(thisR.CameraRunInstance, objTemp.CameraRunInstance) > 0
-                                 ? string.CompareOrdinal(thisR.CameraRunInstance, objTemp.CameraRunInstance)
-                                 : string.CompareOrdinal(thisR.Checksum, objTemp.Checksum) < 0
-                                     ? string.CompareOrdinal(thisR.Checksum, objTemp.Checksum)
-                                     : string.CompareOrdinal(thisR.Checksum, objTemp.Checksum) > 0
-                                         ? string.CompareOrdinal(thisR.Checksum, objTemp.Checksum)
+            : string.CompareOrdinal(thisR.bvc, objTemp.bvc) < 0
+                     ? string.CompareOrdinal(thisR.bvc, objTemp.bvc)
+                     : string.CompareOrdinal(thisR.bvc, objTemp.bvc) > 0
+                         ? string.CompareOrdinal(thisR.bvc, objTemp.bvc)
+                         : string.CompareOrdinal(thisR.bvd, objTemp.bvd) < 0
+                             ? string.CompareOrdinal(thisR.bvd, objTemp.bvd)
+                             : string.CompareOrdinal(thisR.bvd, objTemp.bvd) > 0
+                                 ? string.CompareOrdinal(thisR.bvd, objTemp.bvd)
+                                 : string.CompareOrdinal(thisR.bve, objTemp.bve) < 0
+                                     ? string.CompareOrdinal(thisR.bve, objTemp.bve)
+                                     : string.CompareOrdinal(thisR.bve, objTemp.bve) > 0
+                                         ? string.CompareOrdinal(thisR.bve, objTemp.bve)
                                          : CompareIdentifiers(comp, thisR, objTemp, null);
     }
 }

@@ -11,7 +11,7 @@ namespace Alignment.Helpers
     /// produce the same hash, so any field added to or removed from the equality chain below has to
     /// be handled the same way in ComputeRecordHashCode.
     /// </summary>
-    internal static class ArtifactComparers
+    internal static partial class ArtifactComparers
     {
         /// <summary>
         /// Folds every field into one int, starting from bxu and ending with bux. Each step adds a

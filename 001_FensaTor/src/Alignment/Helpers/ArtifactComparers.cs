@@ -33,18 +33,46 @@ namespace Alignment.Helpers
         internal static readonly global::FensaTor.Desktop.Catalog EmptyCatalog = global::FensaTor.Desktop.CatalogModule.ofRecords(global::Microsoft.FSharp.Collections.FSharpList<global::FensaTor.Desktop.ArtifactRecord>.Empty);
 
         /// <summary>
-        /// Same object as CatalogConfig.LenientJsonOptions, now indented; see Indented.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly global::System.Text.Json.JsonSerializerOptions CatalogJsonOptions = Indented(global::FensaTor.Desktop.CatalogConfig.LenientJsonOptions);
-
-        /// <summary>
         /// Web defaults give camelCase property names, case-insensitive property matching and
         /// numbers readable from quoted strings. Each such field is a fresh, unindented instance
         /// shared with no other field here.
         /// </summary>
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly global::System.Text.Json.JsonSerializerOptions RecordJsonOptions = new global::System.Text.Json.JsonSerializerOptions(global::System.Text.Json.JsonSerializerDefaults.Web);
+
+        /// <summary>
+        /// Same object as CatalogConfig.LenientJsonOptions, now indented; see Indented.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly global::System.Text.Json.JsonSerializerOptions CatalogJsonOptions = Indented(global::FensaTor.Desktop.CatalogConfig.LenientJsonOptions);
+
+        /// <summary>
+        /// Read once, when the class initializes. LogicalCoreCount below holds the same value.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly int ProcessorCount = global::System.Environment.ProcessorCount;
+
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly int LogicalCoreCount = global::System.Environment.ProcessorCount;
+
+        /// <summary>
+        /// The smaller of the default scan concurrency and 16: 20 gives 16, 4 gives 4.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly int ScanThreadLimit = (((PerfConfig.DefaultScanConcurrency) < (16)) ? PerfConfig.DefaultScanConcurrency : 16);
+
+        /// <summary>
+        /// Not clamped: 3 logical processors give 1, 2 give 0 and 1 gives -1.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly int ReservedCores = global::System.Environment.ProcessorCount - 2;
+
+        /// <summary>
+        /// The ternary yields the larger of 2 and the fallback, so the value is never below 2: a
+        /// fallback of 1 gives 2, and 6 gives 6.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly int MinimumWorkers = (((2) < (PerfConfig.DefaultFallbackConcurrency)) ? PerfConfig.DefaultFallbackConcurrency : 2);
 
         /// <summary>
         /// The arguments are positional, and several neighbours share a type (long, int, string),
@@ -74,33 +102,8 @@ namespace Alignment.Helpers
             "",
             false);
 
-        /// <summary>
-        /// Read once, when the class initializes. LogicalCoreCount below holds the same value.
-        /// </summary>
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly int ProcessorCount = global::System.Environment.ProcessorCount;
-
-        /// <summary>
-        /// The smaller of the default scan concurrency and 16: 20 gives 16, 4 gives 4.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly int ScanThreadLimit = (((PerfConfig.DefaultScanConcurrency) < (16)) ? PerfConfig.DefaultScanConcurrency : 16);
-
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly int LogicalCoreCount = global::System.Environment.ProcessorCount;
-
-        /// <summary>
-        /// The ternary yields the larger of 2 and the fallback, so the value is never below 2: a
-        /// fallback of 1 gives 2, and 6 gives 6.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly int MinimumWorkers = (((2) < (PerfConfig.DefaultFallbackConcurrency)) ? PerfConfig.DefaultFallbackConcurrency : 2);
-
-        /// <summary>
-        /// Not clamped: 3 logical processors give 1, 2 give 0 and 1 gives -1.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly int ReservedCores = global::System.Environment.ProcessorCount - 2;
+        internal static readonly global::System.Text.Json.JsonSerializerOptions PerfJsonDefaults = new global::System.Text.Json.JsonSerializerOptions(global::System.Text.Json.JsonSerializerDefaults.Web);
 
         /// <summary>
         /// Aliases PerfConfig.FallbackJsonOptions in the same way; StackOutputJsonOptions below
@@ -110,13 +113,10 @@ namespace Alignment.Helpers
         internal static readonly global::System.Text.Json.JsonSerializerOptions PerfJsonOptions = Indented(global::FensaTor.Desktop.PerfConfig.FallbackJsonOptions);
 
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly global::System.Text.Json.JsonSerializerOptions PerfJsonDefaults = new global::System.Text.Json.JsonSerializerOptions(global::System.Text.Json.JsonSerializerDefaults.Web);
+        internal static readonly global::System.Text.Json.JsonSerializerOptions StackJsonDefaults = new global::System.Text.Json.JsonSerializerOptions(global::System.Text.Json.JsonSerializerDefaults.Web);
 
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly global::System.Text.Json.JsonSerializerOptions StackOutputJsonOptions = Indented(global::FensaTor.Desktop.StackOutputConfig.AlternateJsonOptions);
-
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly global::System.Text.Json.JsonSerializerOptions StackJsonDefaults = new global::System.Text.Json.JsonSerializerOptions(global::System.Text.Json.JsonSerializerDefaults.Web);
 
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly FSharpFunc<FrameHeader, bool> FrameHeaderFilter = global::FensaTor.Desktop.CatalogScan.HasIntegrationHistoryPredicate.Instance;
@@ -129,7 +129,7 @@ namespace Alignment.Helpers
         /// value set.
         /// </summary>
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly StoredStarSettings DefaultStarSettings = new StoredStarSettings(null, null, null, null, null, null, null, null, null, null, null);
+        internal static readonly StoredStarSettings DefaultStarSettings = new StoredStarSettings(null, null, null, null, null, null, null, null, null, null, null, null, null);
 
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly StoredAlignmentSettings DefaultAlignmentSettings = new StoredAlignmentSettings(null, null, null);
@@ -141,17 +141,17 @@ namespace Alignment.Helpers
         internal static readonly StoredStretchSettings DefaultStretchSettings = new StoredStretchSettings(null, null, null);
 
         /// <summary>
+        /// Thirteen keys, all lowercase, with "instrument" at the head.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly FSharpList<string> CameraMetadataKeys = FSharpList<string>.Cons("instrument", FSharpList<string>.Cons("cameraid", FSharpList<string>.Cons("gain", FSharpList<string>.Cons("offset", FSharpList<string>.Cons("readout", FSharpList<string>.Cons("iso", FSharpList<string>.Cons("usblimit", FSharpList<string>.Cons("width", FSharpList<string>.Cons("height", FSharpList<string>.Cons("xbin", FSharpList<string>.Cons("ybin", FSharpList<string>.Cons("exposure", FSharpList<string>.Cons("settemp", FSharpList<string>.Empty)))))))))))));
+
+        /// <summary>
         /// The F# set drops duplicates from VocabularyList and iterates in F# string comparison
         /// order, which is ordinal, not list order.
         /// </summary>
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly FSharpSet<string> SignatureVocabulary = new FSharpSet<string>(MatchSignature.VocabularyList);
-
-        /// <summary>
-        /// Thirteen keys, all lowercase, with "instrument" at the head.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly FSharpList<string> CameraMetadataKeys = FSharpList<string>.Cons("instrument", FSharpList<string>.Cons("cameraid", FSharpList<string>.Cons("gain", FSharpList<string>.Cons("offset", FSharpList<string>.Cons("readout", FSharpList<string>.Cons("iso", FSharpList<string>.Cons("usblimit", FSharpList<string>.Cons("width", FSharpList<string>.Cons("height", FSharpList<string>.Cons("xbin", FSharpList<string>.Cons("ybin", FSharpList<string>.Cons("exposure", FSharpList<string>.Cons("settemp", FSharpList<string>.Empty)))))))))))));
 
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         internal static readonly global::FensaTor.Desktop.EquipmentStore EmptyEquipmentStore = global::FensaTor.Desktop.EquipmentStoreModule.ofGroups(FSharpList<StoredEquipmentGroup>.Empty);
@@ -204,35 +204,35 @@ namespace Alignment.Helpers
         /// is how F# represents ().
         /// </summary>
         internal static int CompareRecordIdentity(ArtifactRecord @this, ArtifactRecord obj, Unit unitVar) {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.IsRejected, obj.IsRejected);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.bxq, obj.bxq);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.RejectionReason, obj.RejectionReason);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bxr, obj.bxr);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.ContentHash, obj.ContentHash);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bxs, obj.bxs);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.IndexedAt, obj.IndexedAt);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.bxt, obj.bxt);
             if (num3 < 0) {
                 return num3;
             }
             if (num3 > 0) {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.Notes, obj.Notes);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bxu, obj.bxu);
             if (num4 < 0) {
                 return num4;
             }
@@ -247,28 +247,28 @@ namespace Alignment.Helpers
             if (n > 0) {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.AlignmentOffsetX, obj.AlignmentOffsetX);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxm, obj.bxm);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.AlignmentOffsetY, obj.AlignmentOffsetY);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxn, obj.bxn);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.AlignmentRotation, obj.AlignmentRotation);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxo, obj.bxo);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.AlignmentScale, obj.AlignmentScale);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxp, obj.bxp);
             if (num3 < 0) {
                 return num3;
             }
@@ -279,35 +279,35 @@ namespace Alignment.Helpers
         }
 
         internal static int CompareRecordExposure(ArtifactRecord @this, ArtifactRecord obj, Unit unitVar) {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.IsCalibrated, obj.IsCalibrated);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.bxh, obj.bxh);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.IsRegistered, obj.IsRegistered);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.bxi, obj.bxi);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.IntegrationCount, obj.IntegrationCount);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.bxj, obj.bxj);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Weight, obj.Weight);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxk, obj.bxk);
             if (num3 < 0) {
                 return num3;
             }
             if (num3 > 0) {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Score, obj.Score);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxl, obj.bxl);
             // This stage returns early only on a negative Score result. Zero or positive is passed
             // on as n, and CompareRecordMeasurements returns it if it is positive. The same split
             // joins the other stage pairs.
@@ -323,28 +323,28 @@ namespace Alignment.Helpers
             if (n > 0) {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Median, obj.Median);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxd, obj.bxd);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Background, obj.Background);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxe, obj.bxe);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.CalibrationState, obj.CalibrationState);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bxf, obj.bxf);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<FSharpList<string>>>(LanguagePrimitives.GenericComparer, @this.CalibrationSources, obj.CalibrationSources);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<FSharpList<string>>>(LanguagePrimitives.GenericComparer, @this.bxg, obj.bxg);
             if (num3 < 0) {
                 return num3;
             }
@@ -355,35 +355,35 @@ namespace Alignment.Helpers
         }
 
         internal static int CompareRecordCalibration(ArtifactRecord @this, ArtifactRecord obj, Unit unitVar) {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.StarCount, obj.StarCount);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.bwy, obj.bwy);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Fwhm, obj.Fwhm);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bwz, obj.bwz);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Eccentricity, obj.Eccentricity);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxa, obj.bxa);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.SignalToNoise, obj.SignalToNoise);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxb, obj.bxb);
             if (num3 < 0) {
                 return num3;
             }
             if (num3 > 0) {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Noise, obj.Noise);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bxc, obj.bxc);
             if (num4 < 0) {
                 return num4;
             }
@@ -398,28 +398,28 @@ namespace Alignment.Helpers
             }
             // IsMaster is compared through the non-generic IComparer on GenericComparer instead of
             // the typed intrinsic. The ordering still follows F# generic comparison.
-            int num = ((IComparer) LanguagePrimitives.GenericComparer).Compare(@this.IsMaster, obj.IsMaster);
+            int num = ((IComparer) LanguagePrimitives.GenericComparer).Compare(@this.bwu, obj.bwu);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.MasterKind, obj.MasterKind);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bwv, obj.bwv);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.BinningX, obj.BinningX);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.bww, obj.bww);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.BinningY, obj.BinningY);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.bwx, obj.bwx);
             if (num3 < 0) {
                 return num3;
             }
@@ -430,35 +430,35 @@ namespace Alignment.Helpers
         }
 
         internal static int CompareRecordTimes(ArtifactRecord @this, ArtifactRecord obj, Unit unitVar) {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.FileCreatedAt, obj.FileCreatedAt);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.bwp, obj.bwp);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.FileModifiedAt, obj.FileModifiedAt);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.bwq, obj.bwq);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.AmbientTemperature, obj.AmbientTemperature);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bwr, obj.bwr);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.SensorTemperature, obj.SensorTemperature);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bws, obj.bws);
             if (num3 < 0) {
                 return num3;
             }
             if (num3 > 0) {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.FrameCount, obj.FrameCount);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.bwt, obj.bwt);
             if (num4 < 0) {
                 return num4;
             }
@@ -480,28 +480,28 @@ namespace Alignment.Helpers
             if (n > 0) {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.PixelScale, obj.PixelScale);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bwl, obj.bwl);
             if (num < 0) {
                 return num;
             }
             if (num > 0) {
                 return num;
             }
-            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.FocalLength, obj.FocalLength);
+            int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.bwm, obj.bwm);
             if (num1 < 0) {
                 return num1;
             }
             if (num1 > 0) {
                 return num1;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.Telescope, obj.Telescope);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<string>>(LanguagePrimitives.GenericComparer, @this.bwn, obj.bwn);
             if (num2 < 0) {
                 return num2;
             }
             if (num2 > 0) {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.CapturedAt, obj.CapturedAt);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<DateTime>>(LanguagePrimitives.GenericComparer, @this.bwo, obj.bwo);
             if (num3 < 0) {
                 return num3;
             }

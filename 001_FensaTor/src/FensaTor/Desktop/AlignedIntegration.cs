@@ -586,7 +586,7 @@ public static partial class StackService
                 // This reads .Value straight away, so it relies on an alignment existing from the
                 // reference to this frame, as the group filter checks before a frame gets here.
                 AlignmentRecord alignment = FSharpFunc<string, string>.InvokeFast<FSharpOption<AlignmentRecord>>(alignments.cyn, refRecord.bux, r.bux).Value;
-                CalibrationSpec spec = Projections.frameCalibrationSpecOf(catalog, sessionCalibration.cuc.Invoke(r.bux));
+                CalibrationSpec spec = Projections.frameCalibrationSpecOf(catalog, sessionCalibration.TryGet.Invoke(r.bux));
                 return new AlignedSource(
                     r,
                     new SpatialMatch.SimilarityTransform(alignment.cxm, alignment.cxn, alignment.cxo, alignment.cxp, alignment.cxq, alignment.cxr),

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using FensaTor.PreProcessing.Warp;
+using static FensaTor.PreProcessing.Warp;
 using Microsoft.FSharp.Core;
 
 namespace FensaTor.Desktop;

@@ -17,8 +17,8 @@ public static class ArtifactMutations
     /// </summary>
     public static ArtifactRecord applyProperties(ArtifactRecord r, ArtifactProperties p)
     {
-        var camera = p.cdx ?? "Unknown";
-        var telescope = p.cdy ?? "Unknown";
+        var camera = p.cdx != null ? p.cdx.Value : "Unknown";
+        var telescope = p.cdy != null ? p.cdy.Value : "Unknown";
         // Only ces and ceq fall back to the stored value when missing. The other p fields
         // overwrite r even when they are null.
         var camScaleExplicit = p.ces ?? r.bwf;

@@ -296,7 +296,7 @@ public static partial class CatalogIndex {
   /// </summary>
   [Serializable]
   [CompilationMapping(SourceConstructFlags.ObjectType)]
-  internal class ScanLane {
+  internal partial class ScanLane {
     internal int size;
     internal string kind;
     internal string key;

@@ -379,7 +379,7 @@ ArtifactRecord r = default;
 if (byPath.TryGetValue(path, out r))
   {
 ArtifactRecord x = r;
-if (x.DeletedAt == null)
+if (x.bxt == null)
   {
 ArtifactRecord x_5 = r;
   return
@@ -464,8 +464,8 @@ ArtifactRecord r_;
 FSharpList<ArtifactRecord> rs = records;
 while (!rs.IsEmpty) {
 r_ = rs.HeadOrDefault;
-this.byPath[r_.Path] = r_;
-this.byId[r_.Id] = r_.Path;
+this.byPath[r_.buy] = r_;
+this.byId[r_.bux] = r_.buy;
 rs = rs.TailOrNull;
 }
 }
@@ -475,14 +475,14 @@ and camera name; several matches leave it ungrouped. */
 internal ArtifactRecord AssignEquipmentGroup(global::FensaTor.Desktop.ArtifactRecord r) {
 // Only light and flat frames take part in equipment grouping. Every other kind is returned
 // untouched.
-if ((!(object.Equals(r.Kind, "Light") || object.Equals(r.Kind, "Flat"))))
+if ((!(object.Equals(r.bvd, "Light") || object.Equals(r.bvd, "Flat"))))
   {
 return
 r;
 }
 else {
 // An existing group assignment is never replaced here.
-if (r.EquipmentGroupId != null)
+if (r.bwv != null)
   {
 return
 r;
@@ -515,8 +515,8 @@ if (Grouping.autoGroupNameFor(meta) == null)
   {
 }
 else {
-FSharpOption<string> matchValue = r.CameraProfileId;
-FSharpOption<string> matchValue_1 = r.CameraName;
+FSharpOption<string> matchValue = r.bvu;
+FSharpOption<string> matchValue_1 = r.bvt;
 // An auto group needs both the camera profile id and the camera name. If either is missing, the
 // record falls through and is returned unchanged.
 if (matchValue != null)
@@ -533,7 +533,7 @@ string autoId = auto.GroupId;
 // This copy differs from the input only in EquipmentGroupId. The arguments are positional, so they
 // must follow the ArtifactRecord constructor order exactly.
 return
-new ArtifactRecord(r.Id, r.Path, r.FileName, r.Extension, r.SizeBytes, r.ModifiedUtc, r.Kind, r.Status, r.Reason, r.ControlTier, r.Exposure, r.Filter, r.Bin, r.Gain, r.CcdTemp, r.ReferenceYear, r.ReferenceSeason, r.ProposedYear, r.ProposedSeason, r.ProposedDate, r.ProposedKind, r.ProposedNormalizedTarget, r.CameraName, r.CameraProfileId, r.ProposedTarget, r.InferredKind, r.TargetName, r.SiteLat, r.SiteLon, r.OriginalYear, r.OriginalSeason, r.OverrideYear, r.OverrideSeason, r.OverrideDate, r.OverrideAt, r.CameraGain, r.Instrument, r.CameraPixelSizeUm, r.DetectionConfidence, r.Naming, r.Directory, r.FrameKindSource, r.ProposedYearSource, r.Width, r.Height, r.BayerPattern, r.BytesPerPixel, r.HFR, r.Stars, r.Background, FSharpOption<string>.Some(autoId), r.Eccentricity, r.RMS_TOT, r.TWIST, r.StatsSampledAtUtc, r.TelescopeName, r.BinX, r.BinY, r.ImageType, r.DateObs, r.Offset, r.GainMode, r.DarkFlatFor, r.BIAS, r.DARK, r.Marginal, r.SimCleanup, r.IntakeRulesDigest, r.Format, r.MetaProbeVersion, r.PixelScaleArcsecPx, r.SiteElevationM, r.ReadoutMode, r.DeletedAt, r.FocalLengthMm, r.HistoryTag);
+CatalogIndex.Index_groupHint(r, autoId, null);
 }
 }
 }
@@ -553,7 +553,7 @@ if (hint != null)
   {
 FSharpOption<string> matchValue = hint;
 string subtype = matchValue.Value;
-if ((r.Status == "Ok") && ((!object.Equals(r.Kind, subtype))))
+if ((r.bve == "Ok") && ((!object.Equals(r.bvd, subtype))))
   {
 string subtype_ = matchValue.Value;
 return
@@ -582,16 +582,16 @@ FSharpOption<string> matchValue = groupHint;
 string gid = matchValue.Value;
 bool x;
 bool x_1;
-if (object.Equals(r.Kind, "Light"))
+if (object.Equals(r.bvd, "Light"))
   {
 x_1 = true;
 }
 else {
-x_1 = object.Equals(r.Kind, "Flat");
+x_1 = object.Equals(r.bvd, "Flat");
 }
 if (x_1)
   {
-x = r.EquipmentGroupId == null;
+x = r.bwv == null;
 }
 else {
 x = false;
@@ -728,7 +728,7 @@ this.byPath[path_] = r_;
 LiteDatabase db_1_1 = this.db;
 ILiteCollection<ArtifactRecord> arg_ = db_1_1.GetCollection<ArtifactRecord>("artifacts", BsonAutoId.ObjectId);
 BsonValue arg_1 = new 
-  BsonValue(r_.Id);
+  BsonValue(r_.bux);
 // LiteDB upserts by record Id, so the stored document is keyed by Id, not by path.
 bool upsert_ = arg_.Upsert(arg_1, r_);
 FSharpFunc<CatalogDelta, global::Microsoft.FSharp.Core.Unit> call_arg_1_1 = this.notifySelf;
@@ -750,7 +750,7 @@ this.byPath[path_] = r_;
 LiteDatabase db_4_1 = this.db;
 ILiteCollection<ArtifactRecord> arg_ = db_4_1.GetCollection<ArtifactRecord>("artifacts", BsonAutoId.ObjectId);
 BsonValue arg_1 = new 
-  BsonValue(r_.Id);
+  BsonValue(r_.bux);
 bool upsert_ = arg_.Upsert(arg_1, r_);
 FSharpFunc<CatalogDelta, global::Microsoft.FSharp.Core.Unit> call_arg_1_1 = this.notify;
 CatalogDelta call_arg_1 = CatalogDelta.NewStatsBackfilled(r_);
@@ -814,7 +814,7 @@ if (byPath.TryGetValue(o.Path, out r))
 ArtifactRecord x = r;
 // A deleted record at this path makes the object not current. In that case the duplicate aliases
 // are not consulted.
-if (x.DeletedAt == null)
+if (x.bxt == null)
   {
 ArtifactRecord r_2 = r;
 FileIdentity curr = default;

@@ -488,11 +488,11 @@ public static partial class CatalogIndex
         /// </summary>
         public override FSharpOption<FSharpOption<string>> Invoke(KeyValuePair<string, RootEntry> kv)
         {
-            FSharpOption<IntakeRules.Verdict> verdict = IntakeRules.compile(kv.Value.hvx).Invoke(path);
+            FSharpOption<IntakeRules.Verdict> verdict = IntakeRules.compile(kv.Value.rules).Invoke(path);
             string str;
             if (verdict == null)
             {
-                var fallback = kv.Value.hvy;
+                var fallback = kv.Value.hint;
                 if (fallback == null)
                     return null;
                 str = fallback.Value;
@@ -557,8 +557,8 @@ public static partial class CatalogIndex
         public override bool Invoke(KeyValuePair<string, RootEntry> kv)
         {
             bool value;
-            // Roots with a null hvz never match, whatever their prefix.
-            if (!object.ReferenceEquals(kv.Value.hvz, null))
+            // Roots with a null equipmentGroupHint never match, whatever their prefix.
+            if (!object.ReferenceEquals(kv.Value.equipmentGroupHint, null))
                 value = path.StartsWith(kv.Key, StringComparison.OrdinalIgnoreCase);
             else
                 value = false;

@@ -18,7 +18,7 @@ namespace FensaTor.Desktop
             public override int Invoke(ArtifactRecord a, ArtifactRecord b)
             {
                 // Arguments are swapped so a later IndexedAt sorts before an earlier one.
-                return DateTime.Compare(b.IndexedAt, a.IndexedAt);
+                return DateTime.Compare(b.bvb, a.bvb);
             }
 
             internal static readonly ArtifactRecordComparer Instance = new ArtifactRecordComparer();
@@ -32,7 +32,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.ArchivedAt == null;
+                return r.bxt == null;
             }
 
             internal static readonly LacksEndDateFilter Instance = new LacksEndDateFilter();
@@ -46,7 +46,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.ArchivedAt != null;
+                return r.bxt != null;
             }
 
             internal static readonly HasEndDateFilter Instance = new HasEndDateFilter();
@@ -64,7 +64,7 @@ namespace FensaTor.Desktop
                 // Arguments are swapped to sort descending. The records compared here are expected
                 // to carry an archive date; if ArchivedAt is None, F# option ordering puts it
                 // below any Some value, so it sorts last.
-                return LanguagePrimitives.HashCompare.GenericComparisonIntrinsic<FSharpOption<DateTime>>(b.ArchivedAt, a.ArchivedAt);
+                return LanguagePrimitives.HashCompare.GenericComparisonIntrinsic<FSharpOption<DateTime>>(b.bxt, a.bxt);
             }
 
             internal static readonly EndDateDescendingComparer Instance = new EndDateDescendingComparer();
@@ -78,7 +78,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.ArchivedAt == null;
+                return r.bxt == null;
             }
 
             internal static readonly LacksEndDateCheck Instance = new LacksEndDateCheck();
@@ -92,7 +92,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.EquipmentConfigId != null;
+                return r.bwv != null;
             }
 
             internal static readonly HasSecondaryKeyFilter Instance = new HasSecondaryKeyFilter();
@@ -106,7 +106,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.EquipmentConfigId == null;
+                return r.bwv == null;
             }
 
             internal static readonly LacksSecondaryKeyFilter Instance = new LacksSecondaryKeyFilter();
@@ -120,7 +120,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.AstrometricSolutionStatus != null;
+                return r.bxf != null;
             }
 
             internal static readonly HasWwwKeyFilter Instance = new HasWwwKeyFilter();
@@ -134,7 +134,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.Rejected;
+                return r.bwu;
             }
 
             internal static readonly IsFlaggedFilter Instance = new IsFlaggedFilter();
@@ -174,7 +174,7 @@ namespace FensaTor.Desktop
             {
                 // Stored groups are rebuilt as Grouping.EquipmentGroup so the shared matching rule
                 // decides, not a field-by-field test here.
-                return Grouping.groupMatches(meta, new Grouping.EquipmentGroup(g.Id, g.Instrument, g.Camera, g.GainSetting));
+                return Grouping.groupMatches(meta, new Grouping.EquipmentGroup(g.Id, g.Name, g.cgv, g.RuleOverrides));
             }
         }
 
@@ -214,8 +214,8 @@ namespace FensaTor.Desktop
                 // knows; the result carries the record's canonical id, which may differ from the
                 // id passed in.
                 Index.byPath.TryRemove(path, out _);
-                Index.byId.TryRemove(record.CanonicalId, out _);
-                return FSharpOption<Tuple<string, string>>.Some(new Tuple<string, string>(record.CanonicalId, path));
+                Index.byId.TryRemove(record.bux, out _);
+                return FSharpOption<Tuple<string, string>>.Some(new Tuple<string, string>(record.bux, path));
             }
         }
 
@@ -283,21 +283,21 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                if (!string.Equals(r.MetadataClass, "Frame"))
+                if (!string.Equals(r.bvc, "Frame"))
                 {
                     return false;
                 }
                 // Only the calendar day of the capture counts, so any time of night matches the
                 // session; a record with no capture date never matches.
-                FSharpOption<DateTime> captureDay = r.CaptureDate == null
+                FSharpOption<DateTime> captureDay = r.bwq == null
                     ? null
-                    : FSharpOption<DateTime>.Some(r.CaptureDate.Value.Date);
+                    : FSharpOption<DateTime>.Some(r.bwq.Value.Date);
                 // Instrument and telescope compare as options, so None matches only None, and
                 // rejected frames are left out.
                 return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<DateTime>>(captureDay, FSharpOption<DateTime>.Some(sessionDate.Date))
-                    && r.RejectionReason == null
-                    && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.Instrument, instrument)
-                    && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.Telescope, telescope);
+                    && r.bxu == null
+                    && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvu, instrument)
+                    && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvt, telescope);
             }
         }
 
@@ -630,7 +630,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(string root)
             {
-                return Record.CanonicalPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+                return Record.buy.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -646,7 +646,7 @@ namespace FensaTor.Desktop
             public override bool Invoke(ArtifactRecord r)
             {
                 // Archived records are excluded even when their path lies under one of the roots.
-                if (r.ArchivedAt == null)
+                if (r.bxt == null)
                 {
                     // An empty root list matches nothing.
                     return ListModule.Exists<string>(new RecordRootPrefixMatcher(r), rootPaths);
@@ -750,9 +750,9 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                if (r.ArchivedAt == null)
+                if (r.bxt == null)
                 {
-                    return r.CanonicalPath.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase);
+                    return r.buy.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase);
                 }
                 return false;
             }
@@ -837,7 +837,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.CanonicalPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+                return r.buy.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -852,9 +852,9 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                if (r.ArchivedAt == null)
+                if (r.bxt == null)
                 {
-                    return r.CanonicalPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+                    return r.buy.StartsWith(root, StringComparison.OrdinalIgnoreCase);
                 }
                 return false;
             }

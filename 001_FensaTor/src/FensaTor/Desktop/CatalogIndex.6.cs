@@ -18,7 +18,7 @@ namespace FensaTor.Desktop
         // Increments the local skip tally and then records the same skip against the scan run,
         // keeping the two counts in step.
         this.archivedSkipped.contents = this.archivedSkipped.contents + 1;
-        this.@this.BumpScanRunArchived(this.runId);
+        this.Index.BumpScanRunArchived(this.runId);
         return null;
       }
     }
@@ -56,7 +56,7 @@ namespace FensaTor.Desktop
             if (source != null && source.Value is CatalogDelta.Added addedDelta)
             {
               ArtifactRecord art = addedDelta.Item;
-              this.@this.CommitToScanRun(this.runId, art.Id);
+              this.@this.CommitToScanRun(this.runId, art.bux);
               if (flag)
               {
                 // Workers run concurrently and share these counters, so each increment locks the
@@ -749,7 +749,7 @@ namespace FensaTor.Desktop
       /// </summary>
       public override bool Invoke(RootRemovalRun r)
       {
-        return r.IsActive && r.Root.Equals(this.root, StringComparison.OrdinalIgnoreCase);
+        return r.cbd && r.caz.Equals(this.root, StringComparison.OrdinalIgnoreCase);
       }
     }
 

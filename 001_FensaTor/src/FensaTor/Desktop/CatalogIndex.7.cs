@@ -17,7 +17,6 @@ using Microsoft.FSharp.Core.CompilerServices;
 namespace FensaTor.Desktop {
     public static partial class CatalogIndex {
         internal sealed partial class DroppedCountApplier : FSharpFunc<RootRemovalRun, RootRemovalRun> {
-            public FSharpRef<int> dropped;
             public override RootRemovalRun Invoke(RootRemovalRun r) {
                 // The dropped count is read when the update is applied, so it reflects the ref
                 // cell at that moment, not when this applier was created. All other fields of the
@@ -303,7 +302,7 @@ namespace FensaTor.Desktop {
                 // The watcher option returned for the removed root is not used further in this
                 // method.
                 FSharpOption<FileSystemWatcher> fswOpt = state.RemoveRootEntry(root);
-                StorageSource.configure(ListModule.Map<LibraryRoot, SourceConfig>(LibraryRootToSourceMapper.Instance, CatalogConfig.load().cet));
+                StorageSource.configure(ListModule.Map<LibraryRoot, SourceConfig>(LibraryRootToSourceMapper.Instance, CatalogConfig.load().roots));
                 // The increment is done under a lock on the ref cell itself, so other code that
                 // reads or bumps the generation must lock the same object.
                 lock (rootsGeneration) {

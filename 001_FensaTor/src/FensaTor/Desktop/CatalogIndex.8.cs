@@ -5,15 +5,15 @@ using System.Threading;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using LiteDB;
-using FensaTor.PreProcessing.Statistics;
-using FensaTor.PreProcessing.Stars;
+using static FensaTor.PreProcessing.Statistics;
+using static FensaTor.PreProcessing.Stars;
 namespace FensaTor.Desktop
 {
     public static partial class CatalogIndex
     {
         [Serializable]
         [CompilationMapping(SourceConstructFlags.ObjectType)]
-        internal class Debouncer
+        internal partial class Debouncer
         {
             /// <summary>
             /// onFlush is curried: it takes the key string, then a bool.
@@ -219,7 +219,7 @@ namespace FensaTor.Desktop
                 // started at 11:00 and 10:00 come back as 11:00, then 10:00. Equal start times
                 // compare as 0 and keep their relative order, because Seq.sortWith is a stable
                 // sort.
-                return DateTime.Compare(b.StartedAt, a.StartedAt);
+                return DateTime.Compare(b.cbe, a.cbe);
             }
 
             /// <summary>
@@ -355,7 +355,7 @@ namespace FensaTor.Desktop
         /// disposed flag, so the teardown can reach all of them from one closure.
         /// </summary>
         [Serializable]
-        internal sealed class DisposeAction : FSharpFunc<Unit, Unit>
+        internal sealed partial class DisposeAction : FSharpFunc<Unit, Unit>
         {
             public LiteDatabase db;
 

@@ -24,12 +24,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.diagnosticSink;
+            return ArtifactComparers.CatalogDeltaHandler;
         }
 
         set
         {
-            ArtifactComparers.diagnosticSink = value;
+            ArtifactComparers.CatalogDeltaHandler = value;
         }
     }
 
@@ -38,12 +38,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.classificationErrorSink;
+            return ArtifactComparers.ClassificationErrorHandler;
         }
 
         set
         {
-            ArtifactComparers.classificationErrorSink = value;
+            ArtifactComparers.ClassificationErrorHandler = value;
         }
     }
 
@@ -52,12 +52,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.scanRunSink;
+            return ArtifactComparers.ScanRunTelemetryHandler;
         }
 
         set
         {
-            ArtifactComparers.scanRunSink = value;
+            ArtifactComparers.ScanRunTelemetryHandler = value;
         }
     }
 
@@ -66,12 +66,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.scanDigestSink;
+            return ArtifactComparers.ScanDigestHandler;
         }
 
         set
         {
-            ArtifactComparers.scanDigestSink = value;
+            ArtifactComparers.ScanDigestHandler = value;
         }
     }
 
@@ -80,12 +80,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.scanTombstoneSink;
+            return ArtifactComparers.ProgressReporter;
         }
 
         set
         {
-            ArtifactComparers.scanTombstoneSink = value;
+            ArtifactComparers.ProgressReporter = value;
         }
     }
 
@@ -94,12 +94,12 @@ public static partial class CatalogIndex
     {
         get
         {
-            return ArtifactComparers.scanComputeThrottle;
+            return ArtifactComparers.CancellationRegistrar;
         }
 
         set
         {
-            ArtifactComparers.scanComputeThrottle = value;
+            ArtifactComparers.CancellationRegistrar = value;
         }
     }
 
@@ -287,11 +287,11 @@ public static partial class CatalogIndex
             LibraryRoot root = tail.HeadOrDefault;
 
             // Cloud roots get no FileSystemWatcher; they are only reconciled.
-            if (!StorageSource.isCloudKind(root.kind))
+            if (!StorageSource.isCloudKind(root.location))
             {
-                FSharpOption<FileSystemWatcher> watcher = startWatcher(root.path, root.recursive, debouncer);
+                FSharpOption<FileSystemWatcher> watcher = startWatcher(root.id, root.recursive, debouncer);
 
-                state.SetWatcher(root.path, watcher);
+                state.SetWatcher(root.id, watcher);
             }
 
             tail = tail.TailOrNull;
@@ -512,17 +512,17 @@ public static partial class CatalogIndex
     {
         // When the run id is no longer present, f is not applied and nothing is written. The read
         // and the write are separate steps, so callers needing atomic updates must serialize.
-        if (removalRuns.TryGetValue(run.id, out RootRemovalRun current))
+        if (removalRuns.TryGetValue(run.cay, out RootRemovalRun current))
         {
-            removalRuns[run.id] = f.Invoke(current);
+            removalRuns[run.cay] = f.Invoke(current);
         }
     }
 
     internal static void UpdateRemovalRunCopy(ConcurrentDictionary<string, RootRemovalRun> removalRuns, RootRemovalRun run, FSharpFunc<RootRemovalRun, RootRemovalRun> f)
     {
-        if (removalRuns.TryGetValue(run.id, out RootRemovalRun current))
+        if (removalRuns.TryGetValue(run.cay, out RootRemovalRun current))
         {
-            removalRuns[run.id] = f.Invoke(current);
+            removalRuns[run.cay] = f.Invoke(current);
         }
     }
 
@@ -579,9 +579,9 @@ public static partial class CatalogIndex
 
     internal static void UpdateRuleRetroRun(ConcurrentDictionary<string, RuleRetroRun> ruleRetroRuns, RuleRetroRun run, FSharpFunc<RuleRetroRun, RuleRetroRun> f)
     {
-        if (ruleRetroRuns.TryGetValue(run.id, out RuleRetroRun current))
+        if (ruleRetroRuns.TryGetValue(run.cbh, out RuleRetroRun current))
         {
-            ruleRetroRuns[run.id] = f.Invoke(current);
+            ruleRetroRuns[run.cbh] = f.Invoke(current);
         }
     }
 }

@@ -16,7 +16,7 @@ public static class CfaFrame {
     public static FSharpOption<BayerPattern> patternOf(ArtifactRecord r) {
         // A MonoCount above 1 rules out CFA data. A MonoCount of None, 0 or 1 falls through to the
         // pattern check.
-        FSharpOption<int> monoCount = r.MonoCount;
+        FSharpOption<int> monoCount = r.bvj;
         bool flag;
         if (monoCount != null) {
             FSharpOption<int> v = monoCount;
@@ -30,7 +30,7 @@ public static class CfaFrame {
         if (flag) {
             return null;
         }
-        FSharpOption<string> s = r.BayerPattern;
+        FSharpOption<string> s = r.bwc;
         if (s != null) {
             FSharpOption<string> v = s;
             string value = v.Value;

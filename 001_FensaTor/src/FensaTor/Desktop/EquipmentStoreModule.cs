@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using LiteDB;
-using FensaTor.PreProcessing.Grouping;
+using static FensaTor.PreProcessing.Grouping;
 
 namespace FensaTor.Desktop;
 
@@ -35,7 +35,7 @@ public static partial class EquipmentStoreModule
             var g = loop.HeadOrDefault;
             // When two groups share a cgs value, ignoring case, the later one in the list
             // overwrites the earlier. No error is raised for the duplicate.
-            byId[g.cgs] = g;
+            byId[g.Id] = g;
             loop     = loopTail;
             loopTail = loop.TailOrNull;
         }
@@ -66,6 +66,7 @@ public static partial class EquipmentStoreModule
         // as a BSON array of small documents. Registering a different mapping for this type on the
         // same database would change how existing rule lists are read.
         db.Mapper.RegisterType<FSharpList<GroupRule>>(new RulesToBsonMapper(ruleToBson).Invoke, new BsonToRulesMapper(bsonToRule).Invoke);
+        StoreBson.registerOptions(db.Mapper);
         // Groups that are inserted without an _id get a LiteDB ObjectId.
         var col  = db.GetCollection<StoredEquipmentGroup>(EquipmentStoreModule.CollectionName, BsonAutoId.ObjectId);
         // This lock is separate from the in-memory store's lock. It serializes only the operations
@@ -104,7 +105,7 @@ public static partial class EquipmentStoreModule
         {
             // A new tuple is allocated for each element. cgt is the second part of the key, so it
             // only breaks ties between equal cgv values.
-            return new Tuple<int, string>(g.cgv, g.cgt);
+            return new Tuple<int, string>(g.cgv, g.Name);
         }
 
         /// <summary>
@@ -218,7 +219,7 @@ public static partial class EquipmentStoreModule
         {
             // Ordinal comparison that ignores case gives the same result on every culture setting.
             // A null cgt on a stored group would throw here.
-            return g.cgt.Equals(name, StringComparison.OrdinalIgnoreCase);
+            return g.Name.Equals(name, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -550,19 +551,19 @@ public static partial class EquipmentStoreModule
         {
             // Rebuilds the record with chb set to the empty star settings and every other field
             // copied. The same pattern repeats below for chc, che and chf.
-            var sp = ReferenceEquals(g.chb, null)
-                ? new StoredEquipmentGroup(g.cgs, g.cgt, g.cgu, g.cgv, g.cgw, g.cgx, g.cgy, g.cgz, g.cha, StoredStarSettingsModule.empty, g.chc, g.chd, g.che, g.chf, g.chg, g.chi, g.chj, g.chk, g.chl, g.chm, g.chn)
+            var sp = ReferenceEquals(g.Defaults, null)
+                ? new StoredEquipmentGroup(g.Id, g.Name, g.Description, g.cgv, g.RuleOverrides, g.NativeRotationSource, g.NativeRotationNoApplyProcessingIds, g.NativeRotationOptInProcessingIds, g.Notes, StoredStarSettingsModule.empty, g.AlignmentSettings, g.AstrometryImageScaleOverride, g.IntegrationQualitySettings, g.StretchDefaults, g.kBias, g.kDark, g.plate_scale, g.WarnOnMissingDark, g.WarnOnMissingFlat, g.createdAt, g.updatedAt)
                 : g;
             // Checks sp rather than g, so the star settings just filled in are carried forward.
-            var ap = ReferenceEquals(sp.chc, null)
-                ? new StoredEquipmentGroup(sp.cgs, sp.cgt, sp.cgu, sp.cgv, sp.cgw, sp.cgx, sp.cgy, sp.cgz, sp.cha, sp.chb, StoredAlignmentSettingsModule.empty, sp.chd, sp.che, sp.chf, sp.chg, sp.chi, sp.chj, sp.chk, sp.chl, sp.chm, sp.chn)
+            var ap = ReferenceEquals(sp.AlignmentSettings, null)
+                ? new StoredEquipmentGroup(sp.Id, sp.Name, sp.Description, sp.cgv, sp.RuleOverrides, sp.NativeRotationSource, sp.NativeRotationNoApplyProcessingIds, sp.NativeRotationOptInProcessingIds, sp.Notes, sp.Defaults, StoredAlignmentSettingsModule.empty, sp.AstrometryImageScaleOverride, sp.IntegrationQualitySettings, sp.StretchDefaults, sp.kBias, sp.kDark, sp.plate_scale, sp.WarnOnMissingDark, sp.WarnOnMissingFlat, sp.createdAt, sp.updatedAt)
                 : sp;
-            var qp = ReferenceEquals(ap.che, null)
-                ? new StoredEquipmentGroup(ap.cgs, ap.cgt, ap.cgu, ap.cgv, ap.cgw, ap.cgx, ap.cgy, ap.cgz, ap.cha, ap.chb, ap.chc, ap.chd, StoredIntegrationQualitySettingsModule.empty, ap.chf, ap.chg, ap.chi, ap.chj, ap.chk, ap.chl, ap.chm, ap.chn)
+            var qp = ReferenceEquals(ap.IntegrationQualitySettings, null)
+                ? new StoredEquipmentGroup(ap.Id, ap.Name, ap.Description, ap.cgv, ap.RuleOverrides, ap.NativeRotationSource, ap.NativeRotationNoApplyProcessingIds, ap.NativeRotationOptInProcessingIds, ap.Notes, ap.Defaults, ap.AlignmentSettings, ap.AstrometryImageScaleOverride, StoredIntegrationQualitySettingsModule.empty, ap.StretchDefaults, ap.kBias, ap.kDark, ap.plate_scale, ap.WarnOnMissingDark, ap.WarnOnMissingFlat, ap.createdAt, ap.updatedAt)
                 : ap;
             // Four null settings cost at most four new records, one per missing field.
-            return ReferenceEquals(qp.chf, null)
-                ? new StoredEquipmentGroup(qp.cgs, qp.cgt, qp.cgu, qp.cgv, qp.cgw, qp.cgx, qp.cgy, qp.cgz, qp.cha, qp.chb, qp.chc, qp.chd, qp.che, StoredStretchSettingsModule.empty, qp.chg, qp.chi, qp.chj, qp.chk, qp.chl, qp.chm, qp.chn)
+            return ReferenceEquals(qp.StretchDefaults, null)
+                ? new StoredEquipmentGroup(qp.Id, qp.Name, qp.Description, qp.cgv, qp.RuleOverrides, qp.NativeRotationSource, qp.NativeRotationNoApplyProcessingIds, qp.NativeRotationOptInProcessingIds, qp.Notes, qp.Defaults, qp.AlignmentSettings, qp.AstrometryImageScaleOverride, qp.IntegrationQualitySettings, StoredStretchSettingsModule.empty, qp.kBias, qp.kDark, qp.plate_scale, qp.WarnOnMissingDark, qp.WarnOnMissingFlat, qp.createdAt, qp.updatedAt)
                 : qp;
         }
 
@@ -581,7 +582,7 @@ public static partial class EquipmentStoreModule
 
         public override Tuple<int, string> Invoke(StoredEquipmentGroup g)
         {
-            return new Tuple<int, string>(g.cgv, g.cgt);
+            return new Tuple<int, string>(g.cgv, g.Name);
         }
 
         internal static readonly GroupSortKeyProjectorDb Shared = new GroupSortKeyProjectorDb();
@@ -668,7 +669,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -697,7 +698,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -729,7 +730,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgt.Equals(name, StringComparison.OrdinalIgnoreCase);
+            return g.Name.Equals(name, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -758,7 +759,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -882,7 +883,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -967,7 +968,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -996,7 +997,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -1025,7 +1026,7 @@ public static partial class EquipmentStoreModule
 
         public override bool Invoke(StoredEquipmentGroup g)
         {
-            return g.cgs.Equals(id, StringComparison.OrdinalIgnoreCase);
+            return g.Id.Equals(id, StringComparison.OrdinalIgnoreCase);
         }
     }
 

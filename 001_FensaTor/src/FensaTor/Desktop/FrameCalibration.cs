@@ -12,6 +12,12 @@ public static class FrameCalibrationModule
     /// Sets the binding of one per-kind <paramref name="slot"/>, returning a
     /// copy of the record with every other field unchanged.
     /// </summary>
+    /// <summary>
+    /// A light with no binding yet: every slot unset, no pedestal, never saved.
+    /// </summary>
+    public static FrameCalibration unset(string lightId) =>
+        new FrameCalibration(lightId, SlotBinding.SlotUnset, SlotBinding.SlotUnset, SlotBinding.SlotUnset, 0.0, null);
+
     public static FrameCalibration withSlot(SlotKind slot, SlotBinding binding, FrameCalibration fc)
     {
         // The record is immutable, so each case builds a new one and keeps both timestamps,
@@ -19,13 +25,13 @@ public static class FrameCalibrationModule
         switch (slot.Tag)
         {
             case SlotKind.Tags.Dark:
-                return new FrameCalibration(fc.Key, fc.MasterBinding, binding, fc.FlatBinding, fc.CreatedAt, fc.UpdatedAt);
+                return new FrameCalibration(fc.LightId, fc.Bias, binding, fc.Flat, fc.Pedestal, fc.UpdatedAt);
             case SlotKind.Tags.Flat:
-                return new FrameCalibration(fc.Key, fc.MasterBinding, fc.DarkBinding, binding, fc.CreatedAt, fc.UpdatedAt);
+                return new FrameCalibration(fc.LightId, fc.Bias, fc.Dark, binding, fc.Pedestal, fc.UpdatedAt);
             // Any kind other than dark or flat goes to the master slot, so a new slot kind added
             // later would overwrite the master binding without warning.
             default:
-                return new FrameCalibration(fc.Key, binding, fc.DarkBinding, fc.FlatBinding, fc.CreatedAt, fc.UpdatedAt);
+                return new FrameCalibration(fc.LightId, binding, fc.Dark, fc.Flat, fc.Pedestal, fc.UpdatedAt);
         }
     }
 }

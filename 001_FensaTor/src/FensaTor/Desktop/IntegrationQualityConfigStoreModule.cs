@@ -61,7 +61,7 @@ namespace FensaTor.Desktop {
 
       // The ten fields cvw through cwf are copied unchanged from the record. Any other field the
       // record carried, including its id and timestamp, is replaced.
-      return new IntegrationQualityConfigRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, key.cvq, record.cvw, record.cvx, record.cvy, record.cvz, record.cwa, record.cwb, record.cwc, record.cwd, record.cwe, record.cwf, DateTime.UtcNow);
+      return new IntegrationQualityConfigRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, key.cvq, record.Fwhm, record.Hfr, record.Eccentricity, record.StarCount, record.Snr, record.Background, record.MinWeight, record.Iters, record.ContributionValidation, record.BestContiguous, DateTime.UtcNow);
     }
 
     /// <summary>

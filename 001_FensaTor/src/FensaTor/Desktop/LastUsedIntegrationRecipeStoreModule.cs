@@ -61,7 +61,7 @@ namespace FensaTor.Desktop {
 
       // Of the incoming record only cws is kept. The timestamp is replaced with the current UTC
       // time on every call, so a stored value is never preserved.
-      return new LastUsedIntegrationRecipeRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, record.cws, DateTime.UtcNow);
+      return new LastUsedIntegrationRecipeRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, record.Recipe, DateTime.UtcNow);
     }
 
     /// <summary>

@@ -19,10 +19,10 @@ namespace FensaTor.Desktop
         public const string DarkDefault = "instrument,gain,offset,readout,xbin,ybin,exposure,settemp";
 
         [CompilationMapping(SourceConstructFlags.Value)]
-        public static FSharpSet<string> vocabulary => ArtifactComparers.MatchVocabulary;
+        public static FSharpSet<string> vocabulary => ArtifactComparers.SignatureVocabulary;
 
         [CompilationMapping(SourceConstructFlags.Value)]
-        internal static FSharpList<string> VocabularyList => ArtifactComparers.MatchVocabularyOrder;
+        internal static FSharpList<string> VocabularyList => ArtifactComparers.CameraMetadataKeys;
 
         /// <summary>
         /// Returns None for any subtype other than bias or dark, which lets callers tell "no
@@ -82,8 +82,8 @@ namespace FensaTor.Desktop
             var s = subtype.Trim().ToLowerInvariant();
             // The argument order must follow the StoredEquipmentGroup constructor exactly, because
             // a swapped neighbour of the same type would compile without error.
-            if (s == "bias") return new StoredEquipmentGroup(g.InstrumentName, g.GainValue, g.OffsetValue, g.ReadoutMode, g.XBin, g.YBin, g.ExposureSeconds, g.SetTemp, g.Caption, g.TelescopeName, g.Focallen, g.Aperture, g.GuiderName, g.GroupName, value, g.kDark, g.DateFirstObserved, g.DateLastObserved, g.CaptureDay, g.CreatedAtUtc, DateTime.UtcNow);
-            if (s == "dark") return new StoredEquipmentGroup(g.InstrumentName, g.GainValue, g.OffsetValue, g.ReadoutMode, g.XBin, g.YBin, g.ExposureSeconds, g.SetTemp, g.Caption, g.TelescopeName, g.Focallen, g.Aperture, g.GuiderName, g.GroupName, g.kBias, value, g.DateFirstObserved, g.DateLastObserved, g.CaptureDay, g.CreatedAtUtc, DateTime.UtcNow);
+            if (s == "bias") return new StoredEquipmentGroup(g.Id, g.Name, g.Description, g.cgv, g.RuleOverrides, g.NativeRotationSource, g.NativeRotationNoApplyProcessingIds, g.NativeRotationOptInProcessingIds, g.Notes, g.Defaults, g.AlignmentSettings, g.AstrometryImageScaleOverride, g.IntegrationQualitySettings, g.StretchDefaults, value, g.kDark, g.plate_scale, g.WarnOnMissingDark, g.WarnOnMissingFlat, g.createdAt, DateTime.UtcNow);
+            if (s == "dark") return new StoredEquipmentGroup(g.Id, g.Name, g.Description, g.cgv, g.RuleOverrides, g.NativeRotationSource, g.NativeRotationNoApplyProcessingIds, g.NativeRotationOptInProcessingIds, g.Notes, g.Defaults, g.AlignmentSettings, g.AstrometryImageScaleOverride, g.IntegrationQualitySettings, g.StretchDefaults, g.kBias, value, g.plate_scale, g.WarnOnMissingDark, g.WarnOnMissingFlat, g.createdAt, DateTime.UtcNow);
             return g;
         }
     }
@@ -92,32 +92,39 @@ namespace FensaTor.Desktop
     public static class StoredStretchSettingsModule
     {
         [CompilationMapping(SourceConstructFlags.Value)]
-        public static StoredStretchSettings empty => ArtifactComparers.EmptyStretchSettings;
+        public static StoredStretchSettings empty => ArtifactComparers.DefaultStretchSettings;
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class StoredIntegrationQualitySettingsModule
     {
         [CompilationMapping(SourceConstructFlags.Value)]
-        public static StoredIntegrationQualitySettings empty => ArtifactComparers.EmptyIntegrationQualitySettings;
+        public static StoredIntegrationQualitySettings empty => ArtifactComparers.DefaultIntegrationSettings;
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class StoredAlignmentSettingsModule
     {
         [CompilationMapping(SourceConstructFlags.Value)]
-        public static StoredAlignmentSettings empty => ArtifactComparers.EmptyAlignmentSettings;
+        public static StoredAlignmentSettings empty => ArtifactComparers.DefaultAlignmentSettings;
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
     public static class StoredStarSettingsModule
     {
         [CompilationMapping(SourceConstructFlags.Value)]
-        public static StoredStarSettings empty => ArtifactComparers.EmptyStarSettings;
+        public static StoredStarSettings empty => ArtifactComparers.DefaultStarSettings;
+
+        /// <summary>
+        /// The pixel-scale limits StarQualityDefaults.seed fills into groups that lack them: a star
+        /// field sampled between 0.1 and 10 pixels per arcsecond.
+        /// </summary>
+        [CompilationMapping(SourceConstructFlags.Value)]
+        public static StoredStarSettings shipped { get; } = new StoredStarSettings(null, null, null, null, null, null, null, null, null, null, null, FSharpOption<double>.Some(0.1), FSharpOption<double>.Some(10.0));
     }
 
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class CatalogStore
+    public static partial class CatalogStore
     {
         public const string CollectionName = "artifacts";
         /// <summary>

@@ -4,7 +4,7 @@ using System.Text.Json;
 using System.IO;
 using Microsoft.FSharp.Core;
 using FensaTor.PreProcessing;
-using Alignment.Helpers;
+using global::Alignment.Helpers;
 
 namespace FensaTor.Desktop
 {
@@ -38,17 +38,17 @@ namespace FensaTor.Desktop
         /// </summary>
         public const string EnvAlignmentEvalConcurrency = "FENSATOR_ALIGNMENT_EVAL_CONCURRENCY";
 
-        public static PerformanceConfig defaults => ArtifactComparers.Defaults;
+        public static PerformanceConfig defaults => ArtifactComparers.DefaultPerformanceConfig;
 
-        internal static int DefaultReadConcurrency => ArtifactComparers.DefaultReadConcurrency;
+        internal static int DefaultReadConcurrency => ArtifactComparers.ProcessorCount;
 
-        internal static int DefaultComputeConcurrency => ArtifactComparers.DefaultComputeConcurrency;
+        internal static int DefaultComputeConcurrency => ArtifactComparers.ScanThreadLimit;
 
-        internal static int DefaultScanConcurrency => ArtifactComparers.DefaultScanConcurrency;
+        internal static int DefaultScanConcurrency => ArtifactComparers.LogicalCoreCount;
 
-        internal static int DefaultAlignmentEvalConcurrency => ArtifactComparers.DefaultAlignmentEvalConcurrency;
+        internal static int DefaultAlignmentEvalConcurrency => ArtifactComparers.MinimumWorkers;
 
-        internal static int DefaultFallbackConcurrency => ArtifactComparers.DefaultFallbackConcurrency;
+        internal static int DefaultFallbackConcurrency => ArtifactComparers.ReservedCores;
 
         // 栈内存上界: StackMemoryBudgetBytes > 0 用用户值, ≤0 自动 = GetGCMemoryInfo().TotalAvailableMemoryBytes/2, 不小于 4GB.
         public static long resolveStackMemoryBudget(PerformanceConfig cfg)
@@ -67,9 +67,9 @@ namespace FensaTor.Desktop
             return long.Max(4L * 1024L * 1024L * 1024L, half);
         }
 
-        internal static JsonSerializerOptions jsonOptions => ArtifactComparers.JsonOptions;
+        internal static JsonSerializerOptions jsonOptions => ArtifactComparers.PerfJsonOptions;
 
-        internal static JsonSerializerOptions FallbackJsonOptions => ArtifactComparers.FallbackJsonOptions;
+        internal static JsonSerializerOptions FallbackJsonOptions => ArtifactComparers.PerfJsonDefaults;
 
         internal static FSharpOption<int> envInt(string name)
         {

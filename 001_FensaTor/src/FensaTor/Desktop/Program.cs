@@ -119,7 +119,7 @@ namespace FensaTor.Desktop
       };
 
     // Local additions and updates to the catalog count as user activity.
-    internal static Action<CatalogDelta, DeltaOrigin> OnCatalogDelta(ActivityRegistry.Activity activity) =>
+    internal static Action<CatalogDelta, DeltaOrigin> OnCatalogDelta(ActivityRegistry.ActivityProfile activity) =>
       (delta, origin) =>
       {
         // Changes from other origins and deletions never mark activity.

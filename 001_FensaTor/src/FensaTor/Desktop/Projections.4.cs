@@ -226,10 +226,10 @@ namespace FensaTor.Desktop
             }
 
             public override FrameCalibration Invoke(FrameCalibration fresh) {
-                // Only the bias, dark and flat slots are recomputed. cta, cte and ctf are copied
+                // Only the bias, dark and flat slots are recomputed. LightId, Pedestal and UpdatedAt are copied
                 // from the fresh value. The flat slot uses flatFlagged as its broken test, while
                 // bias and dark share slotBroken.
-                FrameCalibration cal = new FrameCalibration(fresh.cta, Projections.fjd(this.mode, this.results, this.r, "bias", this.slotBroken, this.desiredBias, fresh.ctb), Projections.fjd(this.mode, this.results, this.r, "dark", this.slotBroken, this.desiredDark, fresh.ctc), Projections.fjd(this.mode, this.results, this.r, "flat", this.flatFlagged, this.desiredFlat, fresh.ctd), fresh.cte, fresh.ctf);
+                FrameCalibration cal = new FrameCalibration(fresh.LightId, Projections.fjd(this.mode, this.results, this.r, "bias", this.slotBroken, this.desiredBias, fresh.Bias), Projections.fjd(this.mode, this.results, this.r, "dark", this.slotBroken, this.desiredDark, fresh.Dark), Projections.fjd(this.mode, this.results, this.r, "flat", this.flatFlagged, this.desiredFlat, fresh.Flat), fresh.Pedestal, fresh.UpdatedAt);
 
                 // Structural equality on the rebuilt value means changed is set only when a slot
                 // actually differs. It is overwritten on each call, not accumulated.

@@ -40,8 +40,8 @@ public static class StackOutputConfig
     public static string defaultFlatTemplate()  => $"{picturesBase()}/Flat/{{SessionDate}}.MasterFlat{{.Filter?}}.Gain.{{Gain}}.Offset.{{Offset}}.{{NCombine}}x{{ExposureTime}}s{{.SkyBatch?}}";
     public static string defaultLightTemplate() => $"{integrationsBase()}/{{Object}}/{{Object}}_{{Filter}}_{{SessionDate}}";
 
-    internal static JsonSerializerOptions jsonOptions => Catalogs.ArtifactComparers.StackOutputJsonOptions;
-    internal static JsonSerializerOptions AlternateJsonOptions => Catalogs.ArtifactComparers.StackJsonDefaults;
+    internal static JsonSerializerOptions jsonOptions => global::Alignment.Helpers.ArtifactComparers.StackOutputJsonOptions;
+    internal static JsonSerializerOptions AlternateJsonOptions => global::Alignment.Helpers.ArtifactComparers.StackJsonDefaults;
 
     /// <summary>
     /// The fallback runs only for null or blank input, so a default path is built only when needed.

@@ -151,14 +151,14 @@ namespace FensaTor.Desktop
                     return new Tuple<double[], double[], int[]>(new double[48], new double[48], new int[48]);
                 }
                 double[] f0 = raw.Value;
-                FSharpOption<double[]> mdark = masterL1.Invoke(s.Calibration.DarkMasterId);
-                FSharpOption<double[]> mflat = masterL1.Invoke(s.Calibration.FlatMasterId);
-                FSharpOption<double[]> mdbias = masterL1.Invoke(s.Calibration.BiasMasterId);
+                FSharpOption<double[]> mdark = masterL1.Invoke(s.Calibration.DarkId);
+                FSharpOption<double[]> mflat = masterL1.Invoke(s.Calibration.FlatId);
+                FSharpOption<double[]> mdbias = masterL1.Invoke(s.Calibration.BiasId);
                 // Calibrates f0 in place with masters read at the reference's L1 dimensions, so
                 // every master must share the gw * gh layout. An absent master id passes None
                 // through to the calibration step.
                 Calibration.composeCalibratedInPlace(
-                    s.Calibration.Pedestal, mdark, mflat, s.Calibration.DarkScale, mdbias, s.Calibration.FlatScale, 0d, f0, gw * gh);
+                    s.Calibration.BiasScale, mdbias, mdark, s.Calibration.DarkScale, mflat, s.Calibration.FlatScale, 0d, f0, gw * gh);
                 // Stars are loaded through the supplied loader, which caches per frame id when it
                 // comes from sidecarStarsFor.
                 return LocalSurface.l1CellStats(8, 6, gw, gh, starsFor.Invoke(s.Record.rId), f0);

@@ -387,7 +387,7 @@ public static partial class StackService
     internal sealed class AlignedSourceOptionalTexts : FSharpFunc<AlignedSource, FSharpOption<string>[]>
     {
         public override FSharpOption<string>[] Invoke(AlignedSource s) =>
-            new FSharpOption<string>[] { s.spec.darkId, s.spec.flatId, s.spec.biasId };
+            new FSharpOption<string>[] { s.spec.DarkId, s.spec.FlatId, s.spec.BiasId };
 
         internal static readonly AlignedSourceOptionalTexts Instance = new();
     }

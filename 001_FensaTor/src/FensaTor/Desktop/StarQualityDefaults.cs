@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
-using FensaTor.PreProcessing.Grouping;
+using static FensaTor.PreProcessing.Grouping;
 using FensaTor.Desktop;
 
 namespace FensaTor.Desktop {
@@ -50,7 +50,7 @@ public static class StarQualityDefaults {
     /// </summary>
     internal static int seedGroups(EquipmentStore equipment, PrefsStore prefs, Unit unitVar) {
         int patched = 0;
-        FSharpList<StoredEquipmentGroup> groups = equipment.list.Invoke(null);
+        FSharpList<StoredEquipmentGroup> groups = equipment.ListGroups.Invoke(null);
         FSharpList<StoredEquipmentGroup> rest = groups.TailOrNull;
         while (rest != null) {
             StoredEquipmentGroup g = groups.HeadOrDefault;

@@ -78,6 +78,7 @@ public static partial class TargetStoreModule {
             new FindByKeyLoader(db, gate),
             new UpsertByReference(db, gate),
             new UpsertByPin(db, gate),
+            new TouchByKey(db, gate),
             new DeleteByKey(db, gate),
             new CloseDatabase(db)
         );
@@ -94,6 +95,7 @@ public static partial class TargetStoreModule {
             new InMemoryFindByKey(gate, byId),
             new InMemoryUpsertByReference(gate, byId),
             new InMemoryUpsertByPin(gate, byId),
+            new InMemoryTouchByKey(gate, byId),
             new InMemoryDeleteByKey(gate, byId),
             InMemoryNoOpClose.Instance
         );

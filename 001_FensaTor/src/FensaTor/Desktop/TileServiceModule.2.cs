@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using FensaTor.PreProcessing;
-using FensaTor.PreProcessing.Stars;
+using static FensaTor.PreProcessing.Stars;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -40,7 +40,14 @@ namespace FensaTor.Desktop
 
             public override Task<Unit> Invoke(string artifactId, CancellationToken ct)
             {
-                return BuildArtifact(catalog, inFlight, buildCompletions, lastBuildFailure, pinTable, evictGate, lastRequested, lastAccess, pyramidSizes, lanes, pending, foregroundMasters, evictionGate, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, cacheBytes, lastEviction, workGen, artifactId, ct);
+                // Waits for the artifact's lane build, queued in the foreground lane unless it is cached.
+                if (IsArtifactCached(catalog, cacheRoot, artifactId))
+                {
+                    return Task.FromResult<Unit>(null);
+                }
+                TaskCompletionSource<Unit> done = buildCompletions.GetOrAdd(artifactId, _ => new TaskCompletionSource<Unit>(TaskCreationOptions.RunContinuationsAsynchronously));
+                EnqueueBuild(inFlight, pinTable, evictGate, lastAccess, pyramidSizes, lanes, pending, evictionGate, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, cacheBytes, lastEviction, workGen, artifactId, 0);
+                return done.Task.WaitAsync(ct);
             }
         }
 

@@ -6,8 +6,8 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using FensaTor.PreProcessing;
-using FensaTor.PreProcessing.Stars;
-using FensaTor.PreProcessing.Statistics;
+using static FensaTor.PreProcessing.Stars;
+using static FensaTor.PreProcessing.Statistics;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
@@ -79,7 +79,7 @@ public static partial class TileServiceModule
     /// and two doubles are supplied.
     /// </summary>
     [Serializable]
-    internal sealed class CalibrationBuilderArgs : OptimizedClosures.FSharpFunc<bool, double, double, Unit>
+    internal sealed partial class CalibrationBuilderArgs : OptimizedClosures.FSharpFunc<bool, double, double, Unit>
     {
         public ILogger logger;
 
@@ -361,7 +361,7 @@ public static partial class TileServiceModule
             FreshnessTiming contents = timingRef.contents;
             // The third field is set to true on this path whatever BuildArtifact returned. The
             // four timing values are copied through unchanged.
-            return new FreshnessTiming(contents.Mode, contents.Signature, true, contents.Timing1, contents.Timing2, contents.Timing3, contents.Timing4);
+            return new FreshnessTiming(contents.crm, contents.crn, true, contents.crp, contents.crq, contents.crr, contents.crs);
         }
     }
 
@@ -428,7 +428,7 @@ public static partial class TileServiceModule
     /// </summary>
     [CompilationMapping(SourceConstructFlags.Closure)]
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-    internal struct MetricsStateMachine : IAsyncStateMachine, IResumableStateMachine<TaskStateMachineData<Unit>>
+    internal partial struct MetricsStateMachine : IAsyncStateMachine, IResumableStateMachine<TaskStateMachineData<Unit>>
     {
         public TaskStateMachineData<Unit> Data;
 

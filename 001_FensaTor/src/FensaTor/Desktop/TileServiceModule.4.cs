@@ -7,8 +7,9 @@ using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using FensaTor.PreProcessing;
-using FensaTor.PreProcessing.Statistics;
-using FensaTor.PreProcessing.Stars;
+using static FensaTor.PreProcessing.Statistics;
+using static FensaTor.PreProcessing.Stars;
+using static FensaTor.Desktop.StackService;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -114,7 +115,7 @@ public static partial class TileServiceModule
 
         public override TileResult Invoke(string artifactId)
         {
-            var recordOpt = catalog.TryFind.Invoke(artifactId);
+            var recordOpt = catalog.GetById.Invoke(artifactId);
             ArtifactRecord record;
             if (recordOpt is not null)
             {
@@ -137,17 +138,17 @@ public static partial class TileServiceModule
             // reply.
             if (cacheData is FSharpOption<byte[]> cached)
             {
-                if (record.Metrics is null)
+                if (record.bxc is null)
                 {
                     // The request time is stamped before queueing the pinned read.
                     lastRequested[artifactId] = DateTime.UtcNow;
                     enqueuePinnedRead(inFlight, pinTable, evictGate, lastAccess, pyramidSizes, lanes, pending, foregroundMasters, evictionGate, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, cacheBytes, lastEviction, workGen, artifactId, 0);
                 }
-                else if (StringComparer.Ordinal.Equals(record.ImageType, "Light"))
+                else if (StringComparer.Ordinal.Equals(record.bvd, "Light"))
                 {
                     // Only Light frames whose StarsMeasured is not Some(true) get a metrics build;
                     // None and Some(false) both qualify.
-                    if (!Equals(record.StarsMeasured, FSharpOption<bool>.Some(true)))
+                    if (!Equals(record.bxq, FSharpOption<bool>.Some(true)))
                     {
                         enqueueMetricsBuild(logger, governor, catalog, thumbRoot, onStats, onStars, resolveStarParams, metricsInFlight, detRing, detRingGate, detRingCount, detRingNext, artifactId);
                     }
@@ -229,7 +230,7 @@ public static partial class TileServiceModule
 
         public override TileResult Invoke(string artifactId)
         {
-            var recordOpt = catalog.TryFind.Invoke(artifactId);
+            var recordOpt = catalog.GetById.Invoke(artifactId);
             ArtifactRecord record;
             if (recordOpt is not null)
             {
@@ -248,7 +249,7 @@ public static partial class TileServiceModule
             record = recordOpt.Value;
             if (cacheData is FSharpOption<byte[]> cached)
             {
-                if (record.Metrics is null)
+                if (record.bxc is null)
                 {
                     lastRequested[artifactId] = DateTime.UtcNow;
                     enqueuePinnedRead(inFlight, pinTable, evictGate, lastAccess, pyramidSizes, lanes, pending, foregroundMasters, evictionGate, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, cacheBytes, lastEviction, workGen, artifactId, 1);
@@ -279,7 +280,7 @@ public static partial class TileServiceModule
                     record = recordOpt.Value;
                     // Unlike thumbnails, a level-1 hit never queues a star metrics build; only
                     // missing metrics trigger a pinned read.
-                    if (record.Metrics is null)
+                    if (record.bxc is null)
                     {
                         lastRequested[artifactId] = DateTime.UtcNow;
                         enqueuePinnedRead(inFlight, pinTable, evictGate, lastAccess, pyramidSizes, lanes, pending, foregroundMasters, evictionGate, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, cacheBytes, lastEviction, workGen, artifactId, 1);
@@ -393,16 +394,16 @@ public static partial class TileServiceModule
             for (var rest = ids; rest.TailOrNull is not null; rest = rest.TailOrNull)
             {
                 var id = rest.HeadOrDefault;
-                var byIdOpt = catalog.TryFind.Invoke(id);
+                var byIdOpt = catalog.GetById.Invoke(id);
                 if (byIdOpt is not null)
                 {
                     var byId = byIdOpt.Value;
                     // A Light frame with a native descriptor qualifies when it has no metrics yet,
                     // or when stars are not marked measured and no stars JSON file exists on disk.
-                    if (StringComparer.Ordinal.Equals(byId.ImageType, "Light")
+                    if (StringComparer.Ordinal.Equals(byId.bvd, "Light")
                         && nativeDescriptor(byId) is not null
-                        && (byId.Metrics is null
-                            || (!Equals(byId.StarsMeasured, FSharpOption<bool>.Some(true))
+                        && (byId.bxc is null
+                            || (!Equals(byId.bxq, FSharpOption<bool>.Some(true))
                                 && !File.Exists(Path.Combine(thumbRoot, "stars", id + ".json")))))
                     {
                         // TryAdd makes the id a single owner: an id already in flight, from any
@@ -413,7 +414,7 @@ public static partial class TileServiceModule
                             // The item carries the work generation read now; StopBackgroundWork
                             // increments that counter, so items stamped before a stop carry an
                             // older generation than later ones.
-                            lanes[2].Push(new BuildItem(id, 2, Volatile.Read(ref workGen.contents)));
+                            lanes[2].Push(new BuildItem(id, 2, workGen.contents));
                             // MaxValue as the request time makes this entry the newest in
                             // lastRequested for as long as it stays there.
                             lastRequested[id] = DateTime.MaxValue;
@@ -481,7 +482,7 @@ public static partial class TileServiceModule
         {
             // The generation is bumped before draining, so anything pushed during or after the
             // drain carries the new generation and is distinguishable from the drained work.
-            Interlocked.Increment(ref workGen.contents);
+            addRef(workGen, 1);
             var drained = 0;
             foreach (var lane in lanes)
             {
@@ -498,7 +499,7 @@ public static partial class TileServiceModule
                 }
             }
 
-            logger.LogInformation("StopBackground: work generation now {Gen}; drained {N} queued builds.", Volatile.Read(ref workGen.contents), drained);
+            logger.LogInformation("StopBackground: work generation now {Gen}; drained {N} queued builds.", workGen.contents, drained);
             return drained;
         }
     }
@@ -535,7 +536,7 @@ public static partial class TileServiceModule
             // across the five values.
             var finalizeCt = finalizeInFlight.Count;
             var metricsCt = metricsInFlight.Count;
-            var midComputeCt = Volatile.Read(ref busyCompute.contents);
+            var midComputeCt = busyCompute.contents;
             var queuedCt = computeChannel.Reader.Count;
             // The null check is made before summing, so a missing lane array raises
             // ArgumentNullException naming "array" instead of failing partway through the loop.
@@ -600,7 +601,7 @@ public static partial class TileServiceModule
         {
             // The built count is a long narrowed to int without checking; values above
             // int.MaxValue wrap.
-            return new System.Tuple<int, int>(inFlight.Count, (int)Volatile.Read(ref builtCount.contents));
+            return new System.Tuple<int, int>(inFlight.Count, (int)builtCount.contents);
         }
     }
 }

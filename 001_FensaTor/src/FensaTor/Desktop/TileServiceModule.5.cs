@@ -64,7 +64,7 @@ public static partial class TileServiceModule
         {
             // The bool returned by the catalog is discarded, so a failed record goes unreported to
             // the caller.
-            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Statistics.PixelStats>.InvokeFast<Tuple<int, int>, bool>(catalog.RecordPixelStats, id, stats, dims);
+            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Statistics.PixelStats>.InvokeFast<Tuple<int, int>, bool>(catalog.SetTileStats, id, stats, dims);
             // F# represents unit as null.
             return null;
         }
@@ -82,7 +82,7 @@ public static partial class TileServiceModule
         public override Unit Invoke(string id, global::FensaTor.PreProcessing.Stars.StarSummary summary, string input, string version)
         {
             // As with pixel stats, the catalog's bool result is dropped.
-            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Stars.StarSummary>.InvokeFast<string, string, bool>(catalog.RecordStarSummary, id, summary, input, version);
+            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Stars.StarSummary>.InvokeFast<string, string, bool>(catalog.SetArtifactStars, id, summary, input, version);
             return null;
         }
     }
@@ -99,7 +99,7 @@ public static partial class TileServiceModule
         public override Unit Invoke(string id, int tileSize)
         {
             // The catalog's bool result is dropped here too.
-            _ = FSharpFunc<string, int>.InvokeFast<bool>(catalog.RecordTileSize, id, tileSize);
+            _ = FSharpFunc<string, int>.InvokeFast<bool>(catalog.SetTileSize, id, tileSize);
             return null;
         }
     }
@@ -151,7 +151,7 @@ public static partial class TileServiceModule
 
         public override Unit Invoke(string id, global::FensaTor.PreProcessing.Statistics.PixelStats stats, Tuple<int, int> dims)
         {
-            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Statistics.PixelStats>.InvokeFast<Tuple<int, int>, bool>(catalog.RecordPixelStats, id, stats, dims);
+            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Statistics.PixelStats>.InvokeFast<Tuple<int, int>, bool>(catalog.SetTileStats, id, stats, dims);
             return null;
         }
     }
@@ -167,7 +167,7 @@ public static partial class TileServiceModule
 
         public override Unit Invoke(string id, global::FensaTor.PreProcessing.Stars.StarSummary summary, string input, string version)
         {
-            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Stars.StarSummary>.InvokeFast<string, string, bool>(catalog.RecordStarSummary, id, summary, input, version);
+            _ = FSharpFunc<string, global::FensaTor.PreProcessing.Stars.StarSummary>.InvokeFast<string, string, bool>(catalog.SetArtifactStars, id, summary, input, version);
             return null;
         }
     }
@@ -183,7 +183,7 @@ public static partial class TileServiceModule
 
         public override Unit Invoke(string id, int tileSize)
         {
-            _ = FSharpFunc<string, int>.InvokeFast<bool>(catalog.RecordTileSize, id, tileSize);
+            _ = FSharpFunc<string, int>.InvokeFast<bool>(catalog.SetTileSize, id, tileSize);
             return null;
         }
     }

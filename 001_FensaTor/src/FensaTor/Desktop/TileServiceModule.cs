@@ -6,6 +6,7 @@ using System.IO.Compression;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Core;
 using FensaTor.PreProcessing;
+using static FensaTor.Desktop.StackService;
 
 namespace FensaTor.Desktop;
 
@@ -334,7 +335,7 @@ public static partial class TileServiceModule
 
             // Only frames whose record is present and whose frame type is exactly "Light"
             // (ordinal, case-sensitive) get star detection; a missing record skips it.
-            bool isLight = recordOpt != null && string.Equals(recordOpt.Value.FrameType, "Light");
+            bool isLight = recordOpt != null && string.Equals(recordOpt.Value.bvd, "Light");
             if (isLight)
             {
                 try

@@ -15,13 +15,16 @@ using Photino.NET;
 public static partial class WebMessageBridge {
   /// <summary>Handle returned by attach; invoke its Dispose on window close to unsubscribe from catalog change notifications and stop the flush timer.</summary>
   [Serializable]
-  public sealed class Bridge(FSharpFunc<Unit, Unit> dispose) {
+  public sealed class Bridge(FSharpFunc<Unit, Unit> dispose, FSharpFunc<string, Unit> send) {
     /// <summary>
     /// Stored as an F# function so callers invoke it with unit rather than through IDisposable.
     /// </summary>
     internal FSharpFunc<Unit, Unit> DisposeAction = dispose;
 
     public FSharpFunc<Unit, Unit> Dispose => DisposeAction;
+
+    /// <summary>Sends a ready-made JSON message to the page.</summary>
+    public void SendRaw(string json) => send.Invoke(json);
 
     public override string ToString() => ExtraTopLevelOperators.PrintFormatToString(
       new PrintfFormat<FSharpFunc<Bridge, string>, Unit, string, string, Bridge>("%+A")).Invoke(this);
@@ -145,7 +148,7 @@ public static partial class WebMessageBridge {
     });
 
     // Subscribing returns the unsubscribe function that the Bridge's Dispose later calls.
-    var subscribeSnapshot = catalog.cde;
+    var subscribeSnapshot = catalog.Subscribe;
     var unsubscribe = subscribeSnapshot.Invoke(new CatalogDeltaHandler(sendGate, pendingDeltas, pingTimer));
     return new Bridge(FSharpFunc<Unit, Unit>.FromConverter(_ =>
       {
@@ -153,6 +156,10 @@ public static partial class WebMessageBridge {
         // it is gone.
         unsubscribe.Invoke(null!);
         pingTimer.Dispose();
+        return null!;
+      }), FSharpFunc<string, Unit>.FromConverter(json => {
+        try { window.SendWebMessage(json); }
+        catch (Exception) { }
         return null!;
       }));
   }

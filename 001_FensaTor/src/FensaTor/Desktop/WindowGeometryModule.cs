@@ -98,7 +98,7 @@ public static partial class WindowGeometryModule
         {
              var pref = Microsoft.FSharp.Collections.ListModule.TryFind(
                             FuncConvert.FromFunc((Tuple<string, string> p) => string.Equals(p.Item1, PrefKey)), 
-                            prefs.get.Invoke(null));
+                            prefs.getAll.Invoke(null));
              
              // No stored key is a fresh profile; a null option is F# None.
              if (pref == null) return (FSharpOption<WindowGeometry>)null;
@@ -199,7 +199,7 @@ public static partial class WindowGeometryModule
                     {
                          // With nothing saved and no move or resize seen yet, the live window
                          // bounds are the only geometry available.
-                         var b = window.Bounds;
+                         var b = new System.Drawing.Rectangle(window.Location, window.Size);
                          current = new WindowGeometry(b.Location.X, b.Location.Y, b.Size.Width, b.Size.Height, window.Maximized);
                     }
                     else

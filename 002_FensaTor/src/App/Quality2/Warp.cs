@@ -42,15 +42,15 @@ namespace FensaTor.PreProcessing
         /// clamp to source bounds. Returns None when the region is empty.
         /// </summary>
         [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new global::System.Int32[] { 1, 1, 1, 1, 1, 1, 1, 1 })]
-        public static global::Microsoft.FSharp.Core.FSharpOption<global::System.Tuple<global::System.Int32, global::System.Int32, global::System.Int32, global::System.Int32>> backProjectedBBox(global::SpatialMatch.SimilarityTransform inverse, global::System.Int32 ox0, global::System.Int32 oy0, global::System.Int32 ox1, global::System.Int32 oy1, global::System.Int32 margin, global::System.Int32 w, global::System.Int32 h)
+        public static global::Microsoft.FSharp.Core.FSharpOption<global::System.Tuple<global::System.Int32, global::System.Int32, global::System.Int32, global::System.Int32>> backProjectedBBox(global::FensaTor.PreProcessing.SpatialMatch.SimilarityTransform inverse, global::System.Int32 ox0, global::System.Int32 oy0, global::System.Int32 ox1, global::System.Int32 oy1, global::System.Int32 margin, global::System.Int32 w, global::System.Int32 h)
         {
             // Under a similarity transform a rectangle maps to a rotated rectangle, so the four
             // corners bound its whole image and no interior pixel can fall outside their min and
             // max.
             global::System.Tuple<global::System.Double, global::System.Double>[] corners = new global::System.Tuple<global::System.Double, global::System.Double>[]
               {
-                global::SpatialMatch.applyTransform(inverse, ox0, oy0), global::SpatialMatch.applyTransform(inverse, ox1, oy0), global::SpatialMatch.applyTransform(inverse, ox0, oy1),
-                global::SpatialMatch.applyTransform(inverse, ox1, oy1)
+                global::FensaTor.PreProcessing.SpatialMatch.applyTransform(inverse, ox0, oy0), global::FensaTor.PreProcessing.SpatialMatch.applyTransform(inverse, ox1, oy0), global::FensaTor.PreProcessing.SpatialMatch.applyTransform(inverse, ox0, oy1),
+                global::FensaTor.PreProcessing.SpatialMatch.applyTransform(inverse, ox1, oy1)
               };
             global::System.Double[] xs = new global::System.Double[corners.Length];
             global::System.Double[] ys = new global::System.Double[corners.Length];
@@ -115,7 +115,7 @@ namespace FensaTor.PreProcessing
         /// in-place, row by row. Samples that fall outside the region are
         /// written as NaN.</summary>
         [global::Microsoft.FSharp.Core.CompilationArgumentCounts(new global::System.Int32[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 })]
-        public static void warpChunkFromRegion(global::SpatialMatch.SimilarityTransform inverse, global::FensaTor.PreProcessing.Interpolation.InterpolationMethod method, global::System.Double[] region, global::System.Int32 regW, global::System.Int32 regH, global::System.Int32 regX0, global::System.Int32 regY0, global::System.Int32 ox0, global::System.Int32 oy0, global::System.Int32 cw, global::System.Int32 chh, global::System.Double[] dst)
+        public static void warpChunkFromRegion(global::FensaTor.PreProcessing.SpatialMatch.SimilarityTransform inverse, global::FensaTor.PreProcessing.Interpolation.InterpolationMethod method, global::System.Double[] region, global::System.Int32 regW, global::System.Int32 regH, global::System.Int32 regX0, global::System.Int32 regY0, global::System.Int32 ox0, global::System.Int32 oy0, global::System.Int32 cw, global::System.Int32 chh, global::System.Double[] dst)
         {
             // dst is row-major with stride cw and must hold at least cw * chh values; only those
             // indices are written.
@@ -127,7 +127,7 @@ namespace FensaTor.PreProcessing
                 for (global::System.Int32 cc = 0; cc < cw; cc++)
                 {
                     global::System.Double oxWorld = ox0 + cc;
-                    global::System.Tuple<global::System.Double, global::System.Double> source = global::SpatialMatch.applyTransform(inverse, oxWorld, oyWorld);
+                    global::System.Tuple<global::System.Double, global::System.Double> source = global::FensaTor.PreProcessing.SpatialMatch.applyTransform(inverse, oxWorld, oyWorld);
                     global::System.Double sy = source.Item2;
                     global::System.Double sx = source.Item1;
                     // Subtracting the region origin turns absolute source coordinates into

@@ -352,6 +352,7 @@ public static partial class Alignment
             && _this.lb == obj.lb
             && _this.lc == obj.lc
             && _this.ld.Equals(obj.ld)
+            && (_this.tolerance == obj.tolerance || (double.IsNaN(_this.tolerance) && double.IsNaN(obj.tolerance)))
             && _this.le == obj.le
             && (_this.lf == obj.lf || (double.IsNaN(_this.lf) && double.IsNaN(obj.lf)))
             && (_this.lg == obj.lg || (double.IsNaN(_this.lg) && double.IsNaN(obj.lg)));

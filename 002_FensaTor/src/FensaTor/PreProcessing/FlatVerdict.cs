@@ -547,7 +547,7 @@ public static partial class FlatVerdict
             }
             for (j = 0; j < array.Length; j++)
             {
-                sc(hashSet, list, array[j]);
+                sa(hashSet, list, array[j]);
             }
             // A single boundary batch anywhere in the night is enough to decide the verdict.
             if (isBoundary(subBatchInput))
@@ -579,7 +579,7 @@ public static partial class FlatVerdict
                     flatFrameContext = contexts[j];
                     if (!flatFrameContext.IsRejected)
                     {
-                        sc(hashSet, list, flatFrameContext.Id);
+                        sa(hashSet, list, flatFrameContext.Id);
                     }
                 }
             }
@@ -599,7 +599,7 @@ public static partial class FlatVerdict
                     flatFrameContext = contexts[j];
                     if (!flatFrameContext.IsRejected)
                     {
-                        sc(hashSet, list, flatFrameContext.Id);
+                        sa(hashSet, list, flatFrameContext.Id);
                     }
                 }
             }

@@ -928,7 +928,7 @@ public static partial class Integration
     /// </summary>
     public static FSharpList<T> gateByCompleteness<T>(bool includeUncalibrated, FSharpFunc<T, CalibrationCompleteness> completenessOf, FSharpList<T> sources)
     {
-        FSharpList<T> fSharpList = ListModule.Filter(FuncConvert.FromFunc((T s) => completenessOf.Invoke(s).IsCalibrated), sources);
+        FSharpList<T> fSharpList = ListModule.Filter(FuncConvert.FromFunc((T s) => completenessOf.Invoke(s).IsFullyCalibrated), sources);
         if ((fSharpList.TailOrNull != null) && (fSharpList.Length != sources.Length) && !includeUncalibrated)
         {
             return fSharpList;
@@ -1100,6 +1100,12 @@ public static partial class Integration
     {
         internal long[] bins;
         internal long capHitCount;
+
+        /// <summary>binCount pass-count bins (0 .. binCount-1 passes, the last also takes more).</summary>
+        public RejectionTally(int binCount)
+        {
+            bins = new long[binCount];
+        }
 
         public long CapHits
         {

@@ -124,7 +124,7 @@ namespace FensaTor.PreProcessing
         }
 
         /// Median and MAD of raw values using an offset histogram that also covers negative values.
-        internal static Tuple<double, double> MedianAndMadFromValues(double[] values, int n)
+        public static Tuple<double, double> medianMadF64(double[] values, int n)
         {
             int[] hist = new int[196608];
             for (int i = 0; i < n; i++)

@@ -283,11 +283,11 @@ public static class SampleFormatModule
         switch (_arg1.Tag)
         {
             case 0:
-                return "Uint8";
+                return "UInt8";
             case 1:
-                return "Uint16";
+                return "UInt16";
             case 2:
-                return "Uint32";
+                return "UInt32";
             case 3:
                 return "Float32";
             default:

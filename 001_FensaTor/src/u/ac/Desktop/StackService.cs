@@ -19,7 +19,7 @@ using Microsoft.FSharp.Core;
 internal static class StackService
 {
     internal static readonly string ConfigText = "MmfNormalization";
-    internal static readonly Assembly HostAssembly = typeof(Star).Assembly;
+    internal static readonly Assembly HostAssembly = typeof(Stars.DetectedStar).Assembly;
     internal static readonly FSharpOption<string> OptionalName = FSharpOption<string>.Some(StackService.ConfigText);
     /// <summary>
     /// The host assembly version string, reused for every version entry in the normalization
