@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Drawing;
 using FensaTor.Desktop;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
 using Photino.NET;
 using Xunit;
 
@@ -73,5 +75,30 @@ public class StartTests
         var moved = WindowGeometryModule.attach(prefs, new PhotinoWindow());
         Assert.Equal(new Point(480, 220), moved.Location);
         Assert.Equal(new Size(960, 600), moved.Size);
+    }
+
+    [Fact]
+    public void Activity_lists_runs_clears_finished_ones_and_answers_cancel_with_its_status_and_message()
+    {
+        var activity = ActivityRegistry.create(
+            FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { new AlignmentRunInfo(FSharpOption<string>.Some("g1"), "M31", true) })),
+            FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { new FlatScanRunInfo("Flats", false) })),
+            FuncConvert.FromFunc(() => FSharpList<StackTypes.StackJob>.Empty),
+            FuncConvert.FromFunc((StackTypes.StackJob _) => (FSharpOption<ArtifactRecord>)null),
+            FuncConvert.FromFunc((string gid) => gid == "g1" ? "Refractor" : null));
+        activity.MarkCatalogChanged(null);
+
+        var (items, running) = activity.ejg.Invoke(null);
+        Assert.Equal(new[] { "alignment:M31:g1", "flat-scan:Flats", "catalog" }, items.Select(i => i.id));
+        Assert.Equal("Refractor", items.Head.category.Value);
+        Assert.Equal(1, running);
+
+        var unknown = activity.cancel.Invoke("nope");
+        Assert.True(unknown.IsError);
+        Assert.Equal(Tuple.Create(404, "No activity with id 'nope'."), unknown.ErrorValue);
+        Assert.Equal(409, activity.cancel.Invoke("flat-scan:Flats").ErrorValue.Item1);
+
+        activity.ejh.Invoke(null);
+        Assert.Equal(new[] { "alignment:M31:g1" }, activity.ejg.Invoke(null).Item1.Select(i => i.id));
     }
 }

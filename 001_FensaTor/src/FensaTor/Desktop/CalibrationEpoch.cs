@@ -16,6 +16,12 @@ namespace FensaTor.Desktop {
         }
 
         /// <summary>
+        /// True when a rig-log event falls between the two nights (see crossingEvents).
+        /// </summary>
+        public static bool crosses(FSharpList<DateTime> events, DateTime flatNight, DateTime lightNight) =>
+            !crossingEvents(events, flatNight, lightNight).IsEmpty;
+
+        /// <summary>
         /// Keeps events strictly after the earlier night and up to the later night inclusive,
         /// comparing only the day part.
         /// </summary>

@@ -529,7 +529,7 @@ string n_ = n.Value;
 string cp_ = cp.Value;
 StoredEquipmentGroup auto = 
   FSharpFunc<string, string>.InvokeFast<StoredEquipmentGroup>(this.equipment.EnsureAutoGroup, cp_, n_);
-string autoId = auto.GroupId;
+string autoId = auto.Id;
 // This copy differs from the input only in EquipmentGroupId. The arguments are positional, so they
 // must follow the ArtifactRecord constructor order exactly.
 return

@@ -35,6 +35,18 @@ namespace FensaTor.Desktop
             return (ArtifactRecord)typeof(ArtifactRecord).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First().Invoke(args);
         }
 
+        /// <summary>The record with the pixel statistics of a decoded sample of w × h pixels.</summary>
+        internal static ArtifactRecord withTileStats(ArtifactRecord r, PixelStats stats, int w, int h) =>
+            copyRecord(r, ("bww", FSharpOption<int>.Some(w)), ("bwx", FSharpOption<int>.Some(h)),
+                ("bwz", FSharpOption<double>.Some(stats.Min)), ("bxa", FSharpOption<double>.Some(stats.Max)),
+                ("bxb", FSharpOption<double>.Some(stats.Mean)), ("bxc", FSharpOption<double>.Some(stats.Median)),
+                ("bxd", FSharpOption<double>.Some(stats.StdDev)), ("bxe", FSharpOption<double>.Some(stats.MAD)));
+
+        /// <summary>The record with a star summary, and the input and detector version it came from.</summary>
+        internal static ArtifactRecord withStars(ArtifactRecord r, Stars.StarSummary summary, string input, string version) =>
+            copyRecord(r, ("bxj", FSharpOption<int>.Some(summary.StarCount)), ("bxk", summary.Fwhm), ("bxl", summary.Hfr), ("bxm", summary.Eccentricity),
+                ("bxr", FSharpOption<string>.Some(input)), ("bxs", FSharpOption<string>.Some(version)));
+
         /// <summary>True when the stored record still describes the file: same path, size and write time.</summary>
         internal static bool unchanged(ArtifactRecord r, FileIdentity curr) =>
             string.Equals(r.buy, curr.Path) && r.buz == curr.Size && DateTime.Equals(r.bva, curr.MTimeUtc);
@@ -85,6 +97,9 @@ namespace FensaTor.Desktop
                 removalRuns[run.cay] = run;
             }
             ThreadPool.QueueUserWorkItem(new WaitCallback(new RootDropJob(logger, state, cts, removalRuns, kind, root, afterDrop, ids, run).Invoke));
+            // A removed root's scan digests go with it.
+            if (kind == "remove")
+                FSharpFunc<string, int>.InvokeFast(scanTombstoneSink, root, 0);
         }
 
         /// <summary>Persists a root's intake rules and applies them to future intake.</summary>
@@ -266,9 +281,9 @@ namespace FensaTor.Desktop
             /// cannot be read is stored with status "Error" and the user-facing reason.
             /// </summary>
             internal FSharpOption<CatalogDelta> IndexWithIdentity(string path, long size, DateTime mtime, FSharpOption<string> runId, FSharpOption<CancellationToken> ct) =>
-                indexFile(path, size, mtime, false);
+                indexFile(path, size, mtime, false, ct == null ? CancellationToken.None : ct.Value);
 
-            FSharpOption<CatalogDelta> indexFile(string path, long size, DateTime mtime, bool force)
+            FSharpOption<CatalogDelta> indexFile(string path, long size, DateTime mtime, bool force, CancellationToken ct)
             {
                 byPath.TryGetValue(path, out ArtifactRecord existing);
                 bool live = existing != null && existing.bxt == null;
@@ -276,7 +291,12 @@ namespace FensaTor.Desktop
                     return null;
                 string id = existing != null ? existing.bux : Guid.NewGuid().ToString("N");
                 DateTime now = toBsonPrecision(DateTime.UtcNow);
-                FSharpResult<FrameHeader, string> header = FrameFormats.readHeader(path);
+                FSharpResult<FrameHeader, string> header;
+                // Header reads share the compute governor's catalogue slots with the other work.
+                using (scanComputeThrottle.Invoke(ct))
+                    header = FrameFormats.readHeader(path);
+                if (header.IsError)
+                    classificationErrorSink.Invoke(new ClassificationErrorDiagnostic(path, "header", header.ErrorValue, now));
                 ArtifactRecord r = header.IsOk
                     ? CatalogScan.CreateArtifactRecord(id, path, size, mtime, now, header.ResultValue, null)
                     : copyRecord(CatalogScan.CreateArtifactRecord(id, path, size, mtime, now, new FrameHeader(0, 0, 0, SampleFormat.UInt16, FSharpList<FitsKeyword>.Empty, FSharpList<string>.Empty), null),
@@ -286,6 +306,8 @@ namespace FensaTor.Desktop
                 if (live)
                     // A rewritten file keeps the user's rejection.
                     r = copyRecord(r, ("bwu", existing.bwu), ("bxu", existing.bxu));
+                if (live)
+                    diagnosticSink.Invoke(new CatalogDeltaDiagnostic(path, r.bux, existing.buz, size, existing.bva, mtime, existing.bve == "Ok", r.bve));
                 byPath[path] = r;
                 byId[r.bux] = path;
                 db.GetCollection<ArtifactRecord>(CatalogStore.CollectionName, BsonAutoId.ObjectId).Upsert(new BsonValue(r.bux), r);
@@ -596,7 +618,7 @@ namespace FensaTor.Desktop
                 var fi = new FileInfo(found.Value.Item1);
                 if (!fi.Exists)
                     return RemovePath(found.Value.Item1);
-                return indexFile(fi.FullName, fi.Length, toBsonPrecision(fi.LastWriteTimeUtc), true);
+                return indexFile(fi.FullName, fi.Length, toBsonPrecision(fi.LastWriteTimeUtc), true, CancellationToken.None);
             }
 
             internal int RetryErrored() =>
@@ -629,17 +651,10 @@ namespace FensaTor.Desktop
                 update(id, FuncConvert.FromFunc<ArtifactRecord, ArtifactRecord>(r => copyRecord(r, ("bwy", FSharpOption<int>.Some(tileSize)))), true);
 
             internal bool SetTileStats(string id, PixelStats stats, int sampleWidth, int sampleHeight) =>
-                update(id, FuncConvert.FromFunc<ArtifactRecord, ArtifactRecord>(r => copyRecord(r,
-                    ("bww", FSharpOption<int>.Some(sampleWidth)), ("bwx", FSharpOption<int>.Some(sampleHeight)),
-                    ("bwz", FSharpOption<double>.Some(stats.Min)), ("bxa", FSharpOption<double>.Some(stats.Max)),
-                    ("bxb", FSharpOption<double>.Some(stats.Mean)), ("bxc", FSharpOption<double>.Some(stats.Median)),
-                    ("bxd", FSharpOption<double>.Some(stats.StdDev)), ("bxe", FSharpOption<double>.Some(stats.MAD)))), true);
+                update(id, FuncConvert.FromFunc<ArtifactRecord, ArtifactRecord>(r => withTileStats(r, stats, sampleWidth, sampleHeight)), true);
 
             internal bool SetArtifactStars(string id, Stars.StarSummary summary, string input, string version) =>
-                update(id, FuncConvert.FromFunc<ArtifactRecord, ArtifactRecord>(r => copyRecord(r,
-                    ("bxj", FSharpOption<int>.Some(summary.StarCount)),
-                    ("bxk", summary.Fwhm), ("bxl", summary.Hfr), ("bxm", summary.Eccentricity),
-                    ("bxr", FSharpOption<string>.Some(input)), ("bxs", FSharpOption<string>.Some(version)))), true);
+                update(id, FuncConvert.FromFunc<ArtifactRecord, ArtifactRecord>(r => withStars(r, summary, input, version)), true);
 
             internal FSharpOption<ArtifactRecord> UpdateProperties(string id, ArtifactProperties props)
             {

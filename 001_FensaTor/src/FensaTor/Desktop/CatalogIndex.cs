@@ -434,8 +434,6 @@ public static partial class CatalogIndex
     /// (truncated to BSON precision).</summary>
     internal static ArtifactRecord WithFileStats(ArtifactRecord record, FileInfo fi, Unit unitVar)
     {
-        string path = record.path;
-        string id = record.id;
         long fileSize = fi.Length;
         DateTime dt = fi.LastWriteTimeUtc;
         // Same millisecond truncation as toBsonPrecision, so the size and write-time comparison
@@ -445,7 +443,7 @@ public static partial class CatalogIndex
 
         // Only the size and last-write time change; every other field, including id and path, is
         // carried over unchanged.
-        return new ArtifactRecord(path, id, fileSize, file, record.imageType, record.filter, record.exposureSec, record.target, record.telescope, record.camera, record.gain, record.offset, record.sensorTemp, record.setTemp, record.binX, record.binY, record.width, record.height, record.dateObs, record.sessionDate, record.ra, record.dec, record.rotation, record.focalLength, record.pixelSize, record.focusPosition, record.focusTemp, record.airmass, record.siteLatitude, record.siteLongitude, record.siteElevation, record.bayerPattern, record.software, record.observer, record.instrument, record.readoutMode, record.usbLimit, record.hfr, record.fwhm, record.eccentricity, record.starCount, record.background, record.snr, record.medianAdu, record.noise, record.rejected, record.rejectReason, record.stars, record.notes, record.tags, record.properties, record.added, record.deleted, record.deletedAt, record.status, record.error, record.sourceKind, record.sourceId, record.rootPath, record.hint, record.groupHint, record.equipmentGroupId, record.sessionKey, record.secondaryKey, record.wwwKey, record.flagged, record.aliases, record.contentHash, record.headerHash, record.classifiedAt, record.classifierVersion, record.metadataRead, record.metadataError, record.endDate, record.provenance, record.lastSeen);
+        return copyRecord(record, ("buz", fileSize), ("bva", file));
     }
 
     internal static void StartScanIfNeeded(ILogger logger, CatalogIndex.IndexState state, CancellationTokenSource cts, Debouncer debouncer, object watcherGate, FSharpRef<int> rootsGeneration, FSharpRef<bool> disposed, string full)

@@ -9,7 +9,7 @@ namespace FensaTor.Desktop
 
 
     [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
-    public static class CatalogModule
+    public static partial class CatalogModule
     {
         /// <summary>
         /// Builds a catalog over a fresh dictionary filled from records. An empty list gives a
@@ -26,7 +26,7 @@ namespace FensaTor.Desktop
                 var x = recs2.Head;
                 // If two input records have ids that match ignoring case, the later one replaces
                 // the earlier one, so the catalog can hold fewer records than the input list.
-                byId[x.rId] = x;
+                byId[x.bux] = x;
                 recs2 = recs2.Tail;
             }
             // One gate instance is handed to every closure that holds byId. They all see the same
@@ -90,7 +90,7 @@ namespace FensaTor.Desktop
         {
             get
             {
-                return Alignment.Helpers.Catalogs.ArtifactComparers.EmptyCatalog;
+                return global::Alignment.Helpers.ArtifactComparers.EmptyCatalog;
             }
         }
 
@@ -124,33 +124,7 @@ namespace FensaTor.Desktop
                     // The constructor is positional, so each argument must stay in the
                     // constructor's parameter order. Note that rSupersededById sits between
                     // rRepeatLeft and rRepeatTop.
-                    byId[x] = new ArtifactRecord(r.rId, r.rHash, r.rParentId, r.rImportedAt, r.rAcquiredAt, r.rArtifactKind, r.rSourcePath, r.rSourceAdapter, r.rSourceReadAt, r.rLibraryRootPath, r.rIsDerived, r.rSupersedesId, r.rLightVsSource, r.rCatalog, r.rCamera, r.rCcdTemp, r.rOffset, r.rExposure, r.rGain, r.rFilter, r.rImageWidth, r.rImageHeight, r.rTelescope, r.rInstrument, r.rSnapshotAt, r.rObject, r.rRa, r.rDec, r.rFromRef, r.rProjected, r.rSkyCenter, r.rSkyScaleArcsec, r.rResolvedCoordsEpoch, r.rRotationAngle, r.rGeoCalibration, r.rSipDistortion, r.rFocalLength, r.rJdMid, r.rCameraBinX, r.rCameraBinY, r.rCameraName, r.rCameraXPixelSize, r.rCameraYPixelSize, r.rCameraGainUnitCapacity, r.rPipelineSteps, r.rSessionDate, r.rPixelMean, r.rPixelMedian, r.rPixelStdDev, rejected, r
-                    .rEquipmentGroupId, r
-                    .rAppNote, r
-                    .rSubframeLeft, r
-                    .rSubframeTop, r
-                    .rSubframeRight, r
-                    .rSubframeBottom, r
-                    .rRepeatLeft, r
-                    .rSupersededById, r
-                    .rRepeatTop, r
-                    .rRepeatRight, r
-                    .rRepeatBottom, r
-                    .rTransform, r
-                    .rOrientationAndWcs, r
-                    .rMosaicCells, r
-                    .rProcessed, r
-                    .rAcquiredBy, r
-                    .rBitDepth, r
-                    .rSiteLatitude, r
-                    .rSiteLongitude, r
-                    .rAirmass, r
-                    .rFocusPosition, r
-                    .rFocuserTemp, r
-                    .rStarCount, r
-                    .rHfr, r
-                    .rRejectedAt, r
-                    .rRejectionReason);
+                    byId[x] = CatalogIndex.copyRecord(r, ("bwu", rejected));
                     delta = 1;
                 }
                 else
@@ -187,13 +161,13 @@ namespace FensaTor.Desktop
                 // not counted. An id listed twice is therefore counted once, because the second
                 // pass sees rRejectedAt already set. For example, ["a", "a"] with "a" active
                 // returns 1.
-                if (byId.TryGetValue(x, out value) && value.rRejectedAt is null)
+                if (byId.TryGetValue(x, out value) && value.bxt is null)
                 {
                     var r = value;
                     // The stamp is taken per record with DateTime.UtcNow, so records in one call
                     // can get slightly different times. The reason is always "user".
                     byId
-                        [x] = new ArtifactRecord(r.rId, r.rHash, r.rParentId, r.rImportedAt, r.rAcquiredAt, r.rArtifactKind, r.rSourcePath, r.rSourceAdapter, r.rSourceReadAt, r.rLibraryRootPath, r.rIsDerived, r.rSupersedesId, r.rLightVsSource, r.rCatalog, r.rCamera, r.rCcdTemp, r.rOffset, r.rExposure, r.rGain, r.rFilter, r.rImageWidth, r.rImageHeight, r.rTelescope, r.rInstrument, r.rSnapshotAt, r.rObject, r.rRa, r.rDec, r.rFromRef, r.rProjected, r.rSkyCenter, r.rSkyScaleArcsec, r.rResolvedCoordsEpoch, r.rRotationAngle, r.rGeoCalibration, r.rSipDistortion, r.rFocalLength, r.rJdMid, r.rCameraBinX, r.rCameraBinY, r.rCameraName, r.rCameraXPixelSize, r.rCameraYPixelSize, r.rCameraGainUnitCapacity, r.rPipelineSteps, r.rSessionDate, r.rPixelMean, r.rPixelMedian, r.rPixelStdDev, r.rRejectedFlag, r.rEquipmentGroupId, r.rAppNote, r.rSubframeLeft, r.rSubframeTop, r.rSubframeRight, r.rSubframeBottom, r.rRepeatLeft, r.rSupersededById, r.rRepeatTop, r.rRepeatRight, r.rRepeatBottom, r.rTransform, r.rOrientationAndWcs, r.rMosaicCells, r.rProcessed, r.rAcquiredBy, r.rBitDepth, r.rSiteLatitude, r.rSiteLongitude, r.rAirmass, r.rFocusPosition, r.rFocuserTemp, r.rStarCount, r.rHfr, FSharpOption<DateTime>.Some(DateTime.UtcNow), FSharpOption<string>.Some("user"));
+                        [x] = CatalogIndex.copyRecord(r, ("bxt", FSharpOption<DateTime>.Some(DateTime.UtcNow)), ("bxu", FSharpOption<string>.Some("user")));
                     delta = 1;
                 }
                 else
@@ -227,12 +201,7 @@ namespace FensaTor.Desktop
                 var num = n;
                 // A null equipmentGroupId is wrapped as Some(null), not None. Such a record would
                 // then fail the `rEquipmentGroupId is null` test in SessionFrameMatcher.
-                byId[x.rId] = new ArtifactRecord(x.rId, x.rHash, x.rParentId, x.rImportedAt, x.rAcquiredAt, x.rArtifactKind, x.rSourcePath, x.rSourceAdapter, x.rSourceReadAt, x.rLibraryRootPath, x.rIsDerived, x.rSupersedesId, x.rLightVsSource, x.rCatalog, x.rCamera, x.rCcdTemp, x.rOffset, x.rExposure, x.rGain, x.rFilter, x.rImageWidth, x.rImageHeight, x.rTelescope, x.rInstrument, x.rSnapshotAt, x.rObject, x.rRa, x.rDec, x.rFromRef, x.rProjected, x.rSkyCenter, x.rSkyScaleArcsec, x.rResolvedCoordsEpoch, x.rRotationAngle, x.rGeoCalibration, x.rSipDistortion, x.rFocalLength, x.rJdMid, x.rCameraBinX, x.rCameraBinY, x.rCameraName, x.rCameraXPixelSize,
-                    x.rCameraYPixelSize,
-                    x.rCameraGainUnitCapacity,
-                    x.rPipelineSteps,
-                    x.rSessionDate,
-                    x.rPixelMean, x.rPixelMedian, x.rPixelStdDev, x.rRejectedFlag, FSharpOption<string>.Some(equipmentGroupId), x.rAppNote, x.rSubframeLeft, x.rSubframeTop, x.rSubframeRight, x.rSubframeBottom, x.rRepeatLeft, x.rSupersededById, x.rRepeatTop, x.rRepeatRight, x.rRepeatBottom, x.rTransform, x.rOrientationAndWcs, x.rMosaicCells, x.rProcessed, x.rAcquiredBy, x.rBitDepth, x.rSiteLatitude, x.rSiteLongitude, x.rAirmass, x.rFocusPosition, x.rFocuserTemp, x.rStarCount, x.rHfr, x.rRejectedAt, x.rRejectionReason);
+                byId[x.bux] = CatalogIndex.copyRecord(x, ("bwv", FSharpOption<string>.Some(equipmentGroupId)));
                 // checked throws OverflowException instead of wrapping.
                 n = checked(num + 1);
                 arg = arg.Tail;
@@ -252,7 +221,7 @@ namespace FensaTor.Desktop
             {
                 // Equal times return 0, so their relative order depends on the sort that uses this
                 // comparer.
-                return DateTime.Compare(b.rAcquiredAt, a.rAcquiredAt);
+                return DateTime.Compare(b.bvb, a.bvb);
             }
             internal static readonly ArtifactDateComparer DateDescendingComparer = new ArtifactDateComparer();
         }
@@ -266,7 +235,7 @@ namespace FensaTor.Desktop
             internal ActiveRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rRejectedAt == null;
+                return r.bxt == null;
             }
             internal static readonly ActiveRecordPredicate ActiveRecordFilter = new ActiveRecordPredicate();
         }
@@ -275,7 +244,7 @@ namespace FensaTor.Desktop
         /// every byId closure below and must point to the instances created in ofRecords.
         /// </summary>
         [Serializable]
-        internal sealed class AllRecordsProvider : FSharpFunc<Unit, FSharpList<ArtifactRecord>>
+        internal sealed partial class AllRecordsProvider : FSharpFunc<Unit, FSharpList<ArtifactRecord>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -290,7 +259,7 @@ namespace FensaTor.Desktop
         /// This closure looks up a record by id over the shared dictionary.
         /// </summary>
         [Serializable]
-        internal sealed class RecordByIdLookup : FSharpFunc<string, FSharpOption<ArtifactRecord>>
+        internal sealed partial class RecordByIdLookup : FSharpFunc<string, FSharpOption<ArtifactRecord>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -311,12 +280,12 @@ namespace FensaTor.Desktop
             internal ActiveRecordTest() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rRejectedAt == null;
+                return r.bxt == null;
             }
             internal static readonly ActiveRecordTest ActiveRecordTestFilter = new ActiveRecordTest();
         }
         [Serializable]
-        internal sealed class RecordCountProvider : FSharpFunc<Unit, int>
+        internal sealed partial class RecordCountProvider : FSharpFunc<Unit, int>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -337,7 +306,7 @@ namespace FensaTor.Desktop
             internal RejectedRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rRejectedAt != null;
+                return r.bxt != null;
             }
             internal static readonly RejectedRecordPredicate RejectedRecordFilter = new RejectedRecordPredicate();
         }
@@ -352,7 +321,7 @@ namespace FensaTor.Desktop
             internal RejectedAtComparer() {}
             public override int Invoke(ArtifactRecord a, ArtifactRecord b)
             {
-                return LanguagePrimitives.HashCompare.GenericComparisonIntrinsic<FSharpOption<DateTime>>(b.rRejectedAt, a.rRejectedAt);
+                return LanguagePrimitives.HashCompare.GenericComparisonIntrinsic<FSharpOption<DateTime>>(b.bxt, a.bxt);
             }
             internal static readonly RejectedAtComparer RejectedAtOrderComparer = new RejectedAtComparer();
         }
@@ -360,7 +329,7 @@ namespace FensaTor.Desktop
         /// This closure returns a list of records over the shared dictionary.
         /// </summary>
         [Serializable]
-        internal sealed class RecordSnapshotProvider : FSharpFunc<Unit, FSharpList<ArtifactRecord>>
+        internal sealed partial class RecordSnapshotProvider : FSharpFunc<Unit, FSharpList<ArtifactRecord>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -376,7 +345,7 @@ namespace FensaTor.Desktop
         /// returning an optional record.
         /// </summary>
         [Serializable]
-        internal sealed class RecordFinder : FSharpFunc<string, FSharpOption<ArtifactRecord>>
+        internal sealed partial class RecordFinder : FSharpFunc<string, FSharpOption<ArtifactRecord>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -665,7 +634,7 @@ namespace FensaTor.Desktop
         /// SetRecordsRejectedFlag's ids and rejected arguments.
         /// </summary>
         [Serializable]
-        internal sealed class RecordRejector : OptimizedClosures.FSharpFunc<FSharpList<string>, bool, int>
+        internal sealed partial class RecordRejector : OptimizedClosures.FSharpFunc<FSharpList<string>, bool, int>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -681,7 +650,7 @@ namespace FensaTor.Desktop
         /// pair.
         /// </summary>
         [Serializable]
-        internal sealed class PixelStatsMatcher : OptimizedClosures.FSharpFunc<string, FensaTor.PreProcessing.Statistics.PixelStats, Tuple<int, int>, bool>
+        internal sealed partial class PixelStatsMatcher : OptimizedClosures.FSharpFunc<string, FensaTor.PreProcessing.Statistics.PixelStats, Tuple<int, int>, bool>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -696,7 +665,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary, taking an id and a count.
         /// </summary>
         [Serializable]
-        internal sealed class RecordIdCountMatcher : OptimizedClosures.FSharpFunc<string, int, bool>
+        internal sealed partial class RecordIdCountMatcher : OptimizedClosures.FSharpFunc<string, int, bool>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -711,7 +680,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary. It takes an id, a star summary and two strings.
         /// </summary>
         [Serializable]
-        internal sealed class StarSummaryMatcher : OptimizedClosures.FSharpFunc<string, FensaTor.PreProcessing.Stars.StarSummary, string, string, bool>
+        internal sealed partial class StarSummaryMatcher : OptimizedClosures.FSharpFunc<string, FensaTor.PreProcessing.Stars.StarSummary, string, string, bool>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -726,7 +695,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary, mapping an id and properties to an optional record.
         /// </summary>
         [Serializable]
-        internal sealed class PropertiesRecordLookup : OptimizedClosures.FSharpFunc<string, ArtifactProperties, FSharpOption<ArtifactRecord>>
+        internal sealed partial class PropertiesRecordLookup : OptimizedClosures.FSharpFunc<string, ArtifactProperties, FSharpOption<ArtifactRecord>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -741,7 +710,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary. It returns a count together with a list of ids.
         /// </summary>
         [Serializable]
-        internal sealed class ConfirmedDeletionHandler : FSharpFunc<ConfirmedFileDeletion, Tuple<int, FSharpList<string>>>
+        internal sealed partial class ConfirmedDeletionHandler : FSharpFunc<ConfirmedFileDeletion, Tuple<int, FSharpList<string>>>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -773,10 +742,10 @@ namespace FensaTor.Desktop
             {
                 // string.Equals is ordinal and case-sensitive, so "frame" or "FRAME" does not
                 // match.
-                if(string.Equals(r.rArtifactKind, "Frame"))
+                if(string.Equals(r.bvc, "Frame"))
                 {
                     FSharpOption<DateTime> date;
-                    FSharpOption<DateTime> _sessionDate = r.rSessionDate;
+                    FSharpOption<DateTime> _sessionDate = r.bwq;
                     // A record with no session date maps to None and can never equal Some(d), so
                     // it is never matched.
                     if (_sessionDate != null)
@@ -796,9 +765,9 @@ namespace FensaTor.Desktop
                     // telescope use F# structural equality, so None matches only None, and string
                     // comparison is ordinal and case-sensitive.
                     if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<DateTime>>(date, FSharpOption<DateTime>.Some(d))
-                        && r.rEquipmentGroupId is null
-                        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.rInstrument, instrument))
-                        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.rTelescope, telescope);
+                        && r.bwv is null
+                        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvu, instrument))
+                        return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvt, telescope);
                 }
 
                 return false;
@@ -809,7 +778,7 @@ namespace FensaTor.Desktop
         /// the same inputs SessionFrameMatcher uses.
         /// </summary>
         [Serializable]
-        internal sealed class SessionMatchCounter : OptimizedClosures.FSharpFunc<DateTime, string, FSharpOption<string>, FSharpOption<string>, int>
+        internal sealed partial class SessionMatchCounter : OptimizedClosures.FSharpFunc<DateTime, string, FSharpOption<string>, FSharpOption<string>, int>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -830,7 +799,7 @@ namespace FensaTor.Desktop
             internal LinkedRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rSupersededById != null;
+                return r.bxc != null;
             }
             internal static readonly LinkedRecordPredicate LinkedRecordFilter = new LinkedRecordPredicate();
         }
@@ -844,7 +813,7 @@ namespace FensaTor.Desktop
             internal UnlinkedRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rSupersededById == null;
+                return r.bxc == null;
             }
             internal static readonly UnlinkedRecordPredicate UnlinkedRecordFilter = new UnlinkedRecordPredicate();
         }
@@ -858,7 +827,7 @@ namespace FensaTor.Desktop
             internal AnnotatedRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rAppNote != null;
+                return r.bww != null;
             }
             internal static readonly AnnotatedRecordPredicate AnnotatedRecordFilter = new AnnotatedRecordPredicate();
         }
@@ -872,7 +841,7 @@ namespace FensaTor.Desktop
             internal FlaggedRecordPredicate() {}
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.rRejectedFlag;
+                return r.bwu;
             }
             internal static readonly FlaggedRecordPredicate FlaggedRecordFilter = new FlaggedRecordPredicate();
         }
@@ -880,7 +849,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary that produces diagnostics.
         /// </summary>
         [Serializable]
-        internal sealed class DiagnosticsProvider : FSharpFunc<Unit, CatalogDiagnostics>
+        internal sealed partial class DiagnosticsProvider : FSharpFunc<Unit, CatalogDiagnostics>
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;
@@ -964,7 +933,7 @@ namespace FensaTor.Desktop
         /// Closure over the shared dictionary that tests a record.
         /// </summary>
         [Serializable]
-        internal sealed class RecordMatchPredicate : FSharpFunc<ArtifactRecord, bool> 
+        internal sealed partial class RecordMatchPredicate : FSharpFunc<ArtifactRecord, bool> 
         {
             public Dictionary<string, ArtifactRecord> byId;
             public object gate;

@@ -160,4 +160,13 @@ namespace FensaTor.Desktop
             public FSharpList<string> hzo { get; }
         }
     }
+
+    [CompilationMapping(SourceConstructFlags.Module)]
+    public static class GroupingMeta
+    {
+        /// <summary>The header values equipment grouping looks at, taken from a record.</summary>
+        public static FensaTor.PreProcessing.Grouping.FrameGroupingMeta ofRecord(ArtifactRecord r) =>
+            new FensaTor.PreProcessing.Grouping.FrameGroupingMeta(r.bvc, r.bvd, r.bvu, r.bvt, r.bvw, r.bvx, r.bvy, r.bwa, r.bwb, r.bvv, r.bvl, r.bvz, r.bwg,
+                r.bvh, r.bvi, r.bwf, r.bwh, r.bwi, r.bvn, r.bvo);
+    }
 }

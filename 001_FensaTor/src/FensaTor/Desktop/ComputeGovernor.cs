@@ -50,7 +50,8 @@ namespace FensaTor.Desktop
     }
 
     /// <summary>
-    /// Grants compute slots and memory within the budgets of performance.json. A slot is granted
+    /// Grants compute slots and memory within the budgets of performance.json (Main passes
+    /// ComputeConcurrency, DecodeConcurrency and PerfConfig.resolveStackMemoryBudget). A slot is granted
     /// while fewer than ComputeConcurrency slots are held (and, for decode work, fewer than
     /// DecodeConcurrency decode slots) and the bytes asked for fit in the stack memory budget;
     /// a request larger than the whole memory budget is granted only when no bytes are held.
@@ -87,11 +88,6 @@ namespace FensaTor.Desktop
             this.decodeBudget = Math.Max(1, Math.Min(this.computeBudget, decodeBudget));
             this.memoryBudget = Math.Max(1L, memoryBudget);
             this.onStackTile = onStackTile;
-        }
-
-        internal ComputeGovernor(PerformanceConfig cfg, FSharpFunc<StackTileEvent, Unit> onStackTile)
-            : this(cfg.ComputeConcurrency, cfg.DecodeConcurrency, PerfConfig.resolveStackMemoryBudget(cfg), onStackTile)
-        {
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace FensaTor.Desktop
 
     // ── Stacks, catalog and equipment ────────────────────────────────────
     internal static Func<FSharpList<StackTypes.StackJob>> ListStackJobs(StackTypes.StackJobStore stacks) =>
-      () => stacks.List(null);
+      () => stacks.hfd.Invoke(null);
 
     // Prefers the job's own artifact path, then falls back to its first input.
     internal static Func<StackTypes.StackJob, FSharpOption<ArtifactRecord>> FindJobArtifact(Catalog catalog) =>
@@ -102,18 +102,18 @@ namespace FensaTor.Desktop
         // A null option means not found, so a missing path and an unknown artifact both fall
         // through to the inputs.
         FSharpOption<ArtifactRecord> byPath =
-          job.ArtifactPath == null ? null : catalog.TryFindArtifact(job.ArtifactPath);
+          job.hej == null ? null : catalog.GetById.Invoke(job.hej);
         if (byPath != null)
           return byPath;
-        FSharpList<string> inputs = job.Inputs;
+        FSharpList<string> inputs = job.heu;
         // Only the first input is consulted; a job with no path and no inputs has no artifact.
-        return inputs.IsEmpty ? null : catalog.TryFindArtifact(inputs.Head);
+        return inputs.IsEmpty ? null : catalog.GetById.Invoke(inputs.Head);
       };
 
     internal static Func<string, string> EquipmentCategory(EquipmentStore equipment) =>
       gid =>
       {
-        FSharpOption<StoredEquipmentGroup> group = equipment.TryGet(gid);
+        FSharpOption<StoredEquipmentGroup> group = equipment.TryFindGroup.Invoke(gid);
         // Null for an unknown group id, so callers must treat null as no category.
         return group == null ? null : group.Value.Category;
       };

@@ -75,7 +75,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return !r.IsFlagged;
+                return !r.bwu;
             }
 
             internal static readonly Projections.NonFlaggedFilter Instance = new Projections.NonFlaggedFilter();
@@ -140,7 +140,7 @@ namespace FensaTor.Desktop
             public override int Invoke(ArtifactRecord a, ArtifactRecord b)
             {
                 // Arguments are swapped so that the newest AddedAt sorts first.
-                return DateTime.Compare(b.AddedAt, a.AddedAt);
+                return DateTime.Compare(b.bvb, a.bvb);
             }
 
             internal static readonly Projections.ArtifactDateDescComparer Instance = new Projections.ArtifactDateDescComparer();
@@ -195,7 +195,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return !r.IsFlagged;
+                return !r.bwu;
             }
 
             internal static readonly Projections.NonFlaggedSelector Instance = new Projections.NonFlaggedSelector();
@@ -216,7 +216,7 @@ namespace FensaTor.Desktop
             {
                 // Structural option equality: a None filter matches only an integration whose
                 // filter is also None.
-                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.Filter, filt);
+                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvo, filt);
             }
         }
 
@@ -233,7 +233,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return idSet.Contains(r.Id);
+                return idSet.Contains(r.bux);
             }
         }
 
@@ -252,7 +252,7 @@ namespace FensaTor.Desktop
             {
                 // Accepted frames not listed as sources of the integration are frames captured or
                 // accepted after it was built.
-                return !idSet.Contains(r.Id);
+                return !idSet.Contains(r.bux);
             }
         }
 
@@ -266,7 +266,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.IsFlagged;
+                return r.bwu;
             }
 
             internal static readonly Projections.FlaggedFilter Instance = new Projections.FlaggedFilter();
@@ -301,7 +301,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return string.Equals(r.Id, id);
+                return string.Equals(r.bux, id);
             }
         }
 
@@ -315,7 +315,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.IsFlagged;
+                return r.bwu;
             }
 
             internal static readonly Projections.FlaggedSelector Instance = new Projections.FlaggedSelector();
@@ -349,7 +349,7 @@ namespace FensaTor.Desktop
             public override bool Invoke(ArtifactRecord r)
             {
                 // Only Some(true) counts; None and Some(false) are both treated as unconfirmed.
-                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<bool>>(r.Confirmed, FSharpOption<bool>.Some(true));
+                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<bool>>(r.bxh, FSharpOption<bool>.Some(true));
             }
 
             internal static readonly Projections.ConfirmedMatcher Instance = new Projections.ConfirmedMatcher();
@@ -381,7 +381,7 @@ namespace FensaTor.Desktop
                 double seconds = 0.0;
                 foreach (ArtifactRecord x in records)
                 {
-                    FSharpOption<double> exposureSec = x.ExposureSec;
+                    FSharpOption<double> exposureSec = x.bvl;
                     seconds += exposureSec == null ? 0.0 : exposureSec.Value;
                 }
 
@@ -402,7 +402,7 @@ namespace FensaTor.Desktop
                 // The first integration whose filter equals this group's filter is used, so list
                 // order decides between several integrations.
                 FSharpOption<ArtifactRecord> integration = ListModule.TryFind<ArtifactRecord>(new Projections.ReferenceFilterMatcher(filter), integrations);
-                FSharpOption<FSharpList<string>> sourceIds = (integration != null) ? integration.Value.SourceIds : null;
+                FSharpOption<FSharpList<string>> sourceIds = (integration != null) ? integration.Value.bxg : null;
                 FSharpOption<CaptureTally<int, double, int, int>> tally;
                 if (sourceIds != null)
                 {
@@ -446,16 +446,16 @@ namespace FensaTor.Desktop
                 int? integrationFrames = Projections.nVal<int>((tally != null) ? FSharpOption<int>.Some(tally.Value.FrameCount) : null);
                 int? newerFrames = Projections.nVal<int>((tally != null) ? FSharpOption<int>.Some(tally.Value.Newer) : null);
                 int? sinceRejected = Projections.nVal<int>((tally != null) ? FSharpOption<int>.Some(tally.Value.SinceRejected) : null);
-                string integrationId = (integration != null) ? integration.Value.Id : null;
+                string integrationId = (integration != null) ? integration.Value.bux : null;
                 // True when an integration matched but its source ids are unknown. In that case
                 // every tally field stays null.
                 bool isFlaggedIntegration = integration != null && sourceIds == null;
                 int? confirmedCount = ListModule.Filter<ArtifactRecord>(Projections.ConfirmedMatcher.Instance, frames).Length;
-                string bestId = (best != null) ? best.Value.Id : null;
-                string bestFileName = (best != null) ? best.Value.FileName : null;
-                double? bestFwhm = Projections.nVal<double>((best != null) ? best.Value.Fwhm : null);
-                double? bestEccentricity = Projections.nVal<double>((best != null) ? best.Value.Eccentricity : null);
-                string bestPath = (best != null) ? best.Value.Path : null;
+                string bestId = (best != null) ? best.Value.bux : null;
+                string bestFileName = (best != null) ? System.IO.Path.GetFileName(best.Value.buy) : null;
+                double? bestFwhm = Projections.nVal<double>((best != null) ? best.Value.bxk : null);
+                double? bestEccentricity = Projections.nVal<double>((best != null) ? best.Value.bxm : null);
+                string bestPath = (best != null) ? best.Value.buy : null;
                 return new TargetFilterChipDto(label, totalHours, frameCount, acceptedCount, flaggedCount, equipmentFlaggedCount, integrationHours, integrationFrames, newerFrames, sinceRejected, integrationId, isFlaggedIntegration, confirmedCount, bestId, bestFileName, bestFwhm, bestEccentricity, bestPath);
             }
         }
@@ -470,7 +470,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<string> Invoke(ArtifactRecord r)
             {
-                return r.Filter;
+                return r.bvo;
             }
 
             internal static readonly Projections.ReferenceIdSelector Instance = new Projections.ReferenceIdSelector();
@@ -502,8 +502,8 @@ namespace FensaTor.Desktop
 
             public override DateTime Invoke(ArtifactRecord r)
             {
-                FSharpOption<DateTime> capturedAt = r.CapturedAt;
-                DateTime addedAt = r.AddedAt;
+                FSharpOption<DateTime> capturedAt = r.bvm;
+                DateTime addedAt = r.bvb;
                 // Uses the capture time when known and falls back to the time the record was
                 // added.
                 return capturedAt?.Value ?? addedAt;
@@ -522,7 +522,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.IsFlagged;
+                return r.bwu;
             }
 
             internal static readonly Projections.FlaggedMatcher Instance = new Projections.FlaggedMatcher();
@@ -541,7 +541,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return string.Equals(r.Id, thumbnailId);
+                return string.Equals(r.bux, thumbnailId);
             }
         }
 
@@ -555,7 +555,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return !r.IsFlagged;
+                return !r.bwu;
             }
 
             internal static readonly Projections.NonFlaggedMatcher Instance = new Projections.NonFlaggedMatcher();
@@ -571,7 +571,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return !r.IsFlagged;
+                return !r.bwu;
             }
 
             internal static readonly Projections.NonFlaggedChecker Instance = new Projections.NonFlaggedChecker();
@@ -701,7 +701,7 @@ namespace FensaTor.Desktop
 
             public override string Invoke(ArtifactRecord r)
             {
-                return r.Id;
+                return r.bux;
             }
 
             internal static readonly Projections.ArtifactIdSelector2 Instance = new Projections.ArtifactIdSelector2();

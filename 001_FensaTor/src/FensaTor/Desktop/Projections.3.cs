@@ -64,7 +64,7 @@ namespace FensaTor.Desktop
 
             public override Tuple<ArtifactRecord, CalibrationSpec> Invoke(ArtifactRecord r)
             {
-                return new Tuple<ArtifactRecord, CalibrationSpec>(r, Projections.frameCalibrationSpecOf(catalog, bindings.TryFind(r.Id)));
+                return new Tuple<ArtifactRecord, CalibrationSpec>(r, Projections.frameCalibrationSpecOf(catalog, bindings.TryFind(r.bux)));
             }
         }
 
@@ -182,7 +182,7 @@ namespace FensaTor.Desktop
                 {
                     // A frame with no rig token looks up events under the empty token. Every such
                     // frame therefore shares one memo entry.
-                    string token = artifact.RigToken == null ? "" : artifact.RigToken.Value;
+                    string token = artifact.bwv == null ? "" : artifact.bwv.Value;
                     FSharpList<DateTime> events = Projections.cachedEvents(rigLogbook, eventsMemo, token);
                     // The crossings are sorted newest first, so TryHead picks the latest crossing
                     // event. For example, events on the 3rd and the 9th give the 9th.
@@ -202,7 +202,7 @@ namespace FensaTor.Desktop
             public override bool Invoke(ArtifactRecord r)
             {
                 // Stage matching is ordinal and case-sensitive, so "raw" would not count as Raw.
-                return r.Stage != null && r.Stage.Value == "Raw";
+                return !(r.bxi != null && r.bxi.Value);
             }
 
             internal static readonly RawArtifactPredicate RawFilter = new RawArtifactPredicate();
@@ -217,7 +217,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
-                return r.Stage != null && r.Stage.Value == "Calibrated";
+                return r.bxi != null && r.bxi.Value;
             }
 
             internal static readonly CalibratedArtifactPredicate CalibratedFilter = new CalibratedArtifactPredicate();
@@ -357,7 +357,7 @@ namespace FensaTor.Desktop
 
             public override Tuple<FSharpOption<DateTime>, FSharpOption<string>> Invoke(ArtifactRecord r)
             {
-                return new Tuple<FSharpOption<DateTime>, FSharpOption<string>>(Projections.sessionDay(r), r.Group);
+                return new Tuple<FSharpOption<DateTime>, FSharpOption<string>>(Projections.sessionDay(r), r.bwv);
             }
 
             internal static readonly SessionDayKeyProjection SessionKeyProjection = new SessionDayKeyProjection();
@@ -381,7 +381,7 @@ namespace FensaTor.Desktop
             /// </summary>
             public override bool Invoke(ArtifactRecord r)
             {
-                if (Projections.isLight(r) && string.Equals(Projections.targetNameOf(r), key.Target))
+                if (Projections.isLight(r) && string.Equals(Projections.targetNameOf(r), key.Name))
                 {
                     return string.Equals(Projections.groupToken(r), groupTok);
                 }
@@ -399,7 +399,7 @@ namespace FensaTor.Desktop
             public override bool Invoke(ArtifactRecord r)
             {
                 // Keeps only frames that have not been excluded.
-                return !r.IsExcluded;
+                return !r.bwu;
             }
 
             internal static readonly NotExcludedPredicate UnexcludedFilter = new NotExcludedPredicate();
@@ -418,7 +418,7 @@ namespace FensaTor.Desktop
             public override FSharpOption<DateTime> Invoke(string id)
             {
                 // An id that is not in the catalog gives None rather than failing.
-                FSharpOption<ArtifactRecord> found = catalog.TryFindArtifact.Invoke(id);
+                FSharpOption<ArtifactRecord> found = catalog.GetById.Invoke(id);
                 if (found == null)
                 {
                     return null;
@@ -546,7 +546,7 @@ namespace FensaTor.Desktop
                 FSharpOption<DateTime> flatNight = tupledArg.Item2;
                 // A candidate that has a calibration reference ranks 0 and sorts ahead of any
                 // unbound one, whatever its other items.
-                int bindingRank = artifact.CalibrationRef != null ? 0 : 1;
+                int bindingRank = artifact.bwv != null ? 0 : 1;
                 int poolRank = Projections.isPooledFlatMaster(catalog, artifact) ? 0 : 1;
                 // With no known flat night, the distance is positive infinity, so undated
                 // candidates sort after every dated one of the same binding and pool rank.
@@ -556,7 +556,7 @@ namespace FensaTor.Desktop
                 // The frame count and the creation ticks are negated, so more frames and then
                 // newer creation win the remaining ties. For example, 40 frames gives -40, which
                 // sorts before 25 frames at -25.
-                return new Tuple<int, int, double, int, long>(bindingRank, poolRank, dayDistance, -Projections.masterFrameCount(artifact), -artifact.CreatedAt.Ticks);
+                return new Tuple<int, int, double, int, long>(bindingRank, poolRank, dayDistance, -Projections.masterFrameCount(artifact), -artifact.bvb.Ticks);
             }
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using FensaTor.PreProcessing.Alignment;
+using static FensaTor.PreProcessing.Alignment;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 

@@ -1,12 +1,10 @@
 using System;
 using System.Numerics;
-using ApiContracts;
-using FensaTor.PreProcessing.Alignment;
+using static FensaTor.Desktop.ApiContracts;
+using static FensaTor.PreProcessing.Alignment;
 using static FensaTor.PreProcessing.Classification;
 using static FensaTor.PreProcessing.Grouping;
-using FensaTor.PreProcessing.Masters;
-using FensaTor.PreProcessing.Persistence;
-using FensaTor.PreProcessing.Quality;
+using static FensaTor.PreProcessing.Quality;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 
@@ -198,7 +196,7 @@ namespace FensaTor.Desktop
         public static class CalibrationListFilterModule
         {
             [CompilationMapping(SourceConstructFlags.Value)]
-            public static CalibrationListFilter empty => global::Alignment.Helpers.api.fqa;
+            public static CalibrationListFilter empty => global::Alignment.Helpers.DtoComparers2.DefaultCalibrationFilter;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace FensaTor.Desktop
       {
         // The record's own session date wins; the stack lookup runs only when it is absent, and
         // its result may itself be None.
-        FSharpOption<DateTime> date = r.SessionDate ?? stackSessionDate.Invoke(r.Id);
+        FSharpOption<DateTime> date = r.bwq ?? stackSessionDate.Invoke(r.bux);
         return Tuple.Create(r, date);
       }
     }
@@ -62,8 +62,8 @@ namespace FensaTor.Desktop
         // Both kind and type must match exactly, since string.Equals here is ordinal and
         // case-sensitive; a master with no equipment group never matches, because None is not
         // equal to Some.
-        if (string.Equals(r.ArtifactKind, "Master") && string.Equals(r.ImageType, "Flat"))
-          return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.EquipmentGroupId, FSharpOption<string>.Some(equipmentGroupId));
+        if (string.Equals(r.bvc, "Master") && string.Equals(r.bvd, "Flat"))
+          return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bwv, FSharpOption<string>.Some(equipmentGroupId));
         return false;
       }
     }
@@ -87,12 +87,12 @@ namespace FensaTor.Desktop
         if (masterId == null)
           return null;
         string id = masterId.Value;
-        FSharpOption<ArtifactRecord> master = catalog.FindById.Invoke(id);
+        FSharpOption<ArtifactRecord> master = catalog.GetById.Invoke(id);
         // A bound id that the catalog cannot find is reported as missing, not skipped, so stale
         // bindings still show up.
         if (master == null)
           return FSharpOption<CalibrationMasterHealthDto>.Some(new CalibrationMasterHealthDto(slotName, id, "missing"));
-        if (master.Value.IsRejected)
+        if (master.Value.bwu)
           return FSharpOption<CalibrationMasterHealthDto>.Some(new CalibrationMasterHealthDto(slotName, id, "rejected"));
         // A master that exists and is not rejected is healthy, and an unbound slot returns at line
         // 84; neither produces a row.
@@ -112,7 +112,7 @@ namespace FensaTor.Desktop
 
       public override FSharpOption<ArtifactRecord> Invoke(string id)
       {
-        FSharpOption<ArtifactRecord> found = catalog.FindById.Invoke(id);
+        FSharpOption<ArtifactRecord> found = catalog.GetById.Invoke(id);
         if (found == null)
           return null;
         ArtifactRecord record = found.Value;
@@ -132,7 +132,7 @@ namespace FensaTor.Desktop
 
       public override string Invoke(ArtifactRecord r)
       {
-        return r.Id;
+        return r.bux;
       }
 
       internal static readonly ArtifactIdSelector Instance = new ArtifactIdSelector();
@@ -150,12 +150,12 @@ namespace FensaTor.Desktop
 
       public override ApiContracts.FrameCalibrationBatchItemDto Invoke(ArtifactRecord r)
       {
-        FSharpOption<FrameCalibration> found = bindings.TryFind(r.Id);
+        FSharpOption<FrameCalibration> found = bindings.TryFind(r.bux);
         // The unset fallback is built for every record, even when a binding is found; records
         // without a binding then report an unset calibration instead of being left out.
-        FrameCalibration fallback = FrameCalibrationModule.unset(r.Id);
+        FrameCalibration fallback = FrameCalibrationModule.unset(r.bux);
         FrameCalibration calibration = found != null ? found.Value : fallback;
-        return new ApiContracts.FrameCalibrationBatchItemDto(Projections.frameCalibrationDto(calibration), Projections.nVal<bool>(r.Flagged));
+        return new ApiContracts.FrameCalibrationBatchItemDto(Projections.frameCalibrationDto(calibration), Projections.nVal<bool>(r.bxi));
       }
     }
 
@@ -168,7 +168,7 @@ namespace FensaTor.Desktop
 
       public override FSharpOption<string> Invoke(ArtifactRecord r)
       {
-        return r.TargetId;
+        return r.bvn;
       }
 
       internal static readonly OptionalStringSelector Instance = new OptionalStringSelector();
@@ -201,7 +201,7 @@ namespace FensaTor.Desktop
         // A missing object name means any object, including lights with no object name; a given
         // name must match exactly.
         bool objectMatches = objectName == null
-          || LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.ObjectName, FSharpOption<string>.Some(objectName.Value));
+          || LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<string>>(r.bvn, FSharpOption<string>.Some(objectName.Value));
         if (!objectMatches)
           return false;
         // With no group token set, the group is not checked at all.
@@ -220,7 +220,7 @@ namespace FensaTor.Desktop
 
       public override string Invoke(ArtifactRecord r)
       {
-        return r.Id;
+        return r.bux;
       }
 
       internal static readonly ArtifactKeySelector Instance = new ArtifactKeySelector();
@@ -418,8 +418,8 @@ namespace FensaTor.Desktop
         FSharpList<ArtifactRecord> records = ListModule.Map(SessionRecordSelector.Instance, members);
         FSharpList<string> biasStatuses = ListModule.Map(new BiasSlotClassifier(catalog, bindings), records);
 
-        FSharpOption<StoredEquipmentGroup> darkGroup = key.EquipmentGroupId != null
-          ? equipment.TryFindGroup.Invoke(key.EquipmentGroupId.Value)
+        FSharpOption<StoredEquipmentGroup> darkGroup = key.FilterGroup != null
+          ? equipment.TryFindGroup.Invoke(key.FilterGroup.Value)
           : null;
         // Warnings default to on in three cases: the key has no equipment group, the group is not
         // found, or its preference is unset. Only an explicit false turns them off.
@@ -432,8 +432,8 @@ namespace FensaTor.Desktop
 
         // This lookup repeats the dark lookup with the same id; the two preferences are read
         // separately from the same group.
-        FSharpOption<StoredEquipmentGroup> flatGroup = key.EquipmentGroupId != null
-          ? equipment.TryFindGroup.Invoke(key.EquipmentGroupId.Value)
+        FSharpOption<StoredEquipmentGroup> flatGroup = key.FilterGroup != null
+          ? equipment.TryFindGroup.Invoke(key.FilterGroup.Value)
           : null;
         bool warnOnMissingFlat = flatGroup == null
           || flatGroup.Value.WarnOnMissingFlat == null
@@ -445,9 +445,9 @@ namespace FensaTor.Desktop
         int crossEpochCount = ListModule.Filter(new FlatCrossEpochFilter(catalog, rigLogbook, flatNightOf, bindings), records).Length;
         int statsPendingCount = ListModule.Filter(new FlatStatsPendingFilter(catalog, bindings), records).Length;
 
-        string equipmentGroupId = key.EquipmentGroupId != null ? key.EquipmentGroupId.Value : null;
-        FSharpOption<string> groupName = key.EquipmentGroupId != null
-          ? Projections.nameOf(equipment, key.EquipmentGroupId.Value)
+        string equipmentGroupId = key.FilterGroup != null ? key.FilterGroup.Value : null;
+        FSharpOption<string> groupName = key.FilterGroup != null
+          ? Projections.nameOf(equipment, key.FilterGroup.Value)
           : null;
         string equipmentGroupName = groupName != null ? groupName.Value : null;
 
@@ -457,15 +457,15 @@ namespace FensaTor.Desktop
         return new SessionCalibrationEntryDto(
           equipmentGroupId,
           equipmentGroupName,
-          key.Camera,
-          key.Filter,
-          key.Exposure,
-          key.Temperature,
-          key.Gain,
-          key.Offset,
-          key.Binning,
+          key.FilterName,
+          key.WavelengthNm,
+          key.BandpassNm,
           key.ReadoutMode,
-          key.SessionDate,
+          key.InstrumentId,
+          key.ImageWidthPx,
+          key.ImageHeightPx,
+          key.CameraId,
+          key.SettingsHash,
           records.Length,
           Projections.fip(biasStatuses),
           Projections.fip(darkStatuses),
@@ -544,7 +544,7 @@ namespace FensaTor.Desktop
           return null;
         // The light is looked up again for each matching slot; if the calibration's light id is no
         // longer in the catalog, that usage is dropped.
-        FSharpOption<ArtifactRecord> light = catalog.FindById.Invoke(Calibration.LightId);
+        FSharpOption<ArtifactRecord> light = catalog.GetById.Invoke(Calibration.LightId);
         if (light == null)
           return null;
         ArtifactRecord record = light.Value;
@@ -553,8 +553,8 @@ namespace FensaTor.Desktop
         // 2024-03-05, and is null when the light has no day. The format string is fixed and the
         // current culture is used for the conversion.
         string sessionDate = day != null ? day.Value.ToString("yyyy-MM-dd") : null;
-        string targetName = record.TargetName != null ? record.TargetName.Value : null;
-        string equipmentGroupId = record.EquipmentGroupId != null ? record.EquipmentGroupId.Value : null;
+        string targetName = record.bvn != null ? record.bvn.Value : null;
+        string equipmentGroupId = record.bwv != null ? record.bwv.Value : null;
         return FSharpOption<CalibrationUsageDto>.Some(new CalibrationUsageDto(masterId.Value, role, sessionDate, targetName, equipmentGroupId));
       }
     }

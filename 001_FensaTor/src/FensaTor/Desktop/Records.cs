@@ -118,18 +118,22 @@ public sealed class ArtifactRecord : IEquatable<ArtifactRecord>, IStructuralEqua
 
     public override bool Equals(object obj) => obj is ArtifactRecord r && Equals(r);
 
-    /// <summary>Structural order: field by field in declaration order, the first difference decides.</summary>
+    /// <summary>
+    /// Structural order in field order: bux, buy, buz and bva here, then bvb to bwk
+    /// (ArtifactComparers.2) and bwl to bxu (ArtifactComparers); the first difference decides.
+    /// </summary>
     public int CompareTo(object obj, IComparer comp)
     {
         var o = (ArtifactRecord)obj;
-        object[] a = { bux, buy, buz, bva, bvb, bvc, bvd, bve, bvf, bvg, bvh, bvi, bvj, bvk, bvl, bvm, bvn, bvo, bvp, bvq, bvr, bvs, bvt, bvu, bvv, bvw, bvx, bvy, bvz, bwa, bwb, bwc, bwd, bwe, bwf, bwg, bwh, bwi, bwj, bwk, bwl, bwm, bwn, bwo, bwp, bwq, bwr, bws, bwt, bwu, bwv, bww, bwx, bwy, bwz, bxa, bxb, bxc, bxd, bxe, bxf, bxg, bxh, bxi, bxj, bxk, bxl, bxm, bxn, bxo, bxp, bxq, bxr, bxs, bxt, bxu };
-        object[] b = { o.bux, o.buy, o.buz, o.bva, o.bvb, o.bvc, o.bvd, o.bve, o.bvf, o.bvg, o.bvh, o.bvi, o.bvj, o.bvk, o.bvl, o.bvm, o.bvn, o.bvo, o.bvp, o.bvq, o.bvr, o.bvs, o.bvt, o.bvu, o.bvv, o.bvw, o.bvx, o.bvy, o.bvz, o.bwa, o.bwb, o.bwc, o.bwd, o.bwe, o.bwf, o.bwg, o.bwh, o.bwi, o.bwj, o.bwk, o.bwl, o.bwm, o.bwn, o.bwo, o.bwp, o.bwq, o.bwr, o.bws, o.bwt, o.bwu, o.bwv, o.bww, o.bwx, o.bwy, o.bwz, o.bxa, o.bxb, o.bxc, o.bxd, o.bxe, o.bxf, o.bxg, o.bxh, o.bxi, o.bxj, o.bxk, o.bxl, o.bxm, o.bxn, o.bxo, o.bxp, o.bxq, o.bxr, o.bxs, o.bxt, o.bxu };
-        for (int i = 0; i < a.Length; i++)
-        {
-            int c = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<object>(comp, a[i], b[i]);
-            if (c != 0) return c;
-        }
-        return 0;
+        int n = string.CompareOrdinal(bux, o.bux);
+        if (n != 0) return n;
+        n = string.CompareOrdinal(buy, o.buy);
+        if (n != 0) return n;
+        n = buz.CompareTo(o.buz);
+        if (n != 0) return n;
+        n = DateTime.Compare(bva, o.bva);
+        if (n < 0) return n;
+        return ArtifactComparers.CompareCaptureTimeAndPaths(comp, this, o, n, null);
     }
 
     public int CompareTo(object obj) => CompareTo(obj, LanguagePrimitives.GenericComparer);

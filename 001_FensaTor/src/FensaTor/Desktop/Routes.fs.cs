@@ -122,7 +122,7 @@ public static partial class Routes
             // never hidden for this reason.
             if (string.Equals(StackTypes.StackJobStatusModule.wireTag(job.hec), "Complete") && job.hej != null)
             {
-                outputOk = catalog.ccg.Invoke(job.hej) != null;
+                outputOk = catalog.GetById.Invoke(job.hej) != null;
             }
             else
             {
@@ -157,7 +157,7 @@ public static partial class Routes
             }
             else
             {
-                output = catalog.ccg.Invoke(job.hej);
+                output = catalog.GetById.Invoke(job.hej);
             }
             FSharpOption<ArtifactRecord> preview;
             if (output != null)
@@ -171,7 +171,7 @@ public static partial class Routes
                 // first input stands in as the preview when there is no resolvable output.
                 if (inputs.TailOrNull != null)
                 {
-                    preview = catalog.ccg.Invoke(inputs.HeadOrDefault);
+                    preview = catalog.GetById.Invoke(inputs.HeadOrDefault);
                 }
                 else
                 {
@@ -187,7 +187,7 @@ public static partial class Routes
             else
             {
                 FSharpOption<string> fileName;
-                FSharpOption<ArtifactRecord> reference = catalog.ccg.Invoke(job.heo);
+                FSharpOption<ArtifactRecord> reference = catalog.GetById.Invoke(job.heo);
                 if (reference != null)
                 {
                     ArtifactRecord record = reference.Value;
@@ -498,8 +498,8 @@ public static partial class Routes
                 string objectName = objectNameArg.Value;
                 string equipmentId = Routes.reqEquipId(ctx);
                 TargetKey key = new TargetKey(equipmentId, objectName);
-                var sess = catalog.cck.Invoke(null);
-                StackOutputConfig cfg = StackOutputConfig.load();
+                var sess = catalog.GetRoots.Invoke(null);
+                StackOutputSettings cfg = StackOutputConfig.load();
                 FSharpOption<TargetDetailDto> detail = Projections.getTarget(targets, equipment, catalog, sessionCalibration, rigLogbook, flatNightOf, sess, cfg, key);
                 if (detail != null)
                 {

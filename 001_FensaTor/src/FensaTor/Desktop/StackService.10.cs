@@ -396,21 +396,21 @@ public static partial class StackService
         /// One lock object covers both collections. List and Dictionary are not thread-safe, so
         /// every read or write through entries or inFlight must hold gate.
         /// </summary>
-        private static readonly object SyncLock = new object();
+        private static readonly object SyncLock = u.ac.Desktop.StackService.SyncLock;
 
         /// <summary>
         /// A List can hold the same key more than once. A scan with the match predicates below
         /// stops at whichever duplicate it reaches first.
         /// </summary>
         private static readonly List<Tuple<string, SurfaceSet>> PendingSurfaces =
-            new List<Tuple<string, SurfaceSet>>();
+            u.ac.Desktop.StackService.PendingSurfaces;
 
         /// <summary>
         /// A Dictionary holds at most one task per key, and adding a key that is already present
         /// throws.
         /// </summary>
         private static readonly Dictionary<string, Task<SurfaceSet>> SurfaceTasksByKey =
-            new Dictionary<string, Task<SurfaceSet>>();
+            u.ac.Desktop.StackService.SurfaceTasksByKey;
 
         /// <summary>
         /// These properties return the live instances, not copies, so anything done through them

@@ -213,7 +213,7 @@ namespace FensaTor.Desktop
                     : FSharpOption<string>.Some(request.ReferenceId);
                 FSharpOption<ArtifactRecord> reference = referenceId == null
                     ? null
-                    : catalog.TryGet.Invoke(referenceId.Value);
+                    : catalog.GetById.Invoke(referenceId.Value);
                 if (reference == null)
                 {
                     return null;
@@ -229,7 +229,7 @@ namespace FensaTor.Desktop
                     new AlignedSourceFactory(catalog, sessionCalibration, rigLogbook, flatNightOf, alignments, refRecord),
                     ListModule.Filter<ArtifactRecord>(
                         new ReferenceGroupFilter(alignments, key, refRecord, filter, groupLabel),
-                        catalog.All.Invoke(null)));
+                        catalog.GetAll.Invoke(null)));
                 // The reference joins the set only when its filter matches the request. No
                 // requested filter means the reference must also have no filter, and the
                 // comparison is ordinal and case-sensitive.
@@ -241,7 +241,7 @@ namespace FensaTor.Desktop
                     refRecord,
                     identityTransform,
                     spec,
-                    Projections.frameCompleteness(rigLogbook.Entries, flatNightOf, refRecord, spec));
+                    Projections.frameCompleteness(rigLogbook.cuu, flatNightOf, refRecord, spec));
                 FSharpList<AlignedSource> all = includeReference
                     ? FSharpList<AlignedSource>.Cons(referenceSource, aligned)
                     : aligned;

@@ -304,7 +304,7 @@ namespace FensaTor.Desktop
         /// </summary>
         internal static bool HasCachedTiles(Catalog catalog, string cacheDir, int refW, int refH, string artifactId)
         {
-            FSharpOption<ArtifactRecord> found = catalog.TryGetArtifact.Invoke(artifactId);
+            FSharpOption<ArtifactRecord> found = catalog.GetById.Invoke(artifactId);
             bool result;
             if (found == null)
             {

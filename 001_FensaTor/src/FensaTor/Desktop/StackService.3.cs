@@ -312,7 +312,7 @@ public static partial class StackService
     /// </summary>
     internal static bool IsArtifactCached(Catalog catalog, string cacheDir, int refW, int refH, string artifactId)
     {
-        FSharpOption<ArtifactRecord> record = catalog.TryGetArtifact.Invoke(artifactId);
+        FSharpOption<ArtifactRecord> record = catalog.GetById.Invoke(artifactId);
         if (record == null)
         {
             return false;

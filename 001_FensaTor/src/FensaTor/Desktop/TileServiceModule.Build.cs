@@ -330,7 +330,7 @@ public static partial class TileServiceModule
                     FSharpOption<Tuple<ReadOnlyMemory<byte>, int, int, SampleFormat>>.Some(new Tuple<ReadOnlyMemory<byte>, int, int, SampleFormat>(pixels, width, height, sfmt)));
             new ArtifactFinalizer(logger, thumbRoot, new PixelStatsConsumer(catalog), onStars, resolveStarParams, detRing, detRingGate,
                 pyramidSizes, cacheRoot, detRingCount, detRingNext, artifactId, tilesWritten, timing, decoded, width, sfmt, pixels, height,
-                written, recordOpt, record.bxc != null && !spec.HasMasters, new FSharpRef<FSharpOption<double>>(null), acc, l4tiles).Invoke(null);
+                written, recordOpt, record.bxc != null, new FSharpRef<FSharpOption<double>>(null), acc, l4tiles).Invoke(null);
             new TileSizeConsumer(catalog).Invoke(artifactId, CatalogTileSize);
 
             addRef(cacheBytes, written.contents);
@@ -621,8 +621,26 @@ public static partial class TileServiceModule
         }
     }
 
-    internal static Tuple<CandidateParams, AcceptanceParams> starParamResolver(Catalog catalog, EquipmentStore equipment, string artifactId) =>
-        DefaultStarParamsProvider.Instance.Invoke(artifactId);
+    /// <summary>
+    /// The default detection settings, with the FWHM range and minimum roundness of the frame's
+    /// equipment group where the group sets them.
+    /// </summary>
+    internal static Tuple<CandidateParams, AcceptanceParams> starParamResolver(Catalog catalog, EquipmentStore equipment, string artifactId)
+    {
+        Tuple<CandidateParams, AcceptanceParams> defaults = DefaultStarParamsProvider.Instance.Invoke(artifactId);
+        FSharpOption<ArtifactRecord> record = catalog.GetById.Invoke(artifactId);
+        FSharpOption<StoredEquipmentGroup> group = record == null || record.Value.bwv == null ? null : equipment.TryFindGroup.Invoke(record.Value.bwv.Value);
+        StoredStarSettings s = group == null ? null : group.Value.Defaults;
+        if (s == null)
+        {
+            return defaults;
+        }
+        AcceptanceParams a = defaults.Item2;
+        return new Tuple<CandidateParams, AcceptanceParams>(defaults.Item1, new AcceptanceParams(a.MinSnr,
+            s.FwhmMinimumPx == null ? a.MinFwhm : s.FwhmMinimumPx.Value,
+            s.FwhmMaximumPx == null ? a.MaxFwhm : s.FwhmMaximumPx.Value,
+            s.RoundnessMin == null ? a.MinRoundness : s.RoundnessMin.Value));
+    }
 
     /// <summary>
     /// Moves (mode "move") or abandons (any other mode) the tiles under the old root, then points

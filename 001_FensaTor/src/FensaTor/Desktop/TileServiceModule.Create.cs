@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -105,12 +106,13 @@ public static partial class TileServiceModule
     /// <summary>
     /// Sets up the shared cache state under cacheDir, starts the lane dispatcher and the compute
     /// workers (one per decode slot of the governor), and queues a build for every catalogued frame
-    /// that is not cached yet, now and on every catalogue change.
+    /// that is not cached yet, now and on every catalogue change. Build events go to telemetry after
+    /// each build, with the detections and the eviction pass it caused.
     /// </summary>
     public static TileService create(ILogger logger, ComputeGovernor governor, Catalog catalog, string cacheDir,
         FSharpFunc<string, FSharpFunc<StarSummary, FSharpFunc<string, FSharpFunc<string, Unit>>>> onStars,
         FSharpFunc<string, Tuple<CandidateParams, AcceptanceParams>> resolveStarParams,
-        FSharpFunc<BuildEvent, Unit> telemetry)
+        FSharpFunc<BuildEvent, Unit> telemetry, FSharpFunc<DetectionEvent, Unit> onDetection, FSharpFunc<EvictionEvent, Unit> onEviction)
     {
         string thumbRoot = cacheDir;
         FSharpRef<string> cacheRoot = new FSharpRef<string>(cacheDir);
@@ -161,6 +163,32 @@ public static partial class TileServiceModule
             evictGate, lastAccess, pyramidSizes, cacheBytes, lastEviction, evictionGate, new FSharpRef<long>(2L * 1024 * 1024 * 1024),
             new FSharpRef<long>(4L * 1024 * 1024 * 1024), TimeSpan.FromSeconds(30), new object(), new FSharpRef<DateTime>(DateTime.MinValue));
         CancellationTokenSource stop = new CancellationTokenSource();
+        int detectionsSent = 0;
+        EvictionSummary evictionSent = null;
+
+        // Detections land in the ring and evictions in lastEviction; the new ones go on to telemetry.
+        void forwardEvents()
+        {
+            List<DetectionEvent> detections = new List<DetectionEvent>();
+            lock (detRingGate)
+            {
+                for (; detectionsSent != detRingNext.contents; detectionsSent = (detectionsSent + 1) % detRing.Length)
+                {
+                    detections.Add(detRing[detectionsSent]);
+                }
+            }
+            EvictionSummary eviction;
+            lock (evictionGate)
+            {
+                eviction = lastEviction.contents == evictionSent ? null : lastEviction.contents;
+                evictionSent = lastEviction.contents;
+            }
+            detections.ForEach(d => onDetection.Invoke(d));
+            if (eviction != null && eviction.FilesRemoved > 0)
+            {
+                onEviction.Invoke(new EvictionEvent(eviction.At, eviction.FilesRemoved, eviction.BytesFreed, eviction.BytesLeft));
+            }
+        }
 
         async Task dispatch()
         {
@@ -234,6 +262,7 @@ public static partial class TileServiceModule
                     new BuildEvent(id, job.Item.itemLane, failed ? "failed" : timing.cro ? "built" : "fresh", timing.crp, timing.crq,
                                    timing.crr, timing.crs, new CachedBytesLookup { pyramidSizes = pyramidSizes }.Invoke(id),
                                    (int)(DateTime.UtcNow - job.QueuedAt).TotalMilliseconds, DateTime.UtcNow));
+                forwardEvents();
             }
         }
 

@@ -9,10 +9,8 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using FensaTor.PreProcessing;
-using FensaTor.PreProcessing.Effects;
-using FensaTor.PreProcessing.LocalSurface;
-using FensaTor.PreProcessing.Processing.Stack;
-using FensaTor.PreProcessing.SpatialMatch;
+using static FensaTor.PreProcessing.LocalSurface;
+using static FensaTor.PreProcessing.SpatialMatch;
 using XisfLib.Core;
 using Microsoft.FSharp.Core;
 

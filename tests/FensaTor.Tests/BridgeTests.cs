@@ -1,0 +1,71 @@
+using FensaTor.Desktop;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.FSharp.Core;
+using Photino.NET;
+using Xunit;
+
+namespace FensaTor.Tests;
+
+[Collection("console")]
+public class BridgeTests
+{
+    [Fact]
+    public void The_page_gets_folderPicked_for_a_chosen_folder_and_nothing_for_a_cancelled_pick()
+    {
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        var (exit, output) = StartTests.RunProgram(
+            "{\"type\":\"appReady\"}\n{\"type\":\"pickFolderPath\"}\n/frames/M31\n{\"type\":\"pickFolderPath\"}\n\n", appData);
+        Assert.Equal(0, exit);
+        Assert.Equal(2, output.Split("window: folder picker: Select your frames folder").Length - 1);
+        Assert.Equal("window <- {\"folder\":\"/frames/M31\",\"type\":\"folderPicked\"}",
+            Assert.Single(output.Split('\n'), l => l.Contains("folderPicked")).TrimEnd());
+
+        // Closing the window saved its geometry.
+        var prefs = PrefsStoreModule.createAt(Path.Combine(appData, "FensaTor", PrefsStoreModule.DbFileName));
+        Assert.Contains(prefs.getAll.Invoke(null), p => p.Item1 == WindowGeometryModule.PrefKey);
+    }
+
+    [Fact]
+    public void Catalogue_deltas_reach_the_page_as_one_batched_catalogChanged_only_after_appReady()
+    {
+        FSharpFunc<CatalogDelta, FSharpFunc<DeltaOrigin, Unit>> subscriber = null;
+        var unsubscribed = false;
+        // A catalogue that only hands out its change subscription.
+        var ctor = typeof(Catalog).GetConstructors().Single(c => c.GetParameters().Length > 1);
+        var catalog = (Catalog)ctor.Invoke(ctor.GetParameters().Select(p => p.Name == "subscribe"
+            ? (object)FuncConvert.FromFunc((FSharpFunc<CatalogDelta, FSharpFunc<DeltaOrigin, Unit>> h) =>
+            {
+                subscriber = h;
+                return FuncConvert.FromAction(() => unsubscribed = true);
+            })
+            : null).ToArray());
+        var noop = FuncConvert.FromAction(() => { });
+        var window = new PhotinoWindow();
+        var bridge = WebMessageBridge.attach(NullLogger.Instance, window, catalog, noop, noop);
+        void Change(string id) => FSharpFunc<CatalogDelta, DeltaOrigin>.InvokeFast(subscriber, CatalogDelta.NewRemoved(id), DeltaOrigin.Local);
+
+        var (stdin, stdout) = (Console.In, Console.Out);
+        var page = new StringWriter();
+        Console.SetOut(page);
+        try
+        {
+            Change("a1");
+            Thread.Sleep(600);
+            Assert.DoesNotContain("catalogChanged", page.ToString());
+
+            Console.SetIn(new StringReader("{\"type\":\"appReady\"}\n"));
+            window.WaitForClose();
+            Change("a2");
+            Change("a3");
+            Thread.Sleep(600);
+        }
+        finally { Console.SetIn(stdin); Console.SetOut(stdout); }
+
+        var sent = page.ToString().Split('\n').Where(l => l.Contains("catalogChanged")).ToList();
+        Assert.Equal(
+            "window <- {\"type\":\"catalogChanged\",\"changes\":[{\"changeKind\":\"delete\",\"origin\":\"self\",\"artifactIds\":[\"a1\",\"a2\",\"a3\"]}]}",
+            Assert.Single(sent).TrimEnd());
+        bridge.Dispose.Invoke(null);
+        Assert.True(unsubscribed);
+    }
+}
