@@ -26,6 +26,17 @@ public class BridgeTests
     }
 
     [Fact]
+    public void An_update_check_without_a_feed_is_tracked_and_its_failure_logged()
+    {
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        var (exit, _) = StartTests.RunProgram("{\"type\":\"checkUpdate\"}\n", appData);
+        Assert.Equal(0, exit);
+        var events = File.ReadAllLines(Path.Combine(appData, "FensaTor", "telemetry.jsonl"));
+        Assert.Contains(events, e => e.Contains("\"name\":\"Update\"") && e.Contains("\"evt\":\"check\""));
+        Assert.Contains("Update check failed.", File.ReadAllText(Path.Combine(appData, "FensaTor", "fensator.log")));
+    }
+
+    [Fact]
     public void Catalogue_deltas_reach_the_page_as_one_batched_catalogChanged_only_after_appReady()
     {
         FSharpFunc<CatalogDelta, FSharpFunc<DeltaOrigin, Unit>> subscriber = null;
@@ -50,21 +61,25 @@ public class BridgeTests
         try
         {
             Change("a1");
+            Change("a2");
             Thread.Sleep(600);
             Assert.DoesNotContain("catalogChanged", page.ToString());
 
+            // appReady brings what was queued, as one batch; later changes follow in their own.
             Console.SetIn(new StringReader("{\"type\":\"appReady\"}\n"));
             window.WaitForClose();
-            Change("a2");
+            Thread.Sleep(600);
             Change("a3");
             Thread.Sleep(600);
         }
         finally { Console.SetIn(stdin); Console.SetOut(stdout); }
 
-        var sent = page.ToString().Split('\n').Where(l => l.Contains("catalogChanged")).ToList();
-        Assert.Equal(
-            "window <- {\"type\":\"catalogChanged\",\"changes\":[{\"changeKind\":\"delete\",\"origin\":\"self\",\"artifactIds\":[\"a1\",\"a2\",\"a3\"]}]}",
-            Assert.Single(sent).TrimEnd());
+        var sent = page.ToString().Split('\n').Where(l => l.Contains("catalogChanged")).Select(l => l.TrimEnd()).ToList();
+        Assert.Equal(new[]
+        {
+            "window <- {\"type\":\"catalogChanged\",\"changes\":[{\"changeKind\":\"delete\",\"origin\":\"self\",\"artifactIds\":[\"a1\",\"a2\"]}]}",
+            "window <- {\"type\":\"catalogChanged\",\"changes\":[{\"changeKind\":\"delete\",\"origin\":\"self\",\"artifactIds\":[\"a3\"]}]}",
+        }, sent);
         bridge.Dispose.Invoke(null);
         Assert.True(unsubscribed);
     }

@@ -59,12 +59,14 @@ public class CatalogTests
         Xisf(Path.Combine(library, "M31", "light3.xisf"), ("IMAGETYP", "'Light Frame'"), ("OBJECT", "'M31'"), ("INSTRUME", "'ZWO ASI2600MM'"),
             ("TELESCOP", "'RedCat 51'"), ("DATE-OBS", "'2024-03-11T05:00:00'"), ("SITELONG", "-75.0"));
         File.WriteAllBytes(Path.Combine(library, "broken.fits"), Encoding.ASCII.GetBytes("not a FITS file at all"));
+        var noImage = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><xisf version=\"1.0\" xmlns=\"http://www.pixinsight.com/xisf\"></xisf>");
+        File.WriteAllBytes(Path.Combine(library, "empty.xisf"), Encoding.ASCII.GetBytes("XISF0100").Concat(BitConverter.GetBytes(noImage.Length)).Concat(new byte[4]).Concat(noImage).ToArray());
 
         var (catalog, _) = CatalogIndex.create(NullLogger.Instance, CatalogConfig.load(), Path.Combine(CatalogConfig.appDataDir(), "catalog.litedb")).ToValueTuple();
         try
         {
-            var all = WaitFor(() => catalog.GetAll.Invoke(null), rs => rs.Length == 7);
-            Assert.Equal(7, all.Length);
+            var all = WaitFor(() => catalog.GetAll.Invoke(null), rs => rs.Length == 8);
+            Assert.Equal(8, all.Length);
             ArtifactRecord Rec(string name) => all.Single(r => Path.GetFileName(r.buy) == name);
 
             Assert.Equal(("Frame", "Bias"), (Rec("bias.fits").bvc, Rec("bias.fits").bvd));
@@ -88,6 +90,7 @@ public class CatalogTests
             var broken = Rec("broken.fits");
             Assert.Equal("Error", broken.bve);
             Assert.Equal(CatalogScan.FriendlyFitsReadError, broken.bvf.Value);
+            Assert.Equal(("Error", CatalogScan.FriendlyNoImage), (Rec("empty.xisf").bve, Rec("empty.xisf").bvf.Value));
 
             // Deleting a file on disk: the watcher removes its record and tells subscribers.
             var removed = new List<string>();
@@ -97,18 +100,65 @@ public class CatalogTests
                     lock (removed) removed.Add(r.artifactId);
                 return null;
             }));
+            // A file copied in while the catalogue runs is picked up by the watcher.
+            var added = new List<string>();
+            var unsub2 = catalog.Subscribe.Invoke(FuncConvert.FromFunc<CatalogDelta, DeltaOrigin, Unit>((d, o) => { if (d is CatalogDelta.Added a) lock (added) added.Add(a.Item.buy); return null; }));
+            Fits(Path.Combine(library, "M31", "light4.fits"), "IMAGETYP= 'Light Frame'", "OBJECT  = 'M31'", Rig, Scope, "DATE-LOC= '2024-03-11T03:15:00'");
+            WaitFor(() => { lock (added) return added.Count; }, n => n > 0);
+            lock (added) Assert.Single(added);
             var gone = Rec("light2.fits");
             File.Delete(gone.buy);
             WaitFor(() => { lock (removed) return removed.Count; }, n => n > 0);
             lock (removed) Assert.Equal(new[] { gone.bux }, removed);
             Assert.Null(catalog.GetById.Invoke(gone.bux));
-            Assert.Equal(6, catalog.GetAll.Invoke(null).Length);
+            Assert.Equal(8, catalog.GetAll.Invoke(null).Length);
             unsubscribe.Invoke(null);
+            unsub2.Invoke(null);
+
+            var catalogBefore = catalog.GetAll.Invoke(null);
+            // Reopened, the catalogue comes back from catalog.litedb as it was, the deletion included.
+            catalog.Dispose.Invoke(null);
+            (catalog, _) = CatalogIndex.create(NullLogger.Instance, CatalogConfig.load(), Path.Combine(CatalogConfig.appDataDir(), "catalog.litedb")).ToValueTuple();
+            var reopened = catalog.GetAll.Invoke(null);
+            Assert.Equal(catalogBefore.OrderBy(r => r.bux), reopened.OrderBy(r => r.bux));
+            Assert.Null(catalog.GetById.Invoke(gone.bux));
         }
         finally
         {
             catalog.Dispose.Invoke(null);
             Environment.SetEnvironmentVariable("FENSATOR_LIBRARY_ROOT", null);
+        }
+    }
+
+    [Fact]
+    public void A_roots_intake_rules_from_library_json_exclude_paths_and_hint_kinds()
+    {
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        var library = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("FENSATOR_APPDATA", appData);
+        Environment.SetEnvironmentVariable("FENSATOR_LIBRARY_ROOT", null);
+        Directory.CreateDirectory(Path.Combine(library, "rejects"));
+        Fits(Path.Combine(library, "rejects", "bad.fits"), "IMAGETYP= 'Light Frame'");
+        Fits(Path.Combine(library, "sky_flat_001.fits"), "IMAGETYP= 'Light Frame'");
+        Fits(Path.Combine(library, "m42.fits"), "IMAGETYP= 'Light Frame'");
+        var root = CatalogConfig.addRoot(library, true).Value;
+        CatalogConfig.setRules(root, Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+            new IntakeRule("*/rejects/*", IntakeRules.ActionExclude, null),
+            new IntakeRule("*_flat_*", IntakeRules.ActionHint, FSharpOption<string>.Some("flat")) }));
+
+        var (catalog, _) = CatalogIndex.create(NullLogger.Instance, CatalogConfig.load(), Path.Combine(CatalogConfig.appDataDir(), "catalog.litedb")).ToValueTuple();
+        try
+        {
+            // Once the start-up walk has ended, everything it would index is in.
+            WaitFor(() => catalog.GetScanRuns.Invoke(null), runs => runs.Length > 0 && runs.All(r => !r.IsRunning));
+            var all = catalog.GetAll.Invoke(null);
+            Assert.Equal(new[] { "m42.fits", "sky_flat_001.fits" }, all.Select(r => Path.GetFileName(r.buy)).OrderBy(n => n));
+            Assert.Equal("Flat", all.Single(r => r.buy.EndsWith("sky_flat_001.fits")).bvd);
+            Assert.Equal("Light", all.Single(r => r.buy.EndsWith("m42.fits")).bvd);
+        }
+        finally
+        {
+            catalog.Dispose.Invoke(null);
         }
     }
 }

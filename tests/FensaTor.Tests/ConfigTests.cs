@@ -101,5 +101,11 @@ public class ConfigTests
         var roots = CatalogConfig.load().roots;
         Assert.Equal(root, Assert.Single(roots).id);
         Assert.True(roots.Head.recursive);
+
+        // Intake rules are kept as written rules and as the derived exclude patterns.
+        CatalogConfig.setRules(root, Microsoft.FSharp.Collections.ListModule.OfArray(new[] { new IntakeRule("**/*.tmp", "exclude", null), new IntakeRule("flats/**", "hint", Some("Flat")) }));
+        var kept = CatalogConfig.load().roots.Head;
+        Assert.Equal(new[] { new IntakeRule("**/*.tmp", "exclude", null), new IntakeRule("flats/**", "hint", Some("Flat")) }, kept.scan);
+        Assert.Equal(new[] { "**/*.tmp" }, kept.exclude);
     }
 }

@@ -100,6 +100,40 @@ public class StoreTests
         store.Dispose.Invoke(null);
     }
 
+    internal static ApiContracts.IntegrationRecipeDto Recipe(string rejection) =>
+        new ApiContracts.IntegrationRecipeDto("AdditiveWithScaling", rejection, new ApiContracts.RecipeRejectionParams(2.5, 3.0, 4), null,
+            1.0, null, null, null, null, null, 0.2, 5, true, null, null, null, "bilinear");
+
+    [Fact]
+    public void Recipes_are_kept_as_last_used_per_target_and_as_presets_per_group()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var lastUsed = LastUsedIntegrationRecipeStoreModule.createAt(Path.Combine(dir, "last-used-integration-recipe.litedb"));
+        var key = new LastUsedIntegrationRecipeKey(Some("rig1"), "M31", Some("Ha"));
+        FSharpFunc<LastUsedIntegrationRecipeKey, LastUsedIntegrationRecipeRecord>.InvokeFast(lastUsed.Upsert, key,
+            new LastUsedIntegrationRecipeRecord("", null, "M31", null, Recipe("SigmaClipping"), DateTime.MinValue));
+        lastUsed.Dispose.Invoke(null);
+        var presets = IntegrationPresetStoreModule.createAt(Path.Combine(dir, "integration-presets.litedb"));
+        presets.Save.Invoke(new IntegrationPresetRecord(null, "rig1", "b-winsorized", true, Recipe("WinsorizedSigmaClipping"), default));
+        var kept = presets.Save.Invoke(new IntegrationPresetRecord(null, "rig1", "a-linear", false, Recipe("LinearFit"), default));
+        presets.Save.Invoke(new IntegrationPresetRecord(null, "rig2", "other", true, Recipe("None"), default));
+        presets.Dispose.Invoke(null);
+
+        lastUsed = LastUsedIntegrationRecipeStoreModule.createAt(Path.Combine(dir, "last-used-integration-recipe.litedb"));
+        var r = lastUsed.TryGet.Invoke(key).Value;
+        Assert.Equal(("rig1#M31#Ha", "rig1", "Ha"), (r.Id, r.InstallationId, r.MachineId));
+        Assert.Equal(("SigmaClipping", 3.0, 5, true), (r.Recipe.RejectionMethod, r.Recipe.RejectionMethodParams.High, r.Recipe.ItersMaybe, r.Recipe.ContributionValidation));
+        Assert.Null(r.Recipe.Hfr);
+        Assert.Null(lastUsed.TryGet.Invoke(new LastUsedIntegrationRecipeKey(Some("rig1"), "M31", null)));
+        presets = IntegrationPresetStoreModule.createAt(Path.Combine(dir, "integration-presets.litedb"));
+        Assert.Equal(new[] { "a-linear", "b-winsorized" }, presets.ListByEquipmentGroup.Invoke("rig1").Select(p => p.cxa));
+        Assert.Equal("LinearFit", presets.TryGet.Invoke(kept.Id).Value.Recipe.RejectionMethod);
+        Assert.True(presets.Delete.Invoke(kept.Id));
+        Assert.Single(presets.ListByEquipmentGroup.Invoke("rig1"));
+        lastUsed.Dispose.Invoke(null);
+        presets.Dispose.Invoke(null);
+    }
+
     [Fact]
     public void Flat_verdicts_are_kept_per_group_night_and_filter()
     {

@@ -53,26 +53,26 @@ public class TileTests
         return (ArtifactRecord)ctor.Invoke(args);
     }
 
-    static (TileService Tiles, Catalog Catalog, string Cache, List<BuildEvent> Events) Start()
+    static (TileService Tiles, Catalog Catalog, string Cache, List<object> Events) Start()
     {
         var frames = Directory.CreateTempSubdirectory().FullName;
         var cache = Directory.CreateTempSubdirectory().FullName;
         var catalog = CatalogModule.ofRecords(ListModule.OfArray(new[] { Light("f1", WriteFrame(frames)) }));
-        var events = new List<BuildEvent>();
+        var events = new List<object>();
         var tiles = TileServiceModule.create(NullLogger.Instance, new ComputeGovernor(2, 1, 1L << 30, null), catalog, cache,
             new TileServiceModule.StarSummaryConsumer(catalog), TileServiceModule.DefaultStarParamsProvider.Instance,
             FuncConvert.FromAction<BuildEvent>(e => { lock (events) events.Add(e); }),
-            FuncConvert.FromAction<DetectionEvent>(e => { }), FuncConvert.FromAction<EvictionEvent>(e => { }));
+            FuncConvert.FromAction<DetectionEvent>(e => { lock (events) events.Add(e); }), FuncConvert.FromAction<EvictionEvent>(e => { }));
         return (tiles, catalog, cache, events);
     }
 
     // Level 4: 3 x 2 tiles of 512; level 3 (550 x 350): 2 x 1; level 2 (275 x 175): 1; level 1: one blob.
     const int ExpectedTiles = 6 + 2 + 1 + 1;
 
-    static void WaitForBuild(TileService tiles, List<BuildEvent> events)
+    static void WaitForBuild(List<object> events)
     {
-        for (int i = 0; i < 600 && !events.Any(e => e.Outcome == "built"); i++) Thread.Sleep(50);
-        Assert.Contains(events, e => e.ArtifactId == "f1" && e.Outcome == "built");
+        for (int i = 0; i < 600 && !events.Any(e => e is BuildEvent { Outcome: "built" }); i++) Thread.Sleep(50);
+        lock (events) Assert.Contains(events, e => e is BuildEvent { ArtifactId: "f1", Outcome: "built" });
     }
 
     [Fact]
@@ -81,7 +81,7 @@ public class TileTests
         var (tiles, catalog, cache, events) = Start();
         try
         {
-            WaitForBuild(tiles, events);
+            WaitForBuild(events);
             Assert.Equal(ExpectedTiles, tiles.csk.Invoke(null));
 
             // The thumbnail is the frame at 1/16 (68 x 43), and level 4 holds the frame's own samples.
@@ -97,6 +97,7 @@ public class TileTests
             var record = catalog.GetById.Invoke("f1").Value;
             Assert.InRange(record.bxc.Value, 1000, 1200);
             Assert.True(File.Exists(Path.Combine(cache, "stars", "f1.json")));
+            lock (events) Assert.Contains(events, e => e is DetectionEvent { ArtifactId: "f1", Accepted: 5 });
 
             var depths = tiles.csl.Invoke(null);
             Assert.Equal(0, depths.ComputeBusy + depths.ComputeQueued + depths.LanesQueued);
@@ -113,7 +114,7 @@ public class TileTests
         var (tiles, _, cache, events) = Start();
         try
         {
-            WaitForBuild(tiles, events);
+            WaitForBuild(events);
             tiles.csc.Invoke(ListModule.OfArray(new[] { "f1" }));
             Assert.Equal(0, tiles.csk.Invoke(null));
             Assert.False(Directory.Exists(Path.Combine(cache, "tiles", "f1")));

@@ -2127,25 +2127,25 @@ namespace Alignment.Helpers {
     internal static int HashIntegrationQualitySettings(global::System.Collections.IEqualityComparer comp, global::FensaTor.Desktop.IntegrationQualitySettingsDto @this, global::Microsoft.FSharp.Core.Unit unitVar) {
       int tmp = 0;
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<bool>>(comp,
-      @this.djb)) + ((tmp << 6) + (tmp >> 2)));
+      @this.BestContiguous)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<bool>>(comp,
-      @this.dja)) + ((tmp << 6) + (tmp >> 2)));
+      @this.ContributionValidation)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<int>>(comp,
-      @this.diz)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Iters)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.diy)) + ((tmp << 6) + (tmp >> 2)));
+      @this.MinWeight)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.dix)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Background)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.diw)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Snr)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.div)) + ((tmp << 6) + (tmp >> 2)));
+      @this.StarCount)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.diu)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Eccentricity)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.dit)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Hfr)) + ((tmp << 6) + (tmp >> 2)));
       tmp = ((-1640531527 + global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.dis)) + ((tmp << 6) + (tmp >> 2)));
+      @this.Fwhm)) + ((tmp << 6) + (tmp >> 2)));
       return tmp;
     }
     /// <summary>
@@ -2153,21 +2153,21 @@ namespace Alignment.Helpers {
     /// </summary>
     internal static bool EqualIntegrationQualitySettingsWithComparer(global::FensaTor.Desktop.IntegrationQualitySettingsDto @this, global::FensaTor.Desktop.IntegrationQualitySettingsDto obj, global::System.Collections.IEqualityComparer comp, global::Microsoft.FSharp.Core.Unit unitVar) {
       if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-      @this.diu, obj.diu)) {
+      @this.Eccentricity, obj.Eccentricity)) {
         if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-        @this.div, obj.div)) {
+        @this.StarCount, obj.StarCount)) {
           if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-          @this.diw, obj.diw)) {
+          @this.Snr, obj.Snr)) {
             if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-            @this.dix, obj.dix)) {
+            @this.Background, obj.Background)) {
               if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<double>>(comp,
-              @this.diy, obj.diy)) {
+              @this.MinWeight, obj.MinWeight)) {
                 if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<int>>(comp,
-                @this.diz, obj.diz)) {
+                @this.Iters, obj.Iters)) {
                   if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<bool>>(comp,
-                  @this.dja, obj.dja)) {
+                  @this.ContributionValidation, obj.ContributionValidation)) {
                     return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<global::System.Nullable<bool>>(comp,
-                    @this.djb, obj.djb);
+                    @this.BestContiguous, obj.BestContiguous);
                   }
                   else {
                     return false;
@@ -2202,24 +2202,24 @@ namespace Alignment.Helpers {
     /// Nullable&lt;bool&gt; fields match only when both are null or both hold the same value.
     /// </summary>
     internal static bool EqualIntegrationQualitySettingsDirect(global::FensaTor.Desktop.IntegrationQualitySettingsDto @this, global::FensaTor.Desktop.IntegrationQualitySettingsDto obj, global::Microsoft.FSharp.Core.Unit unitVar) {
-      if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.dis,
-      obj.dis)) {
-        if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.dit, obj.dit)) {
-          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.diu,
-          obj.diu)) {
-            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.div,
-            obj.div)) {
-              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.diw,
-              obj.diw)) {
-                if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.dix,
-                obj.dix)) {
-                  if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.diy,
-                  obj.diy)) {
-                    if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<int>>(@this.diz,
-                    obj.diz)) {
-                      if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<bool>>(@this.dja,
-                      obj.dja)) {
-                        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<bool>>(@this.djb, obj.djb);
+      if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.Fwhm,
+      obj.Fwhm)) {
+        if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.Hfr, obj.Hfr)) {
+          if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.Eccentricity,
+          obj.Eccentricity)) {
+            if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.StarCount,
+            obj.StarCount)) {
+              if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.Snr,
+              obj.Snr)) {
+                if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.Background,
+                obj.Background)) {
+                  if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<double>>(@this.MinWeight,
+                  obj.MinWeight)) {
+                    if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<int>>(@this.Iters,
+                    obj.Iters)) {
+                      if (global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<bool>>(@this.ContributionValidation,
+                      obj.ContributionValidation)) {
+                        return global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<global::System.Nullable<bool>>(@this.BestContiguous, obj.BestContiguous);
                       }
                       else {
                         return false;

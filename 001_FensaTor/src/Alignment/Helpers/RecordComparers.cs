@@ -38,8 +38,8 @@ namespace Alignment.Helpers
         {
             int result;
             IComparer comp = LanguagePrimitives.GenericComparer;
-            double left = @this.cwc;
-            double right = obj.cwc;
+            double left = @this.MinWeight;
+            double right = obj.MinWeight;
             // Plain operators decide all ordinary cases; only when neither is less, greater or
             // equal (a NaN is involved) does it fall back to the F# generic comparer, which gives
             // NaN a fixed position instead of reporting it as equal to everything.
@@ -63,8 +63,8 @@ namespace Alignment.Helpers
                 else
                 {
                     int countResult;
-                    int leftCount = @this.cwd;
-                    int rightCount = obj.cwd;
+                    int leftCount = @this.Iters;
+                    int rightCount = obj.Iters;
                     // Computes (left > right) - (left < right) instead of leftCount - rightCount
                     // so the result stays -1, 0 or 1 and cannot overflow. Example: int.MinValue
                     // minus 1 would wrap to a positive number, while this gives -1.
@@ -88,7 +88,7 @@ namespace Alignment.Helpers
                             // Optional flags go through the generic comparer so None and Some are
                             // ordered consistently; a plain reference comparison would fail on
                             // None values.
-                            leftCount = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.cwe, obj.cwe);
+                            leftCount = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.ContributionValidation, obj.ContributionValidation);
                             if (leftCount < 0)
                             {
                                 return leftCount;
@@ -101,7 +101,7 @@ namespace Alignment.Helpers
                                 }
                                 else
                                 {
-                                    rightCount = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.cwf, obj.cwf);
+                                    rightCount = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.BestContiguous, obj.BestContiguous);
                                     if (rightCount < 0)
                                     {
                                         return rightCount;
@@ -117,7 +117,7 @@ namespace Alignment.Helpers
                                             // Uses DateTime.Compare, which looks only at ticks, so
                                             // two times with the same ticks but a different Kind
                                             // compare as equal.
-                                            return DateTime.Compare(@this.cwg, obj.cwg);
+                                            return DateTime.Compare(@this.UpdatedAt, obj.UpdatedAt);
                                         }
                                     }
                                 }
@@ -144,8 +144,8 @@ namespace Alignment.Helpers
             {
                 int result;
                 IComparer comp = LanguagePrimitives.GenericComparer;
-                double left = @this.cwa;
-                double right = obj.cwa;
+                double left = @this.Snr;
+                double right = obj.Snr;
                 result = left < right
                         ? -1
                         : left > right
@@ -165,8 +165,8 @@ namespace Alignment.Helpers
                     }
                     else
                     {
-                        left = @this.cwb;
-                        right = obj.cwb;
+                        left = @this.Background;
+                        right = obj.Background;
                         result = left < right
                                 ? -1
                                 : left > right
@@ -202,8 +202,8 @@ namespace Alignment.Helpers
         {
             int result;
             IComparer comp = LanguagePrimitives.GenericComparer;
-            double left = @this.cvx;
-            double right = obj.cvx;
+            double left = @this.Hfr;
+            double right = obj.Hfr;
             result = left < right
                     ? -1
                     : left > right
@@ -223,8 +223,8 @@ namespace Alignment.Helpers
                 }
                 else
                 {
-                    left = @this.cvy;
-                    right = obj.cvy;
+                    left = @this.Eccentricity;
+                    right = obj.Eccentricity;
                     result = left < right
                             ? -1
                             : left > right
@@ -244,8 +244,8 @@ namespace Alignment.Helpers
                         }
                         else
                         {
-                            left = @this.cvz;
-                            right = obj.cvz;
+                            left = @this.StarCount;
+                            right = obj.StarCount;
                             result = left < right
                                     ? -1
                                     : left > right
@@ -282,7 +282,7 @@ namespace Alignment.Helpers
             {
                 // Ordinal comparison is independent of culture, so the same records sort the same
                 // way on every machine. A null string orders before any non-null string.
-                int nameResult = string.CompareOrdinal(@this.cvu, obj.cvu);
+                int nameResult = string.CompareOrdinal(@this.FilterName, obj.FilterName);
                 if (nameResult < 0)
                 {
                     return nameResult;
@@ -298,8 +298,8 @@ namespace Alignment.Helpers
                         // This comparer is used only when a NaN reaches the fallback for cvw
                         // further down.
                         IComparer comp = LanguagePrimitives.GenericComparer;
-                        bool a = @this.cvv;
-                        bool b = obj.cvv;
+                        bool a = @this.IsTargetWide;
+                        bool b = obj.IsTargetWide;
                         // false orders before true. Subtracting the 0/1 values gives exactly -1, 0
                         // or 1.
                         int result = (a
@@ -319,8 +319,8 @@ namespace Alignment.Helpers
                             }
                             else
                             {
-                                double c = @this.cvw;
-                                double d = obj.cvw;
+                                double c = @this.Fwhm;
+                                double d = obj.Fwhm;
                                 result = c < d
                                         ? -1
                                         : c > d
@@ -358,8 +358,8 @@ namespace Alignment.Helpers
         internal static int CompareQualityConfigTailWith(IComparer comp, IntegrationQualityConfigRecord @this, IntegrationQualityConfigRecord objTemp, Unit unitVar)
         {
             int result;
-            double left = @this.cwc;
-            double right = objTemp.cwc;
+            double left = @this.MinWeight;
+            double right = objTemp.MinWeight;
             result = left < right
                     ? -1
                     : left > right
@@ -381,8 +381,8 @@ namespace Alignment.Helpers
                 {
                     int leftCount;
                     int rightCount;
-                    leftCount = @this.cwd;
-                    rightCount = objTemp.cwd;
+                    leftCount = @this.Iters;
+                    rightCount = objTemp.Iters;
                     result = (leftCount > rightCount
                                ? 1
                                : 0) - (leftCount < rightCount
@@ -400,7 +400,7 @@ namespace Alignment.Helpers
                         }
                         else
                         {
-                            result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwe, objTemp.cwe);
+                            result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.ContributionValidation, objTemp.ContributionValidation);
                             if (result < 0)
                             {
                                 return result;
@@ -413,7 +413,7 @@ namespace Alignment.Helpers
                                 }
                                 else
                                 {
-                                    result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwf, objTemp.cwf);
+                                    result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.BestContiguous, objTemp.BestContiguous);
                                     if (result < 0)
                                     {
                                         return result;
@@ -426,7 +426,7 @@ namespace Alignment.Helpers
                                         }
                                         else
                                         {
-                                            return DateTime.Compare(@this.cwg, objTemp.cwg);
+                                            return DateTime.Compare(@this.UpdatedAt, objTemp.UpdatedAt);
                                         }
                                     }
                                 }
@@ -450,8 +450,8 @@ namespace Alignment.Helpers
             else
             {
                 int result;
-                double left = @this.cwa;
-                double right = objTemp.cwa;
+                double left = @this.Snr;
+                double right = objTemp.Snr;
                 result = left < right
                         ? -1
                         : left > right
@@ -471,8 +471,8 @@ namespace Alignment.Helpers
                     }
                     else
                     {
-                        left = @this.cwb;
-                        right = objTemp.cwb;
+                        left = @this.Background;
+                        right = objTemp.Background;
                         result = left < right
                                 ? -1
                                 : left > right
@@ -507,8 +507,8 @@ namespace Alignment.Helpers
         internal static int CompareQualityConfigCoreWith(IComparer comp, IntegrationQualityConfigRecord @this, IntegrationQualityConfigRecord objTemp, Unit unitVar)
         {
             int result;
-            double left = @this.cvx;
-            double right = objTemp.cvx;
+            double left = @this.Hfr;
+            double right = objTemp.Hfr;
             result = left < right
                     ? -1
                     : left > right
@@ -528,8 +528,8 @@ namespace Alignment.Helpers
                 }
                 else
                 {
-                    left = @this.cvy;
-                    right = objTemp.cvy;
+                    left = @this.Eccentricity;
+                    right = objTemp.Eccentricity;
                     result = left < right
                             ? -1
                             : left > right
@@ -549,8 +549,8 @@ namespace Alignment.Helpers
                         }
                         else
                         {
-                            left = @this.cvz;
-                            right = objTemp.cvz;
+                            left = @this.StarCount;
+                            right = objTemp.StarCount;
                             result = left < right
                                     ? -1
                                     : left > right
@@ -584,7 +584,7 @@ namespace Alignment.Helpers
             }
             else
             {
-                int result = string.CompareOrdinal(@this.cvu, objTemp.cvu);
+                int result = string.CompareOrdinal(@this.FilterName, objTemp.FilterName);
                 if (result < 0)
                 {
                     return result;
@@ -597,8 +597,8 @@ namespace Alignment.Helpers
                     }
                     else
                     {
-                        bool a = @this.cvv;
-                        bool b = objTemp.cvv;
+                        bool a = @this.IsTargetWide;
+                        bool b = objTemp.IsTargetWide;
                         result = (a
                                   ? 1
                                   : 0) - (b
@@ -616,8 +616,8 @@ namespace Alignment.Helpers
                             }
                             else
                             {
-                                double c = @this.cvw;
-                                double d = objTemp.cvw;
+                                double c = @this.Fwhm;
+                                double d = objTemp.Fwhm;
                                 result = c < d
                                         ? -1
                                         : c > d
@@ -656,33 +656,33 @@ namespace Alignment.Helpers
         internal static int HashQualityConfig(IEqualityComparer comp, IntegrationQualityConfigRecord @this, Unit unitVar)
         {
             int hash = 0;
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cwg));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwf));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwe));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.UpdatedAt));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.BestContiguous));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.ContributionValidation));
             // An int is its own hash, so it is mixed in directly.
-            hash = Combine(hash, @this.cwd);
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cwc));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cwb));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cwa));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cvz));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cvy));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cvx));
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cvw));
-            hash = Combine(hash, @this.cvv
+            hash = Combine(hash, @this.Iters);
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.MinWeight));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Background));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Snr));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.StarCount));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Eccentricity));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Hfr));
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Fwhm));
+            hash = Combine(hash, @this.IsTargetWide
                 ? 1
                 : 0);
             // Null reference fields add 0, so a record with a null field hashes the same as one
             // whose field contributes a zero hash.
-            hash = Combine(hash, @this.cvu != null
-                ? ((object)@this.cvu).GetHashCode()
+            hash = Combine(hash, @this.FilterName != null
+                ? ((object)@this.FilterName).GetHashCode()
                 : 0);
-            hash = Combine(hash, @this.cvt != null
-                ? ((object)@this.cvt).GetHashCode()
+            hash = Combine(hash, @this.TargetName != null
+                ? ((object)@this.TargetName).GetHashCode()
                 : 0);
-            hash = Combine(hash, @this.cvs != null
-                ? ((object)@this.cvs).GetHashCode()
+            hash = Combine(hash, @this.InstallationId != null
+                ? ((object)@this.InstallationId).GetHashCode()
                 : 0);
-            hash = Combine(hash, @this.cvr != null ? ((object)@this.cvr).GetHashCode() : 0);
+            hash = Combine(hash, @this.Id != null ? ((object)@this.Id).GetHashCode() : 0);
             return hash;
         }
         
@@ -693,25 +693,25 @@ namespace Alignment.Helpers
         /// </summary>
         internal static bool EqualQualityConfigWith(IntegrationQualityConfigRecord @this, IntegrationQualityConfigRecord obj, IEqualityComparer comp, Unit unitVar)
         {
-            if (@this.cvy == obj.cvy)
+            if (@this.Eccentricity == obj.Eccentricity)
             {
-                if (@this.cvz == obj.cvz)
+                if (@this.StarCount == obj.StarCount)
                 {
-                    if (@this.cwa == obj.cwa)
+                    if (@this.Snr == obj.Snr)
                     {
-                        if (@this.cwb == obj.cwb)
+                        if (@this.Background == obj.Background)
                         {
-                            if (@this.cwc == obj.cwc)
+                            if (@this.MinWeight == obj.MinWeight)
                             {
-                                if (@this.cwd == obj.cwd)
+                                if (@this.Iters == obj.Iters)
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwe, obj.cwe))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.ContributionValidation, obj.ContributionValidation))
                                     {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cwf, obj.cwf))
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.BestContiguous, obj.BestContiguous))
                                         {
                                             // DateTime equality compares ticks only and ignores
                                             // Kind, which matches the ordering.
-                                            return DateTime.Equals(@this.cwg, obj.cwg);
+                                            return DateTime.Equals(@this.UpdatedAt, obj.UpdatedAt);
                                         }
                                         else
                                         {
@@ -766,34 +766,34 @@ namespace Alignment.Helpers
             bool valEq;
             bool valEq_2;
             bool valEq_3;
-            left = @this.cwa;
-            right = obj.cwa;
+            left = @this.Snr;
+            right = obj.Snr;
             // left != left is true only for NaN. So the test reads: the values are equal, or both
             // of them are NaN.
             valEq = left == right || left != left && right != right;
             if (valEq)
             {
-                left = @this.cwb;
-                right = obj.cwb;
+                left = @this.Background;
+                right = obj.Background;
                 valEq_2 = left == right || left != left && right != right;
                 if (valEq_2)
                 {
-                    left = @this.cwc;
-                    right = obj.cwc;
+                    left = @this.MinWeight;
+                    right = obj.MinWeight;
                     valEq_3 = left == right || left != left && right != right;
                     if (valEq_3)
                     {
-                        if (@this.cwd == obj.cwd)
+                        if (@this.Iters == obj.Iters)
                         {
                             // ER equality treats the optional flags structurally: None equals
                             // None, and Some values are compared by content.
-                            valEq_2 = LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<bool>>(@this.cwe, obj.cwe);
+                            valEq_2 = LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<bool>>(@this.ContributionValidation, obj.ContributionValidation);
                             if (valEq_2)
                             {
-                                valEq_3 = LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<bool>>(@this.cwf, obj.cwf);
+                                valEq_3 = LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<bool>>(@this.BestContiguous, obj.BestContiguous);
                                 if (valEq_3)
                                 {
-                                    return DateTime.Equals(@this.cwg, obj.cwg);
+                                    return DateTime.Equals(@this.UpdatedAt, obj.UpdatedAt);
                                 }
                                 else
                                 {
@@ -838,23 +838,23 @@ namespace Alignment.Helpers
             bool valEq_2;
             bool valEq_3;
             bool valEq_4;
-            left = @this.cvw;
-            right = obj.cvw;
+            left = @this.Fwhm;
+            right = obj.Fwhm;
             valEq = left == right || left != left && right != right;
             if (valEq)
             {
-                left = @this.cvx;
-                right = obj.cvx;
+                left = @this.Hfr;
+                right = obj.Hfr;
                 valEq_2 = left == right || left != left && right != right;
                 if (valEq_2)
                 {
-                    left = @this.cvy;
-                    right = obj.cvy;
+                    left = @this.Eccentricity;
+                    right = obj.Eccentricity;
                     valEq_3 = left == right || left != left && right != right;
                     if (valEq_3)
                     {
-                        left = @this.cvz;
-                        right = obj.cvz;
+                        left = @this.StarCount;
+                        right = obj.StarCount;
                         valEq_4 = left == right || left != left && right != right;
                         if (valEq_4)
                         {
@@ -888,12 +888,12 @@ namespace Alignment.Helpers
         internal static int HashLastUsedRecipe(IEqualityComparer comp, LastUsedIntegrationRecipeRecord @this, Unit unitVar)
         {
             int hash = 0;
-            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cwt));
-            hash = Combine(hash, @this.cws.GetHashCode(comp));
-            hash = Combine(hash, @this.cwr != null ? ((object)@this.cwr).GetHashCode() : 0);
-            hash = Combine(hash, @this.cwq != null ? ((object)@this.cwq).GetHashCode() : 0);
-            hash = Combine(hash, @this.cwp != null ? ((object)@this.cwp).GetHashCode() : 0);
-            hash = Combine(hash, @this.cwo != null ? ((object)@this.cwo).GetHashCode() : 0);
+            hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.UpdatedAt));
+            hash = Combine(hash, @this.Recipe.GetHashCode(comp));
+            hash = Combine(hash, @this.MachineId != null ? ((object)@this.MachineId).GetHashCode() : 0);
+            hash = Combine(hash, @this.TargetName != null ? ((object)@this.TargetName).GetHashCode() : 0);
+            hash = Combine(hash, @this.InstallationId != null ? ((object)@this.InstallationId).GetHashCode() : 0);
+            hash = Combine(hash, @this.Id != null ? ((object)@this.Id).GetHashCode() : 0);
             return hash;
         }
 
@@ -906,13 +906,13 @@ namespace Alignment.Helpers
             int hash = 0;
             hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.cxd));
             // Must not be null: GetHashCode is called on cxc directly, with no null guard.
-            hash = Combine(hash, @this.cxc.GetHashCode(comp));
+            hash = Combine(hash, @this.Recipe.GetHashCode(comp));
             hash = Combine(hash, @this.cxb
                 ? 1
                 : 0);
             hash = Combine(hash, @this.cxa != null ? ((object)@this.cxa).GetHashCode() : 0);
             hash = Combine(hash, @this.cwz != null ? ((object)@this.cwz).GetHashCode() : 0);
-            hash = Combine(hash, @this.cwy != null ? ((object)@this.cwy).GetHashCode() : 0);
+            hash = Combine(hash, @this.Id != null ? ((object)@this.Id).GetHashCode() : 0);
             return hash;
         }
 

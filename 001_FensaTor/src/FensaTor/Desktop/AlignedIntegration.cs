@@ -31,7 +31,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gik;
+                return q.Fwhm;
             }
 
             internal static readonly QualityBodyNullableSelector Instance = new QualityBodyNullableSelector();
@@ -45,7 +45,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgf;
+                return s.Fwhm;
             }
 
             internal static readonly SettingsOptionalSelector Instance = new SettingsOptionalSelector();
@@ -59,7 +59,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gil;
+                return q.Hfr;
             }
 
             internal static readonly QualityBodyAltNullableSelector Instance = new QualityBodyAltNullableSelector();
@@ -73,7 +73,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgg;
+                return s.Hfr;
             }
 
             internal static readonly SettingsAltOptionalSelector Instance = new SettingsAltOptionalSelector();
@@ -87,7 +87,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gim;
+                return q.Eccentricity;
             }
 
             internal static readonly QualityBodyThirdSelector Instance = new QualityBodyThirdSelector();
@@ -101,7 +101,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgh;
+                return s.Eccentricity;
             }
 
             internal static readonly SettingsThirdOptionalSelector Instance = new SettingsThirdOptionalSelector();
@@ -115,7 +115,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gin;
+                return q.StarCount;
             }
 
             internal static readonly QualityBodyFourthSelector Instance = new QualityBodyFourthSelector();
@@ -129,7 +129,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgi;
+                return s.StarCount;
             }
 
             internal static readonly SettingsFourthOptionalSelector Instance = new SettingsFourthOptionalSelector();
@@ -143,7 +143,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gio;
+                return q.Snr;
             }
 
             internal static readonly QualityBodyFifthSelector Instance = new QualityBodyFifthSelector();
@@ -157,7 +157,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgj;
+                return s.Snr;
             }
 
             internal static readonly SettingsFifthOptionalSelector Instance = new SettingsFifthOptionalSelector();
@@ -171,7 +171,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gip;
+                return q.Background;
             }
 
             internal static readonly QualityBodySixthSelector Instance = new QualityBodySixthSelector();
@@ -185,7 +185,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgk;
+                return s.Background;
             }
 
             internal static readonly SettingsSixthOptionalSelector Instance = new SettingsSixthOptionalSelector();
@@ -199,7 +199,7 @@ public static partial class StackService
 
             public override double? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.giq;
+                return q.MinWeight;
             }
 
             internal static readonly QualityBodySeventhSelector Instance = new QualityBodySeventhSelector();
@@ -213,7 +213,7 @@ public static partial class StackService
 
             public override FSharpOption<double> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgl;
+                return s.MinWeight;
             }
 
             internal static readonly SettingsSeventhOptionalSelector Instance = new SettingsSeventhOptionalSelector();
@@ -233,7 +233,7 @@ public static partial class StackService
                 {
                     return null;
                 }
-                return l.Value.cgm;
+                return l.Value.Iters;
             }
 
             internal static readonly SettingsIntegerSelector Instance = new SettingsIntegerSelector();
@@ -268,7 +268,7 @@ public static partial class StackService
 
             public override bool? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.gis;
+                return q.ContributionValidation;
             }
 
             internal static readonly QualityBodyNullableBoolSelector Instance = new QualityBodyNullableBoolSelector();
@@ -282,7 +282,7 @@ public static partial class StackService
 
             public override FSharpOption<bool> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgn;
+                return s.ContributionValidation;
             }
 
             internal static readonly SettingsOptionalBoolSelector Instance = new SettingsOptionalBoolSelector();
@@ -296,7 +296,7 @@ public static partial class StackService
 
             public override bool? Invoke(ApiContracts.IntegrationQualityBody q)
             {
-                return q.git;
+                return q.BestContiguous;
             }
 
             internal static readonly QualityBodyAltBoolSelector Instance = new QualityBodyAltBoolSelector();
@@ -310,7 +310,7 @@ public static partial class StackService
 
             public override FSharpOption<bool> Invoke(StoredIntegrationQualitySettings s)
             {
-                return s.cgo;
+                return s.BestContiguous;
             }
 
             internal static readonly SettingsAltBoolSelector Instance = new SettingsAltBoolSelector();
@@ -458,11 +458,11 @@ public static partial class StackService
 
             public override Tuple<LocalSurface.Surface, LocalSurface.Surface> Invoke(AlignedSource s)
             {
-                var medianOpt = s.epi.bxc;
+                var medianOpt = s.Record.bxc;
                 // A frame with no stored median falls back to the reference's median, and the same
                 // holds for the MAD below, so a frame missing either level still yields a surface.
                 double median = medianOpt != null ? medianOpt.Value : refMedian;
-                var madOpt = s.epi.bxe;
+                var madOpt = s.Record.bxe;
                 double mad = madOpt != null ? madOpt.Value : refMad;
                 var stats = cellStats.Invoke(s);
                 double[] medians = stats.Item1;
@@ -667,7 +667,7 @@ public static partial class StackService
 
             public override CalibrationCompleteness Invoke(AlignedSource s)
             {
-                return s.epl;
+                return s.Completeness;
             }
 
             internal static readonly CalibrationCompletenessSelector Instance = new CalibrationCompletenessSelector();
@@ -681,7 +681,7 @@ public static partial class StackService
 
             public override bool Invoke(AlignedSource s)
             {
-                CalibrationCompleteness completeness = s.epl;
+                CalibrationCompleteness completeness = s.Completeness;
                 // Compared with F# structural equality against the FullyCalibrated case.
                 return completeness.Equals(CalibrationCompleteness.FullyCalibrated, LanguagePrimitives.GenericEqualityComparer);
             }
@@ -697,7 +697,7 @@ public static partial class StackService
 
             public override bool Invoke(AlignedSource s)
             {
-                CalibrationCompleteness completeness = s.epl;
+                CalibrationCompleteness completeness = s.Completeness;
                 // Compared with F# structural equality against the FlatMissing case.
                 return completeness.Equals(CalibrationCompleteness.FlatMissing, LanguagePrimitives.GenericEqualityComparer);
             }
@@ -710,6 +710,12 @@ public static partial class StackService
             internal AlignedSourcePredicate()
             {
             }
+
+            /// <summary> "Other" in the completeness composition: neither fully calibrated nor only missing a flat. </summary>
+            public override bool Invoke(AlignedSource s) =>
+                !FullyCalibratedPredicate.Instance.Invoke(s) && !FlatMissingPredicate.Instance.Invoke(s);
+
+            internal static readonly AlignedSourcePredicate Instance = new AlignedSourcePredicate();
         }
     }
 }

@@ -82,10 +82,10 @@ public sealed class RigLogbookRecord {
 public sealed class RigLogbookStore {
     /// The event dates of an equipment group, oldest first.
     public FSharpFunc<string, FSharpList<DateTime>> cuu { get; }
-    public FSharpFunc<string, FSharpList<RigLogbookRecord>> ListForGroup { get; }
+    public FSharpFunc<string, FSharpList<RigLogbookRecord>> ListByGroup { get; }
 
-    public RigLogbookStore(FSharpFunc<string, FSharpList<DateTime>> cuu, FSharpFunc<string, FSharpList<RigLogbookRecord>> listForGroup) {
-        this.cuu = cuu; ListForGroup = listForGroup;
+    public RigLogbookStore(FSharpFunc<string, FSharpList<DateTime>> cuu, FSharpFunc<string, FSharpList<RigLogbookRecord>> listByGroup) {
+        this.cuu = cuu; ListByGroup = listByGroup;
     }
 }
 

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Alignment.Helpers;
 using Microsoft.FSharp.Core;
 
 namespace FensaTor.Desktop
@@ -13,10 +12,12 @@ namespace FensaTor.Desktop
     public static class CalibrationSpecModule
     {
         /// <summary>
-        /// Each read returns ComparisonHelpers.DefaultCalibration directly; this module caches
-        /// nothing of its own.
+        /// No masters, no bias subtraction, no flat, no pedestal: frames pass through as read.
+        /// (ComparisonHelpers, whose DefaultCalibration was never set, belongs to another version.)
         /// </summary>
+        internal static readonly FensaTor.PreProcessing.CalibrationSpec DefaultCalibration = new FensaTor.PreProcessing.CalibrationSpec(null, null, null, false, false, 0.0, 0.0);
+
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Value)]
-        public static FensaTor.PreProcessing.CalibrationSpec raw { get => Catalogs.ComparisonHelpers.DefaultCalibration; }
+        public static FensaTor.PreProcessing.CalibrationSpec raw { get => DefaultCalibration; }
     }
 }

@@ -52,6 +52,6 @@ namespace FensaTor.Desktop
         internal static void writeRoots(FSharpList<LibraryRoot> roots) =>
             File.WriteAllText(Path.Combine(appDataDir(), ConfigFileName), JsonSerializer.Serialize(new LibraryConfig(roots), jsonOptions));
 
-        public static SourceConfig toSourceConfig(LibraryRoot lr) => new SourceConfig(lr.id, lr.location, lr.recursive);
+        public static SourceConfig toSourceConfig(LibraryRoot lr) => new SourceConfig(lr.id, lr.location, lr.recursive, lr.options);
     }
 }

@@ -33,7 +33,7 @@ public static partial class EquipmentStoreModule
         while (loopTail != null)
         {
             var g = loop.HeadOrDefault;
-            // When two groups share a cgs value, ignoring case, the later one in the list
+            // When two groups share a Id value, ignoring case, the later one in the list
             // overwrites the earlier. No error is raised for the duplicate.
             byId[g.Id] = g;
             loop     = loopTail;
@@ -81,18 +81,18 @@ public static partial class EquipmentStoreModule
     }
 
     /// <summary>
-    /// Returns the groups loaded and normalized from the collection, sorted by the pair (cgv, cgt).
+    /// Returns the groups loaded and normalized from the collection, sorted by the pair (cgv, Name).
     /// The unit argument exists only so this can be called like an F# function that takes no value.
     /// </summary>
     internal static FSharpList<StoredEquipmentGroup> SortedGroups(ILiteCollection<StoredEquipmentGroup> col, FSharpFunc<StoredEquipmentGroup, StoredEquipmentGroup> normalize, Unit unitVar0)
     {
-        // List.sortBy is stable, and the tuple key compares cgv first and cgt only on ties. For
+        // List.sortBy is stable, and the tuple key compares cgv first and Name only on ties. For
         // example, (1,"b") sorts before (2,"a"), and (1,"a") sorts before (1,"b").
         return ListModule.SortBy<StoredEquipmentGroup, Tuple<int, string>>(GroupSortKeyProjectorDb.Shared, LoadNormalizedGroups(col, normalize, null));
     }
 
     /// <summary>
-    /// The sort key for in-memory groups is (cgv, cgt). It must stay the same as
+    /// The sort key for in-memory groups is (cgv, Name). It must stay the same as
     /// GroupSortKeyProjectorDb so that both stores list groups in the same order.
     /// </summary>
     internal sealed class GroupSortKeyProjector : FSharpFunc<StoredEquipmentGroup, Tuple<int, string>>
@@ -103,7 +103,7 @@ public static partial class EquipmentStoreModule
 
         public override Tuple<int, string> Invoke(StoredEquipmentGroup g)
         {
-            // A new tuple is allocated for each element. cgt is the second part of the key, so it
+            // A new tuple is allocated for each element. Name is the second part of the key, so it
             // only breaks ties between equal cgv values.
             return new Tuple<int, string>(g.cgv, g.Name);
         }
@@ -115,7 +115,7 @@ public static partial class EquipmentStoreModule
     }
 
     /// <summary>
-    /// Projects only cgv, for ordering that does not break ties by cgt.
+    /// Projects only cgv, for ordering that does not break ties by Name.
     /// </summary>
     internal sealed class GroupOrderProjector : FSharpFunc<StoredEquipmentGroup, int>
     {
@@ -204,7 +204,7 @@ public static partial class EquipmentStoreModule
     }
 
     /// <summary>
-    /// Matches a group whose cgt equals the given name, ignoring case.
+    /// Matches a group whose Name equals the given name, ignoring case.
     /// </summary>
     internal sealed class GroupNameMatcher : FSharpFunc<StoredEquipmentGroup, bool>
     {
@@ -218,7 +218,7 @@ public static partial class EquipmentStoreModule
         public override bool Invoke(StoredEquipmentGroup g)
         {
             // Ordinal comparison that ignores case gives the same result on every culture setting.
-            // A null cgt on a stored group would throw here.
+            // A null Name on a stored group would throw here.
             return g.Name.Equals(name, StringComparison.OrdinalIgnoreCase);
         }
     }
@@ -549,8 +549,8 @@ public static partial class EquipmentStoreModule
 
         public override StoredEquipmentGroup Invoke(StoredEquipmentGroup g)
         {
-            // Rebuilds the record with chb set to the empty star settings and every other field
-            // copied. The same pattern repeats below for chc, che and chf.
+            // Rebuilds the record with Defaults set to the empty star settings and every other field
+            // copied. The same pattern repeats below for AlignmentSettings, IntegrationQualitySettings and StretchDefaults.
             var sp = ReferenceEquals(g.Defaults, null)
                 ? new StoredEquipmentGroup(g.Id, g.Name, g.Description, g.cgv, g.RuleOverrides, g.NativeRotationSource, g.NativeRotationNoApplyProcessingIds, g.NativeRotationOptInProcessingIds, g.Notes, StoredStarSettingsModule.empty, g.AlignmentSettings, g.AstrometryImageScaleOverride, g.IntegrationQualitySettings, g.StretchDefaults, g.kBias, g.kDark, g.plate_scale, g.WarnOnMissingDark, g.WarnOnMissingFlat, g.createdAt, g.updatedAt)
                 : g;
@@ -655,7 +655,7 @@ public static partial class EquipmentStoreModule
     }
 
     /// <summary>
-    /// Matches on cgs, ignoring case, in the same way as the in-memory dictionary's keys.
+    /// Matches on Id, ignoring case, in the same way as the in-memory dictionary's keys.
     /// GroupIdPredicate and its lettered variants apply the identical rule.
     /// </summary>
     internal sealed class GroupIdMatcher : FSharpFunc<StoredEquipmentGroup, bool>
@@ -717,7 +717,7 @@ public static partial class EquipmentStoreModule
     }
 
     /// <summary>
-    /// Database-side name matcher. It compares cgt ignoring case, like GroupNameMatcher.
+    /// Database-side name matcher. It compares Name ignoring case, like GroupNameMatcher.
     /// </summary>
     internal sealed class GroupNamePredicate : FSharpFunc<StoredEquipmentGroup, bool>
     {

@@ -102,7 +102,7 @@ namespace FensaTor.Desktop
         {
             try
             {
-                using var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                using Stream fs = StorageSource.openRead(path);
                 // The header is read in growing prefixes until its END card is found.
                 int want = 2880 * 4;
                 while (true)
@@ -143,7 +143,8 @@ namespace FensaTor.Desktop
             XisfHeader header;
             try
             {
-                header = XisfHeaderReader.Read(path);
+                using (Stream s = StorageSource.openRead(path))
+                    header = XisfHeaderReader.Read(s);
             }
             catch (Exception)
             {

@@ -59,7 +59,7 @@ namespace FensaTor.Desktop {
         cacheSafePath = null;
       }
 
-      // The ten fields cvw through cwf are copied unchanged from the record. Any other field the
+      // The ten fields Fwhm through BestContiguous are copied unchanged from the record. Any other field the
       // record carried, including its id and timestamp, is replaced.
       return new IntegrationQualityConfigRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, key.cvq, record.Fwhm, record.Hfr, record.Eccentricity, record.StarCount, record.Snr, record.Background, record.MinWeight, record.Iters, record.ContributionValidation, record.BestContiguous, DateTime.UtcNow);
     }

@@ -59,7 +59,7 @@ namespace FensaTor.Desktop {
         cacheSafePath = null;
       }
 
-      // Of the incoming record only cws is kept. The timestamp is replaced with the current UTC
+      // Of the incoming record only Recipe is kept. The timestamp is replaced with the current UTC
       // time on every call, so a stored value is never preserved.
       return new LastUsedIntegrationRecipeRecord(id, sequenceUnitId, objectUnitId, cacheSafePath, record.Recipe, DateTime.UtcNow);
     }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
+using Alignment.Helpers;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Core;
@@ -13,31 +15,45 @@ namespace FensaTor.Desktop
   {
     internal const string LogFileName = "fensator.log";
     internal const string TelemetryFileName = "telemetry.jsonl";
+    /// <summary>The Velopack update feed, a folder or URL; without it an update check fails.</summary>
+    internal const string UpdateFeedVariable = "FENSATOR_UPDATE_FEED";
 
     [STAThread]
     public static int Main(string[] args)
     {
       // Velopack must run first: install and update hooks may end the process here.
       VelopackApp.Build().Run();
+      var appVersion = typeof(Program).Assembly.GetName().Version?.ToString() ?? "";
 
       var appData = CatalogConfig.appDataDir();
       u.ac.Desktop.Program.LogStream = FSharpOption<FileStream>.Some(
         new FileStream(Path.Combine(appData, LogFileName), FileMode.Append, FileAccess.Write, FileShare.Read));
       var logFile = new LogFileProvider(u.ac.Desktop.Program.LogStream.Value);
-      using var loggerFactory = LoggerFactory.Create(b => { b.SetMinimumLevel(LogLevel.Warning); b.AddProvider(logFile); });
+      using var loggerFactory = LoggerFactory.Create(b => { ConfigureLogging(b); b.AddProvider(logFile); });
       var logger = loggerFactory.CreateLogger("FensaTor");
       Routes.telemetry = new TelemetrySink(Path.Combine(appData, TelemetryFileName));
       var perf = PerfConfig.load();
 
+      // The compute budget that catalogue scans, tiles and stacking share.
+      var governor = new ComputeGovernor(perf.ComputeConcurrency, perf.DecodeConcurrency, PerfConfig.resolveStackMemoryBudget(perf),
+        FuncConvert.FromAction<StackTileEvent>(TrackStackTile));
+      var scanDigests = new ScanDigestStore(Path.Combine(appData, ScanDigestStore.DbFileName));
+
+      // The catalogue's hooks, set before it starts scanning.
+      ArtifactComparers.CatalogDeltaHandler = FuncConvert.FromAction<CatalogDeltaDiagnostic>(TrackCatalogDelta);
+      ArtifactComparers.ClassificationErrorHandler = FuncConvert.FromAction<ClassificationErrorDiagnostic>(TrackClassificationError);
+      ArtifactComparers.ScanRunTelemetryHandler = FuncConvert.FromAction<ScanRunTelemetry>(TrackScanRun);
+      ArtifactComparers.ScanDigestHandler = FuncConvert.FromAction(RecordScanDigest(scanDigests));
+      ArtifactComparers.ProgressReporter = FuncConvert.FromAction(PruneScanDigests(scanDigests));
+      ArtifactComparers.CancellationRegistrar = FuncConvert.FromFunc(AcquireCatalogSlot(governor));
+
       var (catalog, equipment) = CatalogIndex.create(logger, CatalogConfig.load(), Path.Combine(appData, CatalogConfig.CacheFileName));
 
-      // Thumbnails and tile pyramids of every catalogued frame, built in the background within the compute budget.
-      var governor = new ComputeGovernor(perf.ComputeConcurrency, perf.DecodeConcurrency, PerfConfig.resolveStackMemoryBudget(perf),
-        FuncConvert.FromAction<StackTileEvent>(Routes.trackStackTile));
+      // Thumbnails and tile pyramids of every catalogued frame, built in the background.
       var tiles = TileServiceModule.create(logger, governor, catalog, Path.Combine(appData, "cache"),
         new TileServiceModule.StarSummaryConsumer(catalog), new TileServiceModule.StarParamsResolver(catalog, equipment),
-        FuncConvert.FromAction<BuildEvent>(Routes.trackBuildEvent), FuncConvert.FromAction<DetectionEvent>(Routes.trackDetection),
-        FuncConvert.FromAction<EvictionEvent>(Routes.trackEviction));
+        FuncConvert.FromAction<BuildEvent>(TrackBuildEvent), FuncConvert.FromAction<DetectionEvent>(TrackDetection),
+        FuncConvert.FromAction<EvictionEvent>(TrackEviction));
 
       // The stores, each in its own LiteDB file under the app-data folder.
       var prefs = PrefsStoreModule.createAt(Path.Combine(appData, PrefsStoreModule.DbFileName));
@@ -49,8 +65,19 @@ namespace FensaTor.Desktop
       var coarseAlignments = CoarseAlignmentStoreModule.createAt(Path.Combine(appData, CoarseAlignmentStoreModule.DbFileName));
       var rigLogbook = RigLogbookStoreModule.createAt(Path.Combine(appData, RigLogbookStoreModule.DbFileName));
       var alignmentConfig = AlignmentConfigStoreModule.createAt(Path.Combine(appData, AlignmentConfigStoreModule.DbFileName));
+      var lastUsedRecipes = LastUsedIntegrationRecipeStoreModule.createAt(Path.Combine(appData, LastUsedIntegrationRecipeStoreModule.DbFileName));
+      var integrationPresets = IntegrationPresetStoreModule.createAt(Path.Combine(appData, IntegrationPresetStoreModule.DbFileName));
       // Once per install: fill the shipped pixel-scale limits into groups that lack them.
       StarQualityDefaults.seed(equipment, prefs);
+
+      // What the program is doing: runs, scans, stack jobs and local catalogue changes.
+      var stacks = StackTypes.StackJobStoreModule.create();
+      // The stack worker runs queued stack jobs, one at a time, until the window closes.
+      var stopStacks = new System.Threading.CancellationTokenSource();
+      var stackWorker = StackTypes.StackJobStoreModule.runWorker(stacks, logger, stopStacks.Token);
+      var activity = ActivityRegistry.create(FuncConvert.FromFunc(ListAlignmentRuns(governor)), FuncConvert.FromFunc(ListFlatScanRuns(governor)),
+        FuncConvert.FromFunc(ListStackJobs(stacks)), FuncConvert.FromFunc(FindJobArtifact(catalog)), FuncConvert.FromFunc(EquipmentCategory(equipment)));
+      var unsubscribeActivity = catalog.Subscribe.Invoke(FuncConvert.FromAction(OnCatalogDelta(activity)));
 
       var builder = WebApplication.CreateBuilder(new WebApplicationOptions
       {
@@ -58,7 +85,7 @@ namespace FensaTor.Desktop
         ContentRootPath = AppContext.BaseDirectory,
       });
       builder.Logging.ClearProviders();
-      builder.Logging.SetMinimumLevel(LogLevel.Warning);
+      ConfigureLogging(builder.Logging);
       builder.Logging.AddProvider(logFile);
       var app = builder.Build();
       app.UseDefaultFiles();
@@ -66,20 +93,58 @@ namespace FensaTor.Desktop
 
       var url = Hosting.startOnFreePort(app);
 
-      var noUpdate = FuncConvert.FromAction(() => { });
+      // The bridge is made after the update callbacks that report through it, so they reach it late.
+      var bridgeRef = new FSharpRef<WebMessageBridge.Bridge>(null);
+      var pendingApply = new FSharpRef<FSharpOption<FSharpFunc<Unit, Unit>>>(null);
       var window = WindowGeometryModule.attach(prefs, new PhotinoWindow().SetTitle("FensaTor"));
-      var bridge = WebMessageBridge.attach(logger, window, catalog, noUpdate, noUpdate);
+      var bridge = bridgeRef.Value = WebMessageBridge.attach(logger, window, catalog,
+        FuncConvert.FromAction(RunPendingApply(pendingApply)), CheckUpdate(logger, appVersion, bridgeRef, pendingApply));
       window.Load(url);
       window.WaitForClose();
 
       bridge.Dispose.Invoke(null);
+      unsubscribeActivity.Invoke(null);
+      // A staged update is applied now; it restarts the program.
+      RunPendingApply(pendingApply)();
       app.StopAsync().GetAwaiter().GetResult();
+      stopStacks.Cancel();
       tiles.Dispose.Invoke(null);
       catalog.Dispose.Invoke(null);
+      scanDigests.Dispose();
       Routes.flushTelemetry();
       u.ac.Desktop.Program.LogStream.Value.Dispose();
       return 0;
     }
+
+    // Checks the feed and downloads what it offers, reporting progress to the page; the update is
+    // staged, and applied on applyUpdate or when the window closes. A failing check throws into the
+    // bridge, which logs it.
+    internal static FSharpFunc<Unit, Unit> CheckUpdate(ILogger logger, string appVersion,
+      FSharpRef<WebMessageBridge.Bridge> bridgeRef, FSharpRef<FSharpOption<FSharpFunc<Unit, Unit>>> pendingApply) =>
+      FuncConvert.FromAction(() =>
+      {
+        var feed = Environment.GetEnvironmentVariable(UpdateFeedVariable);
+        Routes.trackUpdateEvent("check", appVersion, feed ?? "", "");
+        var mgr = new UpdateManager(feed);
+        var update = mgr.CheckForUpdatesAsync().GetAwaiter().GetResult();
+        if (update == null) return;
+        var target = update.TargetFullRelease.Version.ToString();
+        // The download runs off the window's thread, which delivers the progress messages.
+        Task.Run(async () =>
+        {
+          try
+          {
+            await mgr.DownloadUpdatesAsync(update, ReportDownloadProgress(bridgeRef.Value));
+            Routes.trackUpdateEvent("downloaded", appVersion, target, "");
+            pendingApply.Value = FSharpOption<FSharpFunc<Unit, Unit>>.Some(
+              FuncConvert.FromAction(ApplyUpdate(appVersion, mgr, update, target)));
+          }
+          catch (Exception ex)
+          {
+            logger.LogWarning(ex, "Update download failed.");
+          }
+        });
+      });
 
     /// <summary>Writes log lines to the log file that Main opens.</summary>
     private sealed class LogFileProvider(FileStream stream) : ILoggerProvider

@@ -115,7 +115,7 @@ namespace FensaTor.Desktop
       {
         FSharpOption<StoredEquipmentGroup> group = equipment.TryFindGroup.Invoke(gid);
         // Null for an unknown group id, so callers must treat null as no category.
-        return group == null ? null : group.Value.Category;
+        return group == null ? null : group.Value.Name;
       };
 
     // Local additions and updates to the catalog count as user activity.

@@ -187,11 +187,13 @@ namespace FensaTor.Desktop
             public override bool Invoke(ArtifactRecord m) => isMaster(kind, m) && !m.bwu;
         }
 
+        /// <summary>The newest master of the kind sharing the match fields with the light (bias and dark
+        /// masters carry no equipment group, so the fields alone decide).</summary>
         private static FSharpOption<string> newestMatching(Catalog catalog, string kind, FSharpSet<string> fields, ArtifactRecord r)
         {
             ArtifactRecord best = null;
             foreach (ArtifactRecord m in mastersOf(catalog, kind))
-                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(m.bwv, r.bwv) && fieldsMatch(fields, r, m) && (best == null || m.bvb > best.bvb)) best = m;
+                if (fieldsMatch(fields, r, m) && (best == null || m.bvb > best.bvb)) best = m;
             return best != null ? FSharpOption<string>.Some(best.bux) : null;
         }
 
@@ -203,7 +205,7 @@ namespace FensaTor.Desktop
             FSharpSet<string> exact = darkFields.Remove("settemp");
             var candidates = new List<ApiContracts.DarkCandidateDto>();
             foreach (ArtifactRecord m in mastersOf(catalog, "Dark"))
-                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(m.bwv, r.bwv) && fieldsMatch(exact, r, m))
+                if (fieldsMatch(exact, r, m))
                     candidates.Add(new ApiContracts.DarkCandidateDto(m.bux, nVal(m.bwg ?? m.bvz)));
             FSharpList<ApiContracts.DarkCandidateDto> list = ListModule.OfSeq(candidates);
             FSharpOption<double> frameTemp = r.bwg ?? r.bvz;

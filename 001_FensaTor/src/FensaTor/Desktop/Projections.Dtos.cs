@@ -471,33 +471,25 @@ namespace FensaTor.Desktop
         public override int GetHashCode() => global::Alignment.Helpers.DtoComparers2.HashStarSettings(LanguagePrimitives.GenericEqualityComparer, this, null);
     }
 
+    /// <summary>Integration-quality weights (the comparers in FensaTor.Desktop.Serialization.cs read these properties).</summary>
     [Serializable]
     [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class IntegrationQualitySettingsDto : global::System.IEquatable<IntegrationQualitySettingsDto>
     {
-        internal global::System.Nullable<double> dis;
-        internal global::System.Nullable<double> dit;
-        internal global::System.Nullable<double> diu;
-        internal global::System.Nullable<double> div;
-        internal global::System.Nullable<double> diw;
-        internal global::System.Nullable<double> dix;
-        internal global::System.Nullable<double> diy;
-        internal global::System.Nullable<int> diz;
-        internal global::System.Nullable<bool> dja;
-        internal global::System.Nullable<bool> djb;
-        [CompilationMapping(SourceConstructFlags.Field, 0)] public global::System.Nullable<double> Fwhm => dis;
-        [CompilationMapping(SourceConstructFlags.Field, 1)] public global::System.Nullable<double> Hfr => dit;
-        [CompilationMapping(SourceConstructFlags.Field, 2)] public global::System.Nullable<double> Eccentricity => diu;
-        [CompilationMapping(SourceConstructFlags.Field, 3)] public global::System.Nullable<double> StarCount => div;
-        [CompilationMapping(SourceConstructFlags.Field, 4)] public global::System.Nullable<double> Snr => diw;
-        [CompilationMapping(SourceConstructFlags.Field, 5)] public global::System.Nullable<double> Background => dix;
-        [CompilationMapping(SourceConstructFlags.Field, 6)] public global::System.Nullable<double> MinWeight => diy;
-        [CompilationMapping(SourceConstructFlags.Field, 7)] public global::System.Nullable<int> Iters => diz;
-        [CompilationMapping(SourceConstructFlags.Field, 8)] public global::System.Nullable<bool> ContributionValidation => dja;
-        [CompilationMapping(SourceConstructFlags.Field, 9)] public global::System.Nullable<bool> BestContiguous => djb;
-        public IntegrationQualitySettingsDto(global::System.Nullable<double> dis, global::System.Nullable<double> dit, global::System.Nullable<double> diu, global::System.Nullable<double> div, global::System.Nullable<double> diw, global::System.Nullable<double> dix, global::System.Nullable<double> diy, global::System.Nullable<int> diz, global::System.Nullable<bool> dja, global::System.Nullable<bool> djb)
+        public double? Fwhm { get; }
+        public double? Hfr { get; }
+        public double? Eccentricity { get; }
+        public double? StarCount { get; }
+        public double? Snr { get; }
+        public double? Background { get; }
+        public double? MinWeight { get; }
+        public int? Iters { get; }
+        public bool? ContributionValidation { get; }
+        public bool? BestContiguous { get; }
+        public IntegrationQualitySettingsDto(double? Fwhm, double? Hfr, double? Eccentricity, double? StarCount, double? Snr, double? Background, double? MinWeight, int? Iters, bool? ContributionValidation, bool? BestContiguous)
         {
-            this.dis = dis; this.dit = dit; this.diu = diu; this.div = div; this.diw = diw; this.dix = dix; this.diy = diy; this.diz = diz; this.dja = dja; this.djb = djb;
+            this.Fwhm = Fwhm; this.Hfr = Hfr; this.Eccentricity = Eccentricity; this.StarCount = StarCount; this.Snr = Snr; this.Background = Background;
+            this.MinWeight = MinWeight; this.Iters = Iters; this.ContributionValidation = ContributionValidation; this.BestContiguous = BestContiguous;
         }
         public bool Equals(IntegrationQualitySettingsDto obj) => obj is not null && global::Alignment.Helpers.DtoComparers2.EqualIntegrationQualitySettingsDirect(this, obj, null);
         public override bool Equals(object obj) => obj is IntegrationQualitySettingsDto o && Equals(o);

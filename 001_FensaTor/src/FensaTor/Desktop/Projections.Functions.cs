@@ -173,7 +173,7 @@ namespace FensaTor.Desktop
             FSharpOption<StoredEquipmentGroup> group = key.Source != null ? equipment.TryFindGroup.Invoke(key.Source.Value) : null;
             bool warnFlat = group == null || group.Value.WarnOnMissingFlat == null || group.Value.WarnOnMissingFlat.Value;
             FSharpList<ApiContracts.RigLogbookEntryDto> rigEvents = key.Source != null
-                ? ListModule.Map(RigLogbookEntryMapper.Instance, rigLogbook.ListForGroup.Invoke(key.Source.Value))
+                ? ListModule.Map(RigLogbookEntryMapper.Instance, rigLogbook.ListByGroup.Invoke(key.Source.Value))
                 : FSharpList<ApiContracts.RigLogbookEntryDto>.Empty;
             string outputFolder = System.IO.Path.GetDirectoryName(cfg.LightTemplate.Replace("{Object}", key.Name));
             return FSharpOption<TargetDetailDto>.Some(new TargetDetailDto(

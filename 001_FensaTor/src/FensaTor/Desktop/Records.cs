@@ -15,7 +15,7 @@ namespace FensaTor.Desktop
 /// </summary>
 [Serializable]
 [CompilationMapping(SourceConstructFlags.RecordType)]
-public sealed class ArtifactRecord : IEquatable<ArtifactRecord>, IStructuralEquatable, IComparable, IStructuralComparable
+public sealed partial class ArtifactRecord : IEquatable<ArtifactRecord>, IStructuralEquatable
 {
     public string bux { get; }
     public string buy { get; }
@@ -117,26 +117,6 @@ public sealed class ArtifactRecord : IEquatable<ArtifactRecord>, IStructuralEqua
     public bool Equals(ArtifactRecord obj) => Equals(obj, LanguagePrimitives.GenericEqualityERComparer);
 
     public override bool Equals(object obj) => obj is ArtifactRecord r && Equals(r);
-
-    /// <summary>
-    /// Structural order in field order: bux, buy, buz and bva here, then bvb to bwk
-    /// (ArtifactComparers.2) and bwl to bxu (ArtifactComparers); the first difference decides.
-    /// </summary>
-    public int CompareTo(object obj, IComparer comp)
-    {
-        var o = (ArtifactRecord)obj;
-        int n = string.CompareOrdinal(bux, o.bux);
-        if (n != 0) return n;
-        n = string.CompareOrdinal(buy, o.buy);
-        if (n != 0) return n;
-        n = buz.CompareTo(o.buz);
-        if (n != 0) return n;
-        n = DateTime.Compare(bva, o.bva);
-        if (n < 0) return n;
-        return ArtifactComparers.CompareCaptureTimeAndPaths(comp, this, o, n, null);
-    }
-
-    public int CompareTo(object obj) => CompareTo(obj, LanguagePrimitives.GenericComparer);
 }
 
 /// <summary>
@@ -293,7 +273,7 @@ public sealed class TargetKey : IEquatable<TargetKey>
 /// </summary>
 [Serializable]
 [CompilationMapping(SourceConstructFlags.RecordType)]
-public sealed class TargetRecord : IEquatable<TargetRecord>
+public sealed partial class TargetRecord : IEquatable<TargetRecord>
 {
     internal string cva;
     internal string cvb;
@@ -319,6 +299,5 @@ public sealed class TargetRecord : IEquatable<TargetRecord>
 
     public bool Equals(TargetRecord obj) => obj is not null && cva == obj.cva && cvb == obj.cvb && cvc == obj.cvc && cvd == obj.cvd && cve == obj.cve && cvf == obj.cvf && cvg == obj.cvg;
     public override bool Equals(object obj) => obj is TargetRecord r && Equals(r);
-    public override int GetHashCode() => HashCode.Combine(cva, cvb, cvc, cvd, cve, cvf, cvg);
 }
 }

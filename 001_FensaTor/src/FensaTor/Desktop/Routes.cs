@@ -187,10 +187,10 @@ namespace FensaTor.Desktop
                     var groupId = Routes.qEquipmentGroup(ctx);
                     // An unknown group id gives None, the same as no group id, so group settings
                     // are skipped rather than reported as an error.
-                    FSharpOption<StoredEquipmentGroup> group = groupId != null ? equipment.tryFindGroup.Invoke(groupId.Value) : null;
+                    FSharpOption<StoredEquipmentGroup> group = groupId != null ? equipment.TryFindGroup.Invoke(groupId.Value) : null;
                     // Group settings are wrapped as Some even when the group's integrationQuality
                     // holds defaults; only a missing group yields None.
-                    FSharpOption<StoredIntegrationQualitySettings> groupSettings = group != null ? FSharpOption<StoredIntegrationQualitySettings>.Some(group.Value.integrationQuality) : null;
+                    FSharpOption<StoredIntegrationQualitySettings> groupSettings = group != null ? FSharpOption<StoredIntegrationQualitySettings>.Some(group.Value.IntegrationQualitySettings) : null;
                     // groupId is passed through even when no stored group matched it, so the
                     // stored config lookup still uses the id.
                     return HttpHelpers.writeJson<IntegrationQualityConfigDto>(ctx, StackService.AlignedIntegration.resolveQualityConfig(qualityConfig, groupId, obj, HttpHelpers.qStr(ctx, "filter"), groupSettings));
@@ -243,8 +243,8 @@ namespace FensaTor.Desktop
                     var groupId = Routes.qEquipmentGroup(ctx);
                     // Same group lookup as the quality handler; an unknown id drops the group's
                     // settings without failing the request.
-                    FSharpOption<StoredEquipmentGroup> group = groupId != null ? equipment.tryFindGroup.Invoke(groupId.Value) : null;
-                    FSharpOption<StoredIntegrationQualitySettings> groupSettings = group != null ? FSharpOption<StoredIntegrationQualitySettings>.Some(group.Value.integrationQuality) : null;
+                    FSharpOption<StoredEquipmentGroup> group = groupId != null ? equipment.TryFindGroup.Invoke(groupId.Value) : null;
+                    FSharpOption<StoredIntegrationQualitySettings> groupSettings = group != null ? FSharpOption<StoredIntegrationQualitySettings>.Some(group.Value.IntegrationQualitySettings) : null;
                     // Recipe resolution weighs the last used recipe, presets and the quality
                     // config together with the group's settings.
                     var result = StackService.AlignedIntegration.resolveIntegrationRecipe(lastUsedRecipes, integrationPresets, qualityConfig, groupId, obj, HttpHelpers.qStr(ctx, "filter"), groupSettings);
@@ -317,7 +317,7 @@ namespace FensaTor.Desktop
             /// </summary>
             public override string Invoke(StackService.AlignedSource s)
             {
-                return s.artifact.name;
+                return s.Record.buy;
             }
 
             internal static readonly AlignedSourceNameSelector Instance = new AlignedSourceNameSelector();
@@ -422,7 +422,7 @@ namespace FensaTor.Desktop
 
             public override string Invoke(ArtifactRecord m)
             {
-                return m.name;
+                return m.bux;
             }
 
             internal static readonly ArtifactBuxSelector Instance = new ArtifactBuxSelector();
@@ -508,7 +508,7 @@ namespace FensaTor.Desktop
             /// </summary>
             public override string Invoke(ArtifactRecord m)
             {
-                var value = m.outputPath;
+                var value = m.bxf;
                 return value != null ? value.Value : null;
             }
 

@@ -399,7 +399,7 @@ public static partial class Routes
     [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
     [CompilerGenerated]
     [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-    internal sealed class StackRunContext
+    internal sealed partial class StackRunContext
     {
         public Catalog catalog;
 

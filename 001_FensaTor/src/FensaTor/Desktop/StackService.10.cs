@@ -67,7 +67,7 @@ public static partial class StackService
         /// </summary>
         public override FSharpOption<DateTime> Invoke(AlignedSource s)
         {
-            FSharpOption<DateTime> observed = s.Record.DateObs;
+            FSharpOption<DateTime> observed = s.Record.bvm;
             if (observed == null)
             {
                 return null;
@@ -207,7 +207,7 @@ public static partial class StackService
     internal sealed class RecordDoubleSelector01 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector01() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Exposure;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvl;
         internal static readonly RecordDoubleSelector01 Instance = new RecordDoubleSelector01();
     }
 
@@ -217,175 +217,175 @@ public static partial class StackService
     internal sealed class RecordDateSelector01 : FSharpFunc<ArtifactRecord, FSharpOption<DateTime>>
     {
         internal RecordDateSelector01() { }
-        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.CreatedAt;
+        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.bvb;
         internal static readonly RecordDateSelector01 Instance = new RecordDateSelector01();
     }
 
     internal sealed class RecordStringSelector01 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector01() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.Filter;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvo;
         internal static readonly RecordStringSelector01 Instance = new RecordStringSelector01();
     }
 
     internal sealed class RecordStringSelector02 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector02() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.ObjectName;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvn;
         internal static readonly RecordStringSelector02 Instance = new RecordStringSelector02();
     }
 
     internal sealed class RecordDoubleSelector02 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector02() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Gain;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvw;
         internal static readonly RecordDoubleSelector02 Instance = new RecordDoubleSelector02();
     }
 
     internal sealed class RecordDoubleSelector03 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector03() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Offset;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvx;
         internal static readonly RecordDoubleSelector03 Instance = new RecordDoubleSelector03();
     }
 
     internal sealed class RecordDoubleSelector04 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector04() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.SensorTemp;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvz;
         internal static readonly RecordDoubleSelector04 Instance = new RecordDoubleSelector04();
     }
 
     internal sealed class RecordDoubleSelector05 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector05() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.FocalLength;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvv;
         internal static readonly RecordDoubleSelector05 Instance = new RecordDoubleSelector05();
     }
 
     internal sealed class RecordStringSelector03 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector03() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.CameraName;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvu;
         internal static readonly RecordStringSelector03 Instance = new RecordStringSelector03();
     }
 
     internal sealed class RecordStringSelector04 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector04() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.TelescopeName;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvt;
         internal static readonly RecordStringSelector04 Instance = new RecordStringSelector04();
     }
 
     internal sealed class RecordDoubleSelector06 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector06() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Ra;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvp;
         internal static readonly RecordDoubleSelector06 Instance = new RecordDoubleSelector06();
     }
 
     internal sealed class RecordDoubleSelector07 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector07() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Dec;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvq;
         internal static readonly RecordDoubleSelector07 Instance = new RecordDoubleSelector07();
     }
 
     internal sealed class RecordDoubleSelector08 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector08() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.PixelSize;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwd;
         internal static readonly RecordDoubleSelector08 Instance = new RecordDoubleSelector08();
     }
 
     internal sealed class RecordStringSelector05 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector05() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.FrameType;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvd;
         internal static readonly RecordStringSelector05 Instance = new RecordStringSelector05();
     }
 
     internal sealed class RecordDoubleSelector09 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector09() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Airmass;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwm;
         internal static readonly RecordDoubleSelector09 Instance = new RecordDoubleSelector09();
     }
 
     internal sealed class RecordIntSelector01 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
         internal RecordIntSelector01() { }
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.Width;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bvh;
         internal static readonly RecordIntSelector01 Instance = new RecordIntSelector01();
     }
 
     internal sealed class RecordIntSelector02 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
         internal RecordIntSelector02() { }
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.Height;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bvi;
         internal static readonly RecordIntSelector02 Instance = new RecordIntSelector02();
     }
 
     internal sealed class RecordStringSelector06 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector06() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.BayerPattern;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bwc;
         internal static readonly RecordStringSelector06 Instance = new RecordStringSelector06();
     }
 
     internal sealed class RecordDoubleSelector10 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector10() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Snr;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bxn;
         internal static readonly RecordDoubleSelector10 Instance = new RecordDoubleSelector10();
     }
 
     internal sealed class RecordDoubleSelector11 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector11() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Fwhm;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bxk;
         internal static readonly RecordDoubleSelector11 Instance = new RecordDoubleSelector11();
     }
 
     internal sealed class RecordStringSelector07 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
         internal RecordStringSelector07() { }
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.SiteName;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvg;
         internal static readonly RecordStringSelector07 Instance = new RecordStringSelector07();
     }
 
     internal sealed class RecordDoubleSelector12 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector12() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Eccentricity;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bxm;
         internal static readonly RecordDoubleSelector12 Instance = new RecordDoubleSelector12();
     }
 
     internal sealed class RecordIntSelector03 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
         internal RecordIntSelector03() { }
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.StarCount;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bxj;
         internal static readonly RecordIntSelector03 Instance = new RecordIntSelector03();
     }
 
     internal sealed class RecordIntSelector04 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
         internal RecordIntSelector04() { }
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.Binning;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bwa;
         internal static readonly RecordIntSelector04 Instance = new RecordIntSelector04();
     }
 
     internal sealed class RecordDoubleSelector13 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
         internal RecordDoubleSelector13() { }
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.Background;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bxb;
         internal static readonly RecordDoubleSelector13 Instance = new RecordDoubleSelector13();
     }
 
     internal sealed class RecordDateSelector02 : FSharpFunc<ArtifactRecord, FSharpOption<DateTime>>
     {
         internal RecordDateSelector02() { }
-        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.DateObs;
+        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.bvm;
         internal static readonly RecordDateSelector02 Instance = new RecordDateSelector02();
     }
 

@@ -15,7 +15,7 @@ public static partial class StackService
             global::u.ac.Desktop.StackService.SharedTransform;
 
         public static SampleFormat l4FormatOf(ArtifactRecord r) =>
-            (r.SampleFormat?.Value ?? "UInt16") switch
+            (r.bvk?.Value ?? "UInt16") switch
             {
                 "Float32" => SampleFormat.Float32,
                 "Float64" => SampleFormat.Float64,
@@ -32,7 +32,7 @@ public static partial class StackService
             (262144 + (numSources + 1) * ChunkSize * ChunkSize) * 8L * 5L / 4L;
 
         public static FensaTor.PreProcessing.Integration.NormalizationStats normalizationStats(ArtifactRecord r) =>
-            new(r.NormLocation, r.NormScale);
+            new(r.bxc, r.bxe);
 
         public static Tuple<MetricWeights, double, int, bool, bool> resolveQuality(
             IntegrationQualityBody reqQuality,

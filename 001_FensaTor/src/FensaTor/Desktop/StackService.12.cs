@@ -52,15 +52,15 @@ namespace FensaTor.Desktop
             public static Quality.SourceStats sourceStats(ArtifactRecord r)
             {
                 return new Quality.SourceStats(
-                    r.rStarCount,
-                    r.rMean,
-                    r.rStdDev,
-                    r.rDefocusRms,
-                    r.rFwhmX,
-                    r.rMedian,
-                    r.rMad,
-                    r.rIsolatedDefocus,
-                    r.rIsolatedFwhmX);
+                    r.bxk,
+                    r.bxl,
+                    r.bxm,
+                    r.bxj,
+                    r.bxn,
+                    r.bxc,
+                    r.bxe,
+                    r.bxo,
+                    r.bxp);
             }
 
             /// Per-source star-coverage surface for quality-weighted combination,
@@ -81,7 +81,7 @@ namespace FensaTor.Desktop
                         return LocalSurface.constant(1d);
                     }
                     FSharpOption<Tuple<Stars.DetectedStar[], int, int>> sidecar =
-                        AlignmentEval.loadStarsFromSidecar(tiles, source.Record.rId);
+                        AlignmentEval.loadStarsFromSidecar(tiles, source.Record.bux);
                     // A sidecar that is missing, or that has no stars, falls back to a constant 1
                     // surface, so that source gets neutral weight.
                     if (sidecar != null && sidecar.Value.Item1.Length > 0)
@@ -143,7 +143,7 @@ namespace FensaTor.Desktop
                 Tuple<int, int> dims = Decode.l1Dimensions(refW, refH);
                 int gw = dims.Item1;
                 int gh = dims.Item2;
-                FSharpOption<double[]> raw = readL1Frame(tiles, gw * gh, s.Record.rId);
+                FSharpOption<double[]> raw = readL1Frame(tiles, gw * gh, s.Record.bux);
                 if (raw == null)
                 {
                     // The 48 zero entries match the 8 by 6 cell grid, so callers never have to
@@ -151,17 +151,17 @@ namespace FensaTor.Desktop
                     return new Tuple<double[], double[], int[]>(new double[48], new double[48], new int[48]);
                 }
                 double[] f0 = raw.Value;
-                FSharpOption<double[]> mdark = masterL1.Invoke(s.Calibration.DarkId);
-                FSharpOption<double[]> mflat = masterL1.Invoke(s.Calibration.FlatId);
-                FSharpOption<double[]> mdbias = masterL1.Invoke(s.Calibration.BiasId);
+                FSharpOption<double[]> mdark = masterL1.Invoke(s.Spec.DarkId);
+                FSharpOption<double[]> mflat = masterL1.Invoke(s.Spec.FlatId);
+                FSharpOption<double[]> mdbias = masterL1.Invoke(s.Spec.BiasId);
                 // Calibrates f0 in place with masters read at the reference's L1 dimensions, so
                 // every master must share the gw * gh layout. An absent master id passes None
                 // through to the calibration step.
                 Calibration.composeCalibratedInPlace(
-                    s.Calibration.BiasScale, mdbias, mdark, s.Calibration.DarkScale, mflat, s.Calibration.FlatScale, 0d, f0, gw * gh);
+                    s.Spec.BiasScale, mdbias, mdark, s.Spec.DarkScale, mflat, s.Spec.FlatScale, 0d, f0, gw * gh);
                 // Stars are loaded through the supplied loader, which caches per frame id when it
                 // comes from sidecarStarsFor.
-                return LocalSurface.l1CellStats(8, 6, gw, gh, starsFor.Invoke(s.Record.rId), f0);
+                return LocalSurface.l1CellStats(8, 6, gw, gh, starsFor.Invoke(s.Record.bux), f0);
             }
 
             /// Per-source bgSurf and noiseSurf plus the reference background and noise
@@ -183,9 +183,9 @@ namespace FensaTor.Desktop
                     // Uses the source's median when present and the reference median otherwise.
                     // This keeps the off path on the same level as the reference.
                     LocalSurface.Surface[] dbgSurfaces = Array.ConvertAll(sources, s =>
-                        LocalSurface.constant(s.Record.rMedian != null ? s.Record.rMedian.Value : refMedian));
+                        LocalSurface.constant(s.Record.bxc != null ? s.Record.bxc.Value : refMedian));
                     LocalSurface.Surface[] dnoiseSurfaces = Array.ConvertAll(sources, s =>
-                        LocalSurface.constant(s.Record.rMad != null ? s.Record.rMad.Value : refMad));
+                        LocalSurface.constant(s.Record.bxe != null ? s.Record.bxe.Value : refMad));
                     return new Tuple<LocalSurface.Surface[], LocalSurface.Surface[], LocalSurface.Surface, LocalSurface.Surface>(
                         dbgSurfaces, dnoiseSurfaces, LocalSurface.constant(refMedian), LocalSurface.constant(refMad));
                 }
@@ -208,8 +208,11 @@ namespace FensaTor.Desktop
                 var key = new TargetKey(equipmentGroupId, request.ObjectName);
                 // A blank ReferenceId falls back to the target's stored reference. An id that
                 // cannot be found in the catalog makes the whole set None.
-                FSharpOption<string> referenceId = string.IsNullOrWhiteSpace(request.ReferenceId)
+                FSharpOption<ArtifactRecord> resolvedReference = string.IsNullOrWhiteSpace(request.ReferenceId)
                     ? Projections.resolveTargetReference(targets, catalog, key)
+                    : null;
+                FSharpOption<string> referenceId = string.IsNullOrWhiteSpace(request.ReferenceId)
+                    ? (resolvedReference == null ? null : FSharpOption<string>.Some(resolvedReference.Value.bux))
                     : FSharpOption<string>.Some(request.ReferenceId);
                 FSharpOption<ArtifactRecord> reference = referenceId == null
                     ? null
@@ -219,12 +222,12 @@ namespace FensaTor.Desktop
                     return null;
                 }
                 ArtifactRecord refRecord = reference.Value;
-                FSharpOption<string> filter = string.IsNullOrEmpty(request.Filter)
+                FSharpOption<string> filter = string.IsNullOrEmpty(request.FilterName)
                     ? null
-                    : FSharpOption<string>.Some(request.Filter);
+                    : FSharpOption<string>.Some(request.FilterName);
                 // This label is used only for grouping in the filter. Sources without an equipment
                 // group share the "<unassigned>" label.
-                string groupLabel = key.EquipmentGroupId == null ? "<unassigned>" : key.EquipmentGroupId.Value;
+                string groupLabel = key.Source == null ? "<unassigned>" : key.Source.Value;
                 FSharpList<AlignedSource> aligned = ListModule.Map<ArtifactRecord, AlignedSource>(
                     new AlignedSourceFactory(catalog, sessionCalibration, rigLogbook, flatNightOf, alignments, refRecord),
                     ListModule.Filter<ArtifactRecord>(
@@ -234,9 +237,9 @@ namespace FensaTor.Desktop
                 // requested filter means the reference must also have no filter, and the
                 // comparison is ordinal and case-sensitive.
                 bool includeReference = filter == null
-                    ? refRecord.rFilter == null
-                    : refRecord.rFilter != null && string.Equals(refRecord.rFilter.Value, filter.Value);
-                CalibrationSpec spec = Projections.frameCalibrationSpecOf(catalog, sessionCalibration.TryGet.Invoke(refRecord.rId));
+                    ? refRecord.bvo == null
+                    : refRecord.bvo != null && string.Equals(refRecord.bvo.Value, filter.Value);
+                CalibrationSpec spec = Projections.frameCalibrationSpecOf(catalog, sessionCalibration.TryGet.Invoke(refRecord.bux));
                 var referenceSource = new AlignedSource(
                     refRecord,
                     identityTransform,
@@ -419,7 +422,7 @@ namespace FensaTor.Desktop
                 {
                     // A source without a stored MAD falls back to refMad, so its scale comes out
                     // as 1.
-                    double mad = s.Record.rMad != null ? s.Record.rMad.Value : refMad;
+                    double mad = s.Record.bxe != null ? s.Record.bxe.Value : refMad;
                     // Brings each source's noise onto the reference scale. A source MAD of 4 with
                     // refMad 8 gives a scale of 2. A zero or negative MAD on either side leaves
                     // the source unscaled rather than dividing by zero.

@@ -313,7 +313,7 @@ namespace FensaTor.Desktop
             else
             {
                 ArtifactRecord artifactRecord = found.Value;
-                FSharpOption<int> tileSizeOpt = artifactRecord.TileSize;
+                FSharpOption<int> tileSizeOpt = artifactRecord.bwy;
                 int tileSize = (tileSizeOpt != null) ? tileSizeOpt.Value : CatalogTileSize;
                 int columns = (refW + tileSize - 1) / tileSize;
                 int rows = (refH + tileSize - 1) / tileSize;
@@ -456,20 +456,20 @@ namespace FensaTor.Desktop
                         for (int j = 0; j <= numSources - 1; j++)
                         {
                             ArtifactRecord artifactRecord = sourceRecords[j];
-                            FSharpOption<int> tileSizeOpt = artifactRecord.TileSize;
+                            FSharpOption<int> tileSizeOpt = artifactRecord.bwy;
                             int tileSize = (tileSizeOpt != null) ? tileSizeOpt.Value : CatalogTileSize;
-                            FSharpOption<string> formatOpt = artifactRecord.SampleFormat;
+                            FSharpOption<string> formatOpt = artifactRecord.bvk;
                             SampleFormat destFormat = StackService.sampleFormatOf((formatOpt != null) ? formatOpt.Value : "UInt16");
-                            StackService.gatherRegionFromCache(cacheDir, artifactRecord.Id, tileSize, destFormat, refW, refH, chunkX0, chunkY0, chunkX1, chunkY1, sourceBuffers[j]);
+                            StackService.gatherRegionFromCache(cacheDir, artifactRecord.bux, tileSize, destFormat, refW, refH, chunkX0, chunkY0, chunkX1, chunkY1, sourceBuffers[j]);
                         }
                         if (biasRecord != null)
                         {
                             ArtifactRecord artifactRecord = biasRecord.Value;
-                            FSharpOption<int> tileSizeOpt = artifactRecord.TileSize;
+                            FSharpOption<int> tileSizeOpt = artifactRecord.bwy;
                             int tileSize = (tileSizeOpt != null) ? tileSizeOpt.Value : CatalogTileSize;
-                            FSharpOption<string> formatOpt = artifactRecord.SampleFormat;
+                            FSharpOption<string> formatOpt = artifactRecord.bvk;
                             SampleFormat destFormat = StackService.sampleFormatOf((formatOpt != null) ? formatOpt.Value : "UInt16");
-                            StackService.gatherRegionFromCache(cacheDir, artifactRecord.Id, tileSize, destFormat, refW, refH, chunkX0, chunkY0, chunkX1, chunkY1, biasBuffer);
+                            StackService.gatherRegionFromCache(cacheDir, artifactRecord.bux, tileSize, destFormat, refW, refH, chunkX0, chunkY0, chunkX1, chunkY1, biasBuffer);
                         }
                         long gatherEnd = Stopwatch.GetTimestamp();
                         gatherTicks = gatherTicks + (gatherEnd - gatherStart);
@@ -479,15 +479,15 @@ namespace FensaTor.Desktop
                         for (int j = 0; j <= numSources - 1; j++)
                         {
                             ArtifactRecord artifactRecord = sourceRecords[j];
-                            FSharpOption<string> formatOpt = artifactRecord.SampleFormat;
+                            FSharpOption<string> formatOpt = artifactRecord.bvk;
                             SampleFormat destFormat = StackService.sampleFormatOf((formatOpt != null) ? formatOpt.Value : "UInt16");
                             if (hasBias)
                             {
                                 Calibration.subtractBiasInPlace(destFormat, biasBuffer, sourceBuffers[j], chunkN);
                             }
-                            FSharpOption<double> medianOpt = artifactRecord.Median;
+                            FSharpOption<double> medianOpt = artifactRecord.bxc;
                             double median = (medianOpt != null) ? medianOpt.Value : refMedian;
-                            FSharpOption<double> madOpt = artifactRecord.Mad;
+                            FSharpOption<double> madOpt = artifactRecord.bxe;
                             double mad = (madOpt != null) ? madOpt.Value : 0.0;
                             Integration.normalizeInPlace(refMedian, refMad, median, mad, request.Normalization, sourceBuffers[j], chunkN);
                         }
@@ -630,7 +630,7 @@ namespace FensaTor.Desktop
         }
 
         /// <summary>
-        /// Orders lexicographically by Record, then Transform, then Calibration, then Completeness.
+        /// Orders lexicographically by Record, then Transform, then Spec, then Completeness.
         /// The first field that differs decides.
         /// </summary>
         internal static int CompareAlignedSources(StackService.AlignedSource _this, StackService.AlignedSource obj, Unit unitVar)
@@ -658,7 +658,7 @@ namespace FensaTor.Desktop
                 }
                 else
                 {
-                    int calibrationOrder = LanguagePrimitives.GenericComparer.Compare(_this.Calibration, obj.Calibration);
+                    int calibrationOrder = LanguagePrimitives.GenericComparer.Compare(_this.Spec, obj.Spec);
                     if (calibrationOrder < 0)
                     {
                         result = calibrationOrder;
@@ -704,7 +704,7 @@ namespace FensaTor.Desktop
                     }
                     else
                     {
-                        int calibrationOrder = _this.Calibration.CompareTo((object)objTemp.Calibration, comp);
+                        int calibrationOrder = _this.Spec.CompareTo((object)objTemp.Spec, comp);
                         if (calibrationOrder < 0)
                         {
                             result = calibrationOrder;
@@ -765,7 +765,7 @@ namespace FensaTor.Desktop
         /// </summary>
         internal static int CompareSingleTileResults(StackService.SingleTileResult _this, StackService.SingleTileResult obj, Unit unitVar)
         {
-            int firstOrder = LanguagePrimitives.GenericComparer.Compare(_this.SortKey, obj.SortKey);
+            int firstOrder = LanguagePrimitives.GenericComparer.Compare(_this.RefMedian, obj.RefMedian);
             int result;
             if (firstOrder < 0)
             {
@@ -777,7 +777,7 @@ namespace FensaTor.Desktop
             }
             else
             {
-                int secondOrder = LanguagePrimitives.GenericComparer.Compare(_this.TieBreakKey, obj.TieBreakKey);
+                int secondOrder = LanguagePrimitives.GenericComparer.Compare(_this.RefMad, obj.RefMad);
                 if (secondOrder < 0)
                 {
                     result = secondOrder;

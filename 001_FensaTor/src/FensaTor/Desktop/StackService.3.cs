@@ -20,46 +20,46 @@ public static partial class StackService
     internal static int ComputeHashCode(IEqualityComparer comp, SingleTileResult @this, Unit unitVar)
     {
         int hash = 0;
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Normalization));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.NoiseEstimate));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.MeanWeight));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Sources));
-        hash = Combine(hash, HashLong(@this.CacheMisses));
-        hash = Combine(hash, HashLong(@this.CacheHits));
-        hash = Combine(hash, HashLong(@this.BytesWritten));
-        hash = Combine(hash, HashLong(@this.BytesRead));
-        hash = Combine(hash, @this.Cancelled ? 1 : 0);
-        hash = Combine(hash, @this.FromCache ? 1 : 0);
-        hash = Combine(hash, HashLong(@this.PeakBytes));
-        hash = Combine(hash, @this.ThreadCount);
-        hash = Combine(hash, HashLong(@this.PixelCount));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.FramePixelCounts));
-        hash = Combine(hash, @this.RegionHeight);
-        hash = Combine(hash, @this.RegionWidth);
-        hash = Combine(hash, @this.RegionY);
-        hash = Combine(hash, @this.RegionX);
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RejectionFraction));
-        hash = Combine(hash, @this.IterationCount);
-        hash = Combine(hash, @this.FrameCount);
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.FrameHighRejects));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.FrameLowRejects));
-        hash = Combine(hash, HashLong(@this.TotalTicks));
-        hash = Combine(hash, HashLong(@this.WaitTicks));
-        hash = Combine(hash, HashLong(@this.WriteTicks));
-        hash = Combine(hash, HashLong(@this.CombineTicks));
-        hash = Combine(hash, HashLong(@this.RejectTicks));
-        hash = Combine(hash, HashLong(@this.NormalizeTicks));
-        hash = Combine(hash, HashLong(@this.AlignTicks));
-        hash = Combine(hash, HashLong(@this.LoadTicks));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Denoise));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.NormField));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RefMad));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RefMedian));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.NormRefMembers));
+        hash = Combine(hash, HashLong(@this.MasterCacheBytes));
+        hash = Combine(hash, HashLong(@this.MasterCacheEvictions));
+        hash = Combine(hash, HashLong(@this.MasterCacheMisses));
+        hash = Combine(hash, HashLong(@this.MasterCacheHits));
+        hash = Combine(hash, @this.LocalizedWeighting ? 1 : 0);
+        hash = Combine(hash, @this.LocalizedNormalization ? 1 : 0);
+        hash = Combine(hash, HashLong(@this.PerTileEstimateBytes));
+        hash = Combine(hash, @this.TilesTotal);
+        hash = Combine(hash, HashLong(@this.RejectCapHits));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RejectIterBins));
+        hash = Combine(hash, @this.RepairStatOnlyCold);
+        hash = Combine(hash, @this.RepairStatOnlyHot);
+        hash = Combine(hash, @this.RepairGuidedCold);
+        hash = Combine(hash, @this.RepairGuidedHot);
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RepairMs));
+        hash = Combine(hash, @this.RepairedCold);
+        hash = Combine(hash, @this.RepairedHot);
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RepairMapCold));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.RepairMapHot));
+        hash = Combine(hash, HashLong(@this.WarpMs));
+        hash = Combine(hash, HashLong(@this.NormalizeMs));
+        hash = Combine(hash, HashLong(@this.CalibrateMs));
+        hash = Combine(hash, HashLong(@this.ReadMasterMs));
+        hash = Combine(hash, HashLong(@this.ReadLightMs));
+        hash = Combine(hash, HashLong(@this.RejectMs));
+        hash = Combine(hash, HashLong(@this.CombineMs));
+        hash = Combine(hash, HashLong(@this.GatherMs));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.DenoiseResolved));
         // A null Method hashes as 0 rather than throwing.
-        hash = Combine(hash, @this.Method == null ? 0 : @this.Method.GetHashCode());
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.HighRejectCounts));
-        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.LowRejectCounts));
+        hash = Combine(hash, @this.CohortFingerprint == null ? 0 : @this.CohortFingerprint.GetHashCode());
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Survived));
+        hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Coverage));
         hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Pixels));
-        hash = Combine(hash, @this.TileLength);
-        hash = Combine(hash, @this.TileY);
-        hash = Combine(hash, @this.TileX);
+        hash = Combine(hash, @this.NumSources);
+        hash = Combine(hash, @this.Height);
+        hash = Combine(hash, @this.Width);
         return hash;
 
         // Shifts and adds wrap on overflow in unchecked int arithmetic, which is the intended
@@ -76,15 +76,15 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsStatsGroupA(SingleTileResult @this, SingleTileResult obj, IEqualityComparer comp, Unit unitVar)
     {
-        return @this.Cancelled == obj.Cancelled
-            && @this.BytesRead == obj.BytesRead
-            && @this.BytesWritten == obj.BytesWritten
-            && @this.CacheHits == obj.CacheHits
-            && @this.CacheMisses == obj.CacheMisses
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Sources, obj.Sources)
-            && @this.MeanWeight == obj.MeanWeight
-            && @this.NoiseEstimate == obj.NoiseEstimate
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Normalization, obj.Normalization);
+        return @this.LocalizedWeighting == obj.LocalizedWeighting
+            && @this.MasterCacheHits == obj.MasterCacheHits
+            && @this.MasterCacheMisses == obj.MasterCacheMisses
+            && @this.MasterCacheEvictions == obj.MasterCacheEvictions
+            && @this.MasterCacheBytes == obj.MasterCacheBytes
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.NormRefMembers, obj.NormRefMembers)
+            && @this.RefMedian == obj.RefMedian
+            && @this.RefMad == obj.RefMad
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.NormField, obj.NormField);
     }
 
     /// <summary>
@@ -93,29 +93,29 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsStatsGroupB(SingleTileResult @this, SingleTileResult obj, IEqualityComparer comp, Unit unitVar)
     {
-        return @this.RegionX == obj.RegionX
-            && @this.RegionY == obj.RegionY
-            && @this.RegionWidth == obj.RegionWidth
-            && @this.RegionHeight == obj.RegionHeight
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.FramePixelCounts, obj.FramePixelCounts)
-            && @this.PixelCount == obj.PixelCount
-            && @this.ThreadCount == obj.ThreadCount
-            && @this.PeakBytes == obj.PeakBytes
-            && @this.FromCache == obj.FromCache
+        return @this.RepairGuidedHot == obj.RepairGuidedHot
+            && @this.RepairGuidedCold == obj.RepairGuidedCold
+            && @this.RepairStatOnlyHot == obj.RepairStatOnlyHot
+            && @this.RepairStatOnlyCold == obj.RepairStatOnlyCold
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.RejectIterBins, obj.RejectIterBins)
+            && @this.RejectCapHits == obj.RejectCapHits
+            && @this.TilesTotal == obj.TilesTotal
+            && @this.PerTileEstimateBytes == obj.PerTileEstimateBytes
+            && @this.LocalizedNormalization == obj.LocalizedNormalization
             && EqualsStatsGroupA(@this, obj, comp, null);
     }
 
     internal static bool EqualsGeometryGroup(SingleTileResult @this, SingleTileResult obj, IEqualityComparer comp, Unit unitVar)
     {
-        return @this.CombineTicks == obj.CombineTicks
-            && @this.WriteTicks == obj.WriteTicks
-            && @this.WaitTicks == obj.WaitTicks
-            && @this.TotalTicks == obj.TotalTicks
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.FrameLowRejects, obj.FrameLowRejects)
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.FrameHighRejects, obj.FrameHighRejects)
-            && @this.FrameCount == obj.FrameCount
-            && @this.IterationCount == obj.IterationCount
-            && @this.RejectionFraction == obj.RejectionFraction
+        return @this.ReadMasterMs == obj.ReadMasterMs
+            && @this.CalibrateMs == obj.CalibrateMs
+            && @this.NormalizeMs == obj.NormalizeMs
+            && @this.WarpMs == obj.WarpMs
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.RepairMapHot, obj.RepairMapHot)
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.RepairMapCold, obj.RepairMapCold)
+            && @this.RepairedHot == obj.RepairedHot
+            && @this.RepairedCold == obj.RepairedCold
+            && @this.RepairMs == obj.RepairMs
             && EqualsStatsGroupB(@this, obj, comp, null);
     }
 
@@ -125,52 +125,52 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsPathGroup(SingleTileResult @this, SingleTileResult obj, IEqualityComparer comp, Unit unitVar)
     {
-        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.LowRejectCounts, obj.LowRejectCounts)
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.HighRejectCounts, obj.HighRejectCounts)
-            && string.Equals(@this.Method, obj.Method)
-            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Denoise, obj.Denoise)
-            && @this.LoadTicks == obj.LoadTicks
-            && @this.AlignTicks == obj.AlignTicks
-            && @this.NormalizeTicks == obj.NormalizeTicks
-            && @this.RejectTicks == obj.RejectTicks
+        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Coverage, obj.Coverage)
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Survived, obj.Survived)
+            && string.Equals(@this.CohortFingerprint, obj.CohortFingerprint)
+            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.DenoiseResolved, obj.DenoiseResolved)
+            && @this.GatherMs == obj.GatherMs
+            && @this.CombineMs == obj.CombineMs
+            && @this.RejectMs == obj.RejectMs
+            && @this.ReadLightMs == obj.ReadLightMs
             && EqualsGeometryGroup(@this, obj, comp, null);
     }
 
     internal static bool EqualsScalarGroupB(SingleTileResult @this, SingleTileResult obj, Unit unitVar)
     {
-        return @this.BytesWritten == obj.BytesWritten
-            && @this.CacheHits == obj.CacheHits
-            && @this.CacheMisses == obj.CacheMisses
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Sources, obj.Sources)
-            && NaNAwareEquals(@this.MeanWeight, obj.MeanWeight)
-            && NaNAwareEquals(@this.NoiseEstimate, obj.NoiseEstimate)
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Normalization, obj.Normalization);
+        return @this.MasterCacheMisses == obj.MasterCacheMisses
+            && @this.MasterCacheEvictions == obj.MasterCacheEvictions
+            && @this.MasterCacheBytes == obj.MasterCacheBytes
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.NormRefMembers, obj.NormRefMembers)
+            && NaNAwareEquals(@this.RefMedian, obj.RefMedian)
+            && NaNAwareEquals(@this.RefMad, obj.RefMad)
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.NormField, obj.NormField);
     }
 
     internal static bool EqualsValueGroupC(SingleTileResult @this, SingleTileResult obj, Unit unitVar)
     {
-        return @this.RegionWidth == obj.RegionWidth
-            && @this.RegionHeight == obj.RegionHeight
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.FramePixelCounts, obj.FramePixelCounts)
-            && @this.PixelCount == obj.PixelCount
-            && @this.ThreadCount == obj.ThreadCount
-            && @this.PeakBytes == obj.PeakBytes
-            && @this.FromCache == obj.FromCache
-            && @this.Cancelled == obj.Cancelled
-            && @this.BytesRead == obj.BytesRead
+        return @this.RepairStatOnlyHot == obj.RepairStatOnlyHot
+            && @this.RepairStatOnlyCold == obj.RepairStatOnlyCold
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.RejectIterBins, obj.RejectIterBins)
+            && @this.RejectCapHits == obj.RejectCapHits
+            && @this.TilesTotal == obj.TilesTotal
+            && @this.PerTileEstimateBytes == obj.PerTileEstimateBytes
+            && @this.LocalizedNormalization == obj.LocalizedNormalization
+            && @this.LocalizedWeighting == obj.LocalizedWeighting
+            && @this.MasterCacheHits == obj.MasterCacheHits
             && EqualsScalarGroupB(@this, obj, null);
     }
 
     internal static bool EqualsOffsetGroup(SingleTileResult @this, SingleTileResult obj, Unit unitVar)
     {
-        return @this.TotalTicks == obj.TotalTicks
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.FrameLowRejects, obj.FrameLowRejects)
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.FrameHighRejects, obj.FrameHighRejects)
-            && @this.FrameCount == obj.FrameCount
-            && @this.IterationCount == obj.IterationCount
-            && NaNAwareEquals(@this.RejectionFraction, obj.RejectionFraction)
-            && @this.RegionX == obj.RegionX
-            && @this.RegionY == obj.RegionY
+        return @this.WarpMs == obj.WarpMs
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.RepairMapHot, obj.RepairMapHot)
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.RepairMapCold, obj.RepairMapCold)
+            && @this.RepairedHot == obj.RepairedHot
+            && @this.RepairedCold == obj.RepairedCold
+            && NaNAwareEquals(@this.RepairMs, obj.RepairMs)
+            && @this.RepairGuidedHot == obj.RepairGuidedHot
+            && @this.RepairGuidedCold == obj.RepairGuidedCold
             && EqualsValueGroupC(@this, obj, null);
     }
 
@@ -180,15 +180,15 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsHeaderGroup(SingleTileResult @this, SingleTileResult obj, Unit unitVar)
     {
-        return string.Equals(@this.Method, obj.Method)
-            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Denoise, obj.Denoise)
-            && @this.LoadTicks == obj.LoadTicks
-            && @this.AlignTicks == obj.AlignTicks
-            && @this.NormalizeTicks == obj.NormalizeTicks
-            && @this.RejectTicks == obj.RejectTicks
-            && @this.CombineTicks == obj.CombineTicks
-            && @this.WriteTicks == obj.WriteTicks
-            && @this.WaitTicks == obj.WaitTicks
+        return string.Equals(@this.CohortFingerprint, obj.CohortFingerprint)
+            && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.DenoiseResolved, obj.DenoiseResolved)
+            && @this.GatherMs == obj.GatherMs
+            && @this.CombineMs == obj.CombineMs
+            && @this.RejectMs == obj.RejectMs
+            && @this.ReadLightMs == obj.ReadLightMs
+            && @this.ReadMasterMs == obj.ReadMasterMs
+            && @this.CalibrateMs == obj.CalibrateMs
+            && @this.NormalizeMs == obj.NormalizeMs
             && EqualsOffsetGroup(@this, obj, null);
     }
 
@@ -239,7 +239,7 @@ public static partial class StackService
         {
             return null;
         }
-        FSharpOption<int> tileSize = found.Value.TileSize;
+        FSharpOption<int> tileSize = found.Value.bwy;
         int size = tileSize == null ? CatalogTileSize : tileSize.Value;
         return FSharpOption<Tuple<string, int>>.Some(new Tuple<string, int>(artifactId, size));
     }
@@ -276,11 +276,11 @@ public static partial class StackService
     {
         if (pinnedIds.Count > 0)
         {
-            tiles.Unpin.Invoke(SeqModule.ToList(pinnedIds));
+            tiles.UnpinTiles.Invoke(SeqModule.ToList(pinnedIds));
         }
         if (reservedBytes.contents > 0L)
         {
-            tiles.ReleaseReservation.Invoke(reservedBytes.contents);
+            tiles.ReleaseReservedBytes.Invoke(reservedBytes.contents);
             // Zeroing after the release keeps a second call from releasing the same bytes twice.
             reservedBytes.contents = 0L;
         }
@@ -317,7 +317,7 @@ public static partial class StackService
         {
             return false;
         }
-        FSharpOption<int> tileSizeOption = record.Value.TileSize;
+        FSharpOption<int> tileSizeOption = record.Value.bwy;
         int tileSize = tileSizeOption == null ? CatalogTileSize : tileSizeOption.Value;
         // Ceiling division counts partial edge tiles. For example, 6000 px with 512 px tiles gives
         // (6000 + 511) / 512 = 12.
@@ -334,7 +334,7 @@ public static partial class StackService
     {
         if (IsArtifactCached(catalog, cacheDir, refW, refH, id))
         {
-            long cachedBytes = tiles.CachedBytes.Invoke(id);
+            long cachedBytes = tiles.GetCachedBytes.Invoke(id);
             if (cachedBytes > 0L)
             {
                 return cachedBytes;
@@ -360,7 +360,7 @@ public static partial class StackService
         {
             return null;
         }
-        FSharpOption<int> tileSize = found.Value.TileSize;
+        FSharpOption<int> tileSize = found.Value.bwy;
         int size = tileSize == null ? CatalogTileSize : tileSize.Value;
         return FSharpOption<Tuple<string, int>>.Some(new Tuple<string, int>(artifactId, size));
     }

@@ -86,7 +86,7 @@ namespace FensaTor.Desktop
                     return 1;
                 }
                 else
-                    return CompareTileIndices(this, obj, null);
+                    return CompareSingleTileResults(this, obj, null);
             }
 
             public int CompareTo(object obj) => CompareTo((SingleTileResult)obj);
@@ -107,7 +107,7 @@ namespace FensaTor.Desktop
                     return 1;
                 }
                 else
-                    return CompareTileIndicesWithComparer(comp, this, objTyped, null);
+                    return CompareSingleTileResults(this, objTyped, null);
             }
 
             public int GetHashCode(IEqualityComparer comp)
@@ -506,7 +506,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.StringA;
+            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.ObjectName;
 
             internal static readonly MetaStringSelectorA Instance = new MetaStringSelectorA();
         }
@@ -518,7 +518,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.StringB;
+            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.Filter;
 
             internal static readonly MetaStringSelectorB Instance = new MetaStringSelectorB();
         }
@@ -530,7 +530,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleA;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.ExposureTime;
 
             internal static readonly MetaDoubleSelectorA Instance = new MetaDoubleSelectorA();
         }
@@ -542,7 +542,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleB;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.Ra;
 
             internal static readonly MetaDoubleSelectorB Instance = new MetaDoubleSelectorB();
         }
@@ -556,7 +556,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<double> Invoke(SourceMetaLike s)
             {
-                FSharpOption<int> value = s.IntA;
+                FSharpOption<int> value = s.XBinning;
                 // A missing integer field stays None and is not turned into zero, so absent
                 // metadata stays distinguishable from a real zero.
                 if (value == null)
@@ -579,7 +579,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<double> Invoke(SourceMetaLike s)
             {
-                FSharpOption<int> value = s.IntB;
+                FSharpOption<int> value = s.YBinning;
                 // Same rule as OptionIntToDoubleA: None passes through and Some is widened
                 // exactly.
                 if (value == null)
@@ -599,7 +599,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.StringC;
+            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.Telescope;
 
             internal static readonly MetaStringSelectorC Instance = new MetaStringSelectorC();
         }
@@ -611,7 +611,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleC;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.Dec;
 
             internal static readonly MetaDoubleSelectorC Instance = new MetaDoubleSelectorC();
         }
@@ -623,7 +623,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleD;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.FocalLength;
 
             internal static readonly MetaDoubleSelectorD Instance = new MetaDoubleSelectorD();
         }
@@ -635,7 +635,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.StringD;
+            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.Instrument;
 
             internal static readonly MetaStringSelectorD Instance = new MetaStringSelectorD();
         }
@@ -647,7 +647,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleE;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.Gain;
 
             internal static readonly MetaDoubleSelectorE Instance = new MetaDoubleSelectorE();
         }
@@ -659,7 +659,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleF;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.Offset;
 
             internal static readonly MetaDoubleSelectorF Instance = new MetaDoubleSelectorF();
         }
@@ -671,7 +671,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.StringE;
+            public override FSharpOption<string> Invoke(SourceMetaLike s) => s.ReadoutMode;
 
             internal static readonly MetaStringSelectorE Instance = new MetaStringSelectorE();
         }
@@ -683,7 +683,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleG;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.SensorTemp;
 
             internal static readonly MetaDoubleSelectorG Instance = new MetaDoubleSelectorG();
         }
@@ -695,7 +695,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleH;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.XPixelSize;
 
             internal static readonly MetaDoubleSelectorH Instance = new MetaDoubleSelectorH();
         }
@@ -709,7 +709,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<double> Invoke(SourceMetaLike s)
             {
-                FSharpOption<int> value = s.IntC;
+                FSharpOption<int> value = s.UsbLimit;
                 // Same rule as OptionIntToDoubleA: None passes through and Some is widened
                 // exactly.
                 if (value == null)
@@ -729,7 +729,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleI;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.YPixelSize;
 
             internal static readonly MetaDoubleSelectorI Instance = new MetaDoubleSelectorI();
         }
@@ -741,7 +741,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.DoubleJ;
+            public override FSharpOption<double> Invoke(SourceMetaLike s) => s.SetTemp;
 
             internal static readonly MetaDoubleSelectorJ Instance = new MetaDoubleSelectorJ();
         }

@@ -127,7 +127,7 @@ namespace FensaTor.Desktop
       }
       public override FSharpOption<DateTime> Invoke(StackService.SourceMetaLike s)
       {
-        return s.eom;
+        return s.DateObs;
       }
       /// <summary>
       /// Stateless, so one shared instance serves every caller.
@@ -146,12 +146,12 @@ namespace FensaTor.Desktop
         // With no end time the result is None, whatever the offset. Otherwise the offset in
         // seconds is added: 22:00:00 with an offset of 300 gives 22:05:00. With no offset the end
         // time is returned unchanged.
-        FSharpOption<DateTime> fsOption = s.eom;
+        FSharpOption<DateTime> fsOption = s.DateObs;
         if (fsOption == null)
           return null;
         FSharpOption<DateTime> fsOption1 = fsOption;
         DateTime utc = fsOption1.Value;
-        FSharpOption<double> fsOption2 = s.eol;
+        FSharpOption<double> fsOption2 = s.ExposureTime;
         DateTime dateTime;
         if (fsOption2 == null)
         {
@@ -177,7 +177,7 @@ namespace FensaTor.Desktop
       }
       public override FSharpOption<double> Invoke(StackService.SourceMetaLike s)
       {
-        return s.eol;
+        return s.ExposureTime;
       }
       internal static readonly StackService.OffsetSecondsSelector Instance = new StackService.OffsetSecondsSelector();
     }
@@ -190,7 +190,7 @@ namespace FensaTor.Desktop
       }
       public override FSharpOption<DateTime> Invoke(StackService.SourceMetaLike s)
       {
-        return s.eph;
+        return s.SessionDate;
       }
       internal static readonly StackService.EpochTimeSelector Instance = new StackService.EpochTimeSelector();
     }
@@ -217,7 +217,7 @@ namespace FensaTor.Desktop
         string first = "EFSRC";
         string second = "EFSRCID";
         string description = "source frame";
-        FSharpOption<string> fsOption = s.eok;
+        FSharpOption<string> fsOption = s.OriginalFileName;
         FSharpOption<string> fsOption1;
         if (fsOption == null)
         {
@@ -233,7 +233,7 @@ namespace FensaTor.Desktop
         }
         // Keywords for one source are appended in a fixed order: the master keywords first, then
         // weight, then completeness.
-        StackService.AddMasterKeywords(keywords, first, second, description, fsOption1, s.eoj);
+        StackService.AddMasterKeywords(keywords, first, second, description, fsOption1, s.ArtifactId);
         // If the weight or completeness array is shorter than the source list, that keyword is
         // skipped for the remaining sources instead of throwing.
         if (i < this.sourceWeights.Length)

@@ -2,8 +2,8 @@ using System;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using FensaTor.PreProcessing;
-using FensaTor.PreProcessing.Stars;
-using FensaTor.PreProcessing.Integration;
+using static FensaTor.PreProcessing.Stars;
+using static FensaTor.PreProcessing.Integration;
 
 namespace FensaTor.Desktop;
 
@@ -90,189 +90,189 @@ public static partial class StackService
     /// </summary>
     internal sealed class ArtifactDoubleSelector1 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.exposure;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvl;
 
         internal static readonly ArtifactDoubleSelector1 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector2 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.exposure;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvl;
 
         internal static readonly ArtifactDoubleSelector2 Instance = new();
     }
 
     internal sealed class ArtifactDateSelector1 : FSharpFunc<ArtifactRecord, FSharpOption<DateTime>>
     {
-        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.dateObs;
+        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.bvm;
 
         internal static readonly ArtifactDateSelector1 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector1 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.filter;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvo;
 
         internal static readonly ArtifactTextSelector1 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector2 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.objectName;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvn;
 
         internal static readonly ArtifactTextSelector2 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector3 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.ra;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvp;
 
         internal static readonly ArtifactDoubleSelector3 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector4 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.dec;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvq;
 
         internal static readonly ArtifactDoubleSelector4 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector5 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.ccdTemp;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvz;
 
         internal static readonly ArtifactDoubleSelector5 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector6 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.setTemp;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwg;
 
         internal static readonly ArtifactDoubleSelector6 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector3 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.instrument;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvu;
 
         internal static readonly ArtifactTextSelector3 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector4 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.telescope;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvt;
 
         internal static readonly ArtifactTextSelector4 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector7 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.focalLength;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvv;
 
         internal static readonly ArtifactDoubleSelector7 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector8 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.pixelSizeX;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwd;
 
         internal static readonly ArtifactDoubleSelector8 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector9 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.pixelSizeY;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwe;
 
         internal static readonly ArtifactDoubleSelector9 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector5 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bayerPattern;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bwc;
 
         internal static readonly ArtifactTextSelector5 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector10 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.airmass;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwm;
 
         internal static readonly ArtifactDoubleSelector10 Instance = new();
     }
 
     internal sealed class ArtifactIntSelector1 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.gain;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bvw == null ? null : FSharpOption<int>.Some((int)r.bvw.Value);
 
         internal static readonly ArtifactIntSelector1 Instance = new();
     }
 
     internal sealed class ArtifactIntSelector2 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.offset;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bvx == null ? null : FSharpOption<int>.Some((int)r.bvx.Value);
 
         internal static readonly ArtifactIntSelector2 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector6 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.imageType;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvd;
 
         internal static readonly ArtifactTextSelector6 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector11 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.siteLatitude;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvr;
 
         internal static readonly ArtifactDoubleSelector11 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector12 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.siteLongitude;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bvs;
 
         internal static readonly ArtifactDoubleSelector12 Instance = new();
     }
 
     internal sealed class ArtifactTextSelector7 : FSharpFunc<ArtifactRecord, FSharpOption<string>>
     {
-        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.readoutMode;
+        public override FSharpOption<string> Invoke(ArtifactRecord r) => r.bvy;
 
         internal static readonly ArtifactTextSelector7 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector13 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.siteElevation;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => null; // ArtifactRecord holds no site elevation
 
         internal static readonly ArtifactDoubleSelector13 Instance = new();
     }
 
     internal sealed class ArtifactIntSelector3 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.binX;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bwa;
 
         internal static readonly ArtifactIntSelector3 Instance = new();
     }
 
     internal sealed class ArtifactIntSelector4 : FSharpFunc<ArtifactRecord, FSharpOption<int>>
     {
-        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.binY;
+        public override FSharpOption<int> Invoke(ArtifactRecord r) => r.bwb;
 
         internal static readonly ArtifactIntSelector4 Instance = new();
     }
 
     internal sealed class ArtifactDoubleSelector14 : FSharpFunc<ArtifactRecord, FSharpOption<double>>
     {
-        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.rotation;
+        public override FSharpOption<double> Invoke(ArtifactRecord r) => r.bwl;
 
         internal static readonly ArtifactDoubleSelector14 Instance = new();
     }
 
     internal sealed class ArtifactDateSelector2 : FSharpFunc<ArtifactRecord, FSharpOption<DateTime>>
     {
-        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.importedAt;
+        public override FSharpOption<DateTime> Invoke(ArtifactRecord r) => r.bvb;
 
         internal static readonly ArtifactDateSelector2 Instance = new();
     }
@@ -336,7 +336,7 @@ public static partial class StackService
     /// </summary>
     internal sealed class MasterHealthFormatter : FSharpFunc<CalibrationMasterHealthDto, string>
     {
-        public override string Invoke(CalibrationMasterHealthDto h) => $"{h.kind} {h.id} ({h.health})";
+        public override string Invoke(CalibrationMasterHealthDto h) => $"{h.Slot} {h.Id} ({h.Status})";
 
         internal static readonly MasterHealthFormatter Instance = new();
     }
@@ -347,14 +347,14 @@ public static partial class StackService
     /// </summary>
     internal sealed class NormalizationStatsFactory : FSharpFunc<ArtifactRecord, NormalizationStats>
     {
-        public override NormalizationStats Invoke(ArtifactRecord r) => new NormalizationStats(r.median, r.mad);
+        public override NormalizationStats Invoke(ArtifactRecord r) => new NormalizationStats(r.bxc, r.bxe);
 
         internal static readonly NormalizationStatsFactory Instance = new();
     }
 
     internal sealed class AlignedSourceIdSelector : FSharpFunc<AlignedSource, string>
     {
-        public override string Invoke(AlignedSource s) => s.artifact.id;
+        public override string Invoke(AlignedSource s) => s.Record.bux;
 
         internal static readonly AlignedSourceIdSelector Instance = new();
     }
@@ -405,7 +405,7 @@ public static partial class StackService
         /// The static string.Equals compares ordinally and does not throw on null. A null id on one
         /// side gives false, and null on both sides gives true.
         /// </summary>
-        public override bool Invoke(ArtifactRecord m) => string.Equals(m.id, mid);
+        public override bool Invoke(ArtifactRecord m) => string.Equals(m.bux, mid);
     }
 
     /// <summary>

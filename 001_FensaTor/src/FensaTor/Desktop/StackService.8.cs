@@ -57,7 +57,7 @@ namespace FensaTor.Desktop
             /// </summary>
             public override global::System.Tuple<global::FensaTor.PreProcessing.LocalSurface.Surface[], global::FensaTor.PreProcessing.LocalSurface.Surface[], global::FensaTor.PreProcessing.LocalSurface.Surface[], global::FensaTor.PreProcessing.LocalSurface.Surface, global::FensaTor.PreProcessing.LocalSurface.Surface> Invoke(global::Microsoft.FSharp.Core.Unit unitVar0)
             {
-                LocalSurface.Surface[] item = global::FensaTor.Desktop.StackService.AlignedIntegration.qualitySurfacesFor(tiles, qualityMetricWeights, localizedWeighting, sources);
+                LocalSurface.Surface[] item = global::FensaTor.Desktop.StackService.AlignedIntegration.qualitySurfacesFor(tiles, qualityMetricWeights, localizedWeighting, this.sources);
 
                 bool normForSrc = localizedNormalization;
 
@@ -103,13 +103,13 @@ namespace FensaTor.Desktop
             /// </summary>
             public override ArtifactSummary<string, string, double, double> Invoke(ArtifactRecord r)
             {
-                string id = r.id;
+                string id = r.bux;
 
-                string fileName = global::System.IO.Path.GetFileName(r.path);
+                string fileName = global::System.IO.Path.GetFileName(r.buy);
 
                 double item;
 
-                FSharpOption<double> medianLightLevel = r.qualityMedianLightLevel;
+                FSharpOption<double> medianLightLevel = r.bxc;
 
                 double qualF;
 
@@ -128,7 +128,7 @@ namespace FensaTor.Desktop
 
                 string item3 = fileName;
 
-                FSharpOption<double> sigmaLightLevel = r.qualitySigmaLightLevel;
+                FSharpOption<double> sigmaLightLevel = r.bxe;
 
                 double qualG;
 
@@ -157,7 +157,7 @@ namespace FensaTor.Desktop
 
             public override global::FensaTor.PreProcessing.Integration.NormalizationStats Invoke(ArtifactRecord r)
             {
-                return new global::FensaTor.PreProcessing.Integration.NormalizationStats(r.qualityMedianLightLevel, r.qualitySigmaLightLevel);
+                return new global::FensaTor.PreProcessing.Integration.NormalizationStats(r.bxc, r.bxe);
             }
 
             internal static readonly NormalizationStatsMapper Instance = new NormalizationStatsMapper();
@@ -311,7 +311,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<double> Invoke(global::FensaTor.Desktop.StackService.AlignedSource s)
             {
-                return s.artifact.qualityWeight;
+                return s.Record.bxn;
             }
 
             internal static readonly AlignedSourceWeightSelector Instance = new AlignedSourceWeightSelector();
@@ -328,7 +328,7 @@ namespace FensaTor.Desktop
             public override FSharpOption<string> Invoke(global::FensaTor.Desktop.StackService.AlignedSource s)
             {
                 // Despite the name, this selector returns the bias master id as the label.
-                return s.calibration.BiasId;
+                return s.Spec.BiasId;
             }
 
             internal static readonly AlignedSourceLabelSelector Instance = new AlignedSourceLabelSelector();
@@ -347,7 +347,7 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord m)
             {
-                return string.Equals(m.id, artifactId2);
+                return string.Equals(m.bux, artifactId2);
             }
         }
 
@@ -404,7 +404,7 @@ namespace FensaTor.Desktop
         [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
         internal sealed class TileIntegrationContext
         {
-            public global::ApiContracts.LocalIntegrateRequest request;
+            public ApiContracts.LocalIntegrateRequest request;
 
             public CancellationToken ct;
 
@@ -514,7 +514,7 @@ namespace FensaTor.Desktop
 
             public int[] statOnlyColdPart;
 
-            public TileIntegrationContext(global::ApiContracts.LocalIntegrateRequest request, CancellationToken ct, global::FensaTor.Desktop.StackService.AlignedSource[] sources, int refW, int refH, bool localizedWeighting, bool localizedNormalization, FSharpRef<double> refMedian, FSharpRef<double> refMad, double[] sourceWeights, double resolvedPedestal, ArtifactRecord[] masterRecords, FSharpOption<global::FensaTor.PreProcessing.PixelRepair.RepairParams> repairParams, global::FensaTor.PreProcessing.Interpolation.InterpolationMethod interpMethod, int margin, global::FensaTor.PreProcessing.SpatialMatch.SimilarityTransform[] inverses, global::FensaTor.PreProcessing.SampleFormat[] srcFmts, int[] srcTs, string cacheDir, FSharpOption<global::FensaTor.Desktop.StackService.DarkCandidateTileCache> darkCandCache, global::FensaTor.PreProcessing.LocalSurface.Surface[] srcBgMedianSurf, global::FensaTor.PreProcessing.LocalSurface.Surface[] qualitySurfaces, int originX, int originY, int outW, int[] repairMapHotAcc, int[] repairMapColdAcc, double[][] warped, double[] localWeights, string denoiseMode, bool masterDenoise, int denoiseLevels, double denoiseHotK, double resolvedGain, double resolvedReadNoise, FSharpRef<int> cropTopRef, int cropBottom, FSharpRef<int> cropLeftRef, int cropRight, int cropWidth, int cropHeight, int cropPixelCount, ConcurrentDictionary<ValueTuple<string, int, int, int, int>, double[]> masterCache, long[] readLightPart, long[] readMasterPart, long[] calibratePart, long[] normalizePart, long[] warpPart, long[] repairPart, int[] repairedHotPart, int[] repairedColdPart, int[] guidedHotPart, int[] guidedColdPart, int[] statOnlyHotPart, int[] statOnlyColdPart)
+            public TileIntegrationContext(ApiContracts.LocalIntegrateRequest request, CancellationToken ct, global::FensaTor.Desktop.StackService.AlignedSource[] sources, int refW, int refH, bool localizedWeighting, bool localizedNormalization, FSharpRef<double> refMedian, FSharpRef<double> refMad, double[] sourceWeights, double resolvedPedestal, ArtifactRecord[] masterRecords, FSharpOption<global::FensaTor.PreProcessing.PixelRepair.RepairParams> repairParams, global::FensaTor.PreProcessing.Interpolation.InterpolationMethod interpMethod, int margin, global::FensaTor.PreProcessing.SpatialMatch.SimilarityTransform[] inverses, global::FensaTor.PreProcessing.SampleFormat[] srcFmts, int[] srcTs, string cacheDir, FSharpOption<global::FensaTor.Desktop.StackService.DarkCandidateTileCache> darkCandCache, global::FensaTor.PreProcessing.LocalSurface.Surface[] srcBgMedianSurf, global::FensaTor.PreProcessing.LocalSurface.Surface[] qualitySurfaces, int originX, int originY, int outW, int[] repairMapHotAcc, int[] repairMapColdAcc, double[][] warped, double[] localWeights, string denoiseMode, bool masterDenoise, int denoiseLevels, double denoiseHotK, double resolvedGain, double resolvedReadNoise, FSharpRef<int> cropTopRef, int cropBottom, FSharpRef<int> cropLeftRef, int cropRight, int cropWidth, int cropHeight, int cropPixelCount, ConcurrentDictionary<ValueTuple<string, int, int, int, int>, double[]> masterCache, long[] readLightPart, long[] readMasterPart, long[] calibratePart, long[] normalizePart, long[] warpPart, long[] repairPart, int[] repairedHotPart, int[] repairedColdPart, int[] guidedHotPart, int[] guidedColdPart, int[] statOnlyHotPart, int[] statOnlyColdPart)
             {
                 this.request = request;
                 this.ct = ct;
@@ -654,15 +654,15 @@ namespace FensaTor.Desktop
 
                 double[] region = ArrayModule.ZeroCreate<double>(regW * regH);
 
-                labSourceTileCache.GatherRegion(cacheDir, source.artifact.id, srcTs[i], srcFmts[i], refW, refH, sx0, sy0, sx0 + regW, sy0 + regH, region);
+                labSourceTileCache.GatherRegion(cacheDir, source.Record.bux, srcTs[i], srcFmts[i], refW, refH, sx0, sy0, sx0 + regW, sy0 + regH, region);
 
                 long t1 = Stopwatch.GetTimestamp();
 
-                FSharpOption<double[]> biasMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.calibration.BiasId), sx0, sy0, regW, regH);
+                FSharpOption<double[]> biasMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.Spec.BiasId), sx0, sy0, regW, regH);
 
-                FSharpOption<double[]> darkMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.calibration.DarkId), sx0, sy0, regW, regH);
+                FSharpOption<double[]> darkMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.Spec.DarkId), sx0, sy0, regW, regH);
 
-                FSharpOption<double[]> flatMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.calibration.FlatId), sx0, sy0, regW, regH);
+                FSharpOption<double[]> flatMasterOrNone = GetOrLoadConcurrentTile(refW, refH, cacheDir, masterCache, FindArtifactTileSizeById(masterRecords, source.Spec.FlatId), sx0, sy0, regW, regH);
 
                 FSharpOption<double[]> biasMasterUsed = null;
 
@@ -711,7 +711,7 @@ namespace FensaTor.Desktop
 
                 // Calibration works on the raw light region in place, before repair, denoise and
                 // normalization, which all expect calibrated values.
-                global::FensaTor.PreProcessing.Calibration.composeCalibratedInPlace(source.calibration.BiasScale, biasMasterUsed, darkMasterUsed, source.calibration.DarkScale, flatMasterOrNone, source.calibration.FlatScale, 0.0, region, regW * regH);
+                global::FensaTor.PreProcessing.Calibration.composeCalibratedInPlace(source.Spec.BiasScale, biasMasterUsed, darkMasterUsed, source.Spec.DarkScale, flatMasterOrNone, source.Spec.FlatScale, 0.0, region, regW * regH);
 
                 long t3 = Stopwatch.GetTimestamp();
 
@@ -722,7 +722,7 @@ namespace FensaTor.Desktop
                 if (repairParams != null)
                 {
                     PixelRepair.RepairParams value2 = repairParams.Value;
-                    FSharpOption<Tuple<string, int>> darkCandInfos = FindArtifactTileSizeById(masterRecords, source.calibration.DarkId);
+                    FSharpOption<Tuple<string, int>> darkCandInfos = FindArtifactTileSizeById(masterRecords, source.Spec.DarkId);
 
                     FSharpOption<byte[]> candBuf;
 
@@ -746,7 +746,7 @@ namespace FensaTor.Desktop
 
                     // The frame's background level gives the repair its centre value; a missing
                     // level is treated as 0.
-                    FSharpOption<double> flatCenter = source.artifact.qualityBackgroundLevel;
+                    FSharpOption<double> flatCenter = source.Record.bxb;
 
                     double frameCenter;
 
@@ -896,7 +896,7 @@ namespace FensaTor.Desktop
 
                 if (localizedNormalization)
                 {
-                    FSharpOption<double> tileWideSigma = source.artifact.qualitySigmaLightLevel;
+                    FSharpOption<double> tileWideSigma = source.Record.bxe;
 
                     double gl;
 
@@ -931,7 +931,7 @@ namespace FensaTor.Desktop
                 }
                 else
                 {
-                    FSharpOption<double> tileWideMedian2 = source.artifact.qualityMedianLightLevel;
+                    FSharpOption<double> tileWideMedian2 = source.Record.bxc;
 
                     double num4;
 
@@ -946,7 +946,7 @@ namespace FensaTor.Desktop
 
                     double num5;
 
-                    FSharpOption<double> tileWideSigma3 = source.artifact.qualitySigmaLightLevel;
+                    FSharpOption<double> tileWideSigma3 = source.Record.bxe;
 
                     if (tileWideSigma3 != null)
                     {
@@ -959,11 +959,11 @@ namespace FensaTor.Desktop
 
                     // A frame without a stored median or sigma falls back to the reference median
                     // and a zero sigma before global normalization.
-                    Integration.normalizeInPlace(refMedian.contents, refMad.contents, num4, num5, request.normalizationMode, region, regW * regH);
+                    Integration.normalizeInPlace(refMedian.contents, refMad.contents, num4, num5, request.GridStrategy, region, regW * regH);
 
                     // Pedestal is added back only for frames that were calibrated with masters,
                     // after normalization so it is not scaled away.
-                    if (source.calibration.HasMasters && resolvedPedestal != 0.0)
+                    if (source.Spec.HasMasters && resolvedPedestal != 0.0)
                     {
                         int j = 0;
                         if (regW * regH - 1 >= j)
@@ -1007,7 +1007,7 @@ namespace FensaTor.Desktop
         [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
         internal sealed partial class ChunkIntegrationState
         {
-            public global::ApiContracts.LocalIntegrateRequest request;
+            public ApiContracts.LocalIntegrateRequest request;
 
             public int numSources;
 

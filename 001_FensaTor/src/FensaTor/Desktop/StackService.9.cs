@@ -50,7 +50,7 @@ namespace FensaTor.Desktop
                         var ta = o.Value;
                         f = FSharpOption<Integration.RejectionTally>.Some(ta[pi]);
                     }
-                    partRej[pi] = Integration.combineWarpedChunkWeightedMapInto(warped, localWeights, numSources, SourceCount, wSum, wCov, request.gwt, rejParamsOpt, chunkResult, chunkCov, chunkSurv, f, lo, hi);
+                    partRej[pi] = Integration.combineWarpedChunkWeightedMapInto(warped, localWeights, numSources, SourceCount, wSum, wCov, request.RejectionMethod, rejParamsOpt, chunkResult, chunkCov, chunkSurv, f, lo, hi);
                 }
             }
         }
@@ -63,7 +63,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override bool Invoke(AlignedSource s) => s.epi.bxc != null;
+            public override bool Invoke(AlignedSource s) => s.Record.bxc != null;
 
             internal static readonly HasNormStatsFilter SharedInstance = new();
         }
@@ -117,9 +117,9 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<string>[] Invoke(AlignedSource s) => new FSharpOption<string>[]
             {
-                s.epk.crf,
-                s.epk.crg,
-                s.epk.crh,
+                s.Spec.crf,
+                s.Spec.crg,
+                s.Spec.crh,
             };
 
             internal static readonly RejParamsSelector SharedInstance = new();
@@ -133,7 +133,7 @@ namespace FensaTor.Desktop
             {
             }
 
-            public override string Invoke(CalibrationMasterHealthDto h) => PrintfModule.PrintFormatToStringThen<string>((PrintfFormat<string, FSharpUnit, string, string>)new PrintfFormat<string, FSharpUnit, string, string, Tuple<string, string, string>>("%P() %P() (%P())", new object[] { h.dky, h.dkz, h.dla }, null));
+            public override string Invoke(CalibrationMasterHealthDto h) => PrintfModule.PrintFormatToStringThen<string>((PrintfFormat<string, FSharpUnit, string, string>)new PrintfFormat<string, FSharpUnit, string, string, Tuple<string, string, string>>("%P() %P() (%P())", new object[] { h.Slot, h.Id, h.Status }, null));
 
             internal static readonly HealthLabelFormatter SharedInstance = new();
         }
@@ -351,20 +351,20 @@ namespace FensaTor.Desktop
                 var tmp = BufferPool.rent(patch * patch);
                 try
                 {
-                    SampleFormat fmt = AlignedIntegration.l4FormatOf(s.epi);
+                    SampleFormat fmt = AlignedIntegration.l4FormatOf(s.Record);
                     int cellSize;
-                    var o = s.epi.bwy;
+                    var o = s.Record.bwy;
                     if (o is null)
                         cellSize = CatalogTileSize;
                     else
                         cellSize = o.Value;
-                    StackService.gatherRegionFromCache(cacheDir, s.epi.bux, cellSize, fmt, refW, refH, px0, py0, px0 + patch, py0 + patch, tmp);
+                    StackService.gatherRegionFromCache(cacheDir, s.Record.bux, cellSize, fmt, refW, refH, px0, py0, px0 + patch, py0 + patch, tmp);
                     double mraw = Statistics.medianMadF64(tmp, patch * patch).Item1;
 
-                    FSharpOption<double[]> bias = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.epk.crf));
-                    FSharpOption<double[]> dark = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.epk.crg));
-                    FSharpOption<double[]> flat = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.epk.crh));
-                    Calibration.composeCalibratedInPlace(s.epk.cri, bias, dark, s.epk.crj, flat, s.epk.crk, 0.0, tmp, patch * patch);
+                    FSharpOption<double[]> bias = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.Spec.crf));
+                    FSharpOption<double[]> dark = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.Spec.crg));
+                    FSharpOption<double[]> flat = StackService.GatherPatchFromCache(cacheDir, refW, refH, patch, px0, py0, StackService.LookupArtifactTileSize(masterRecords, s.Spec.crh));
+                    Calibration.composeCalibratedInPlace(s.Spec.cri, bias, dark, s.Spec.crj, flat, s.Spec.crk, 0.0, tmp, patch * patch);
                     if (bias != null)
                     {
                         var o1 = bias!;
@@ -383,9 +383,9 @@ namespace FensaTor.Desktop
 
                     double mcal = Statistics.medianMadF64(tmp, patch * patch).Item1;
 
-                    double storedMed = s.epi.bxc?.Value ?? refMedian.contents;
-                    double storedMad = s.epi.bxe?.Value ?? 0.0;
-                    Integration.normalizeInPlace(refMedian.contents, refMad.contents, storedMed, storedMad, request.gws, tmp, patch * patch);
+                    double storedMed = s.Record.bxc?.Value ?? refMedian.contents;
+                    double storedMad = s.Record.bxe?.Value ?? 0.0;
+                    Integration.normalizeInPlace(refMedian.contents, refMad.contents, storedMed, storedMad, request.GridStrategy, tmp, patch * patch);
 
                     double mnorm = Statistics.medianMadF64(tmp, patch * patch).Item1;
 
@@ -554,7 +554,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<string> Invoke(AlignedSource s)
             {
-                return s.epk.crf;
+                return s.Spec.crf;
             }
 
             internal static readonly FirstCalibrationSelector SharedInstance = new FirstCalibrationSelector();
@@ -570,7 +570,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<string> Invoke(AlignedSource s)
             {
-                return s.epk.crg;
+                return s.Spec.crg;
             }
 
             internal static readonly SecondCalibrationSelector SharedInstance = new SecondCalibrationSelector();
@@ -586,7 +586,7 @@ namespace FensaTor.Desktop
 
             public override FSharpOption<string> Invoke(AlignedSource s)
             {
-                return s.epk.crh;
+                return s.Spec.crh;
             }
 
             internal static readonly ThirdCalibrationSelector SharedInstance = new ThirdCalibrationSelector();

@@ -23,32 +23,32 @@ public static partial class StackService
         int num = 0;
         // Starting from num = 0, this first step reduces to C + hash(eph). Later steps mix in the
         // running value.
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eph) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epg) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epf) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epe) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epd) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epc) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epb) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.epa) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eoz) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eoy) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eox) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eow) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eov) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eou) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eot) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eos) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eor) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eoq) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eop) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eoo) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eon) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eom) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eol) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.eok) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.SessionDate) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.UsbLimit) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.SetTemp) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Subtype) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.ApertureDiameter) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.YPixelSize) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.XPixelSize) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.BayerPattern) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.YBinning) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.XBinning) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.SensorTemp) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.ReadoutMode) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Offset) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Gain) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.FocalLength) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Instrument) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Telescope) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Dec) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Ra) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.Filter) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.ObjectName) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.DateObs) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.ExposureTime) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, @this.OriginalFileName) + ((num << 6) + (num >> 2)));
         // The ?. guard keeps a null eoj from throwing and hashes it as 0.
-        num = -1640531527 + ((@this.eoj?.GetHashCode() ?? 0) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + ((@this.ArtifactId?.GetHashCode() ?? 0) + ((num << 6) + (num >> 2)));
         return num;
     }
 
@@ -60,21 +60,21 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsFirstGroup(SourceMetaLike @this, SourceMetaLike obj, IEqualityComparer comp, Unit unitVar)
     {
-        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epa, obj.epa))
+        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.BayerPattern, obj.BayerPattern))
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epb, obj.epb))
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.XPixelSize, obj.XPixelSize))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epc, obj.epc))
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.YPixelSize, obj.YPixelSize))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epd, obj.epd))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.ApertureDiameter, obj.ApertureDiameter))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epe, obj.epe))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Subtype, obj.Subtype))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epf, obj.epf))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.SetTemp, obj.SetTemp))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.epg, obj.epg))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.UsbLimit, obj.UsbLimit))
                                 {
-                                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eph, obj.eph);
+                                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.SessionDate, obj.SessionDate);
                                 }
                                 return false;
                             }
@@ -97,21 +97,21 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsSecondGroup(SourceMetaLike @this, SourceMetaLike obj, IEqualityComparer comp, Unit unitVar)
     {
-        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eos, obj.eos))
+        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Instrument, obj.Instrument))
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eot, obj.eot))
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.FocalLength, obj.FocalLength))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eou, obj.eou))
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Gain, obj.Gain))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eov, obj.eov))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Offset, obj.Offset))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eow, obj.eow))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.ReadoutMode, obj.ReadoutMode))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eox, obj.eox))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.SensorTemp, obj.SensorTemp))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eoy, obj.eoy))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.XBinning, obj.XBinning))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eoz, obj.eoz))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.YBinning, obj.YBinning))
                                     {
                                         return EqualsFirstGroup(@this, obj, comp, null);
                                     }
@@ -139,21 +139,21 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsThirdGroup(SourceMetaLike @this, SourceMetaLike obj, IEqualityComparer comp, Unit unitVar)
     {
-        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eok, obj.eok))
+        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.OriginalFileName, obj.OriginalFileName))
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eol, obj.eol))
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.ExposureTime, obj.ExposureTime))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eom, obj.eom))
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.DateObs, obj.DateObs))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eon, obj.eon))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.ObjectName, obj.ObjectName))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eoo, obj.eoo))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Filter, obj.Filter))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eop, obj.eop))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Ra, obj.Ra))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eoq, obj.eoq))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Dec, obj.Dec))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.eor, obj.eor))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Telescope, obj.Telescope))
                                     {
                                         return EqualsSecondGroup(@this, obj, comp, null);
                                     }
@@ -181,25 +181,25 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsFourthGroup(SourceMetaLike @this, SourceMetaLike obj, Unit unitVar)
     {
-        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eoy, obj.eoy))
+        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.XBinning, obj.XBinning))
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eoz, obj.eoz))
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.YBinning, obj.YBinning))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epa, obj.epa))
+                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.BayerPattern, obj.BayerPattern))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epb, obj.epb))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.XPixelSize, obj.XPixelSize))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epc, obj.epc))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.YPixelSize, obj.YPixelSize))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epd, obj.epd))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.ApertureDiameter, obj.ApertureDiameter))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epe, obj.epe))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Subtype, obj.Subtype))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epf, obj.epf))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.SetTemp, obj.SetTemp))
                                     {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.epg, obj.epg))
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.UsbLimit, obj.UsbLimit))
                                         {
-                                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eph, obj.eph);
+                                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.SessionDate, obj.SessionDate);
                                         }
                                         return false;
                                     }
@@ -227,23 +227,23 @@ public static partial class StackService
     /// </summary>
     internal static bool EqualsFifthGroup(SourceMetaLike @this, SourceMetaLike obj, Unit unitVar)
     {
-        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eop, obj.eop))
+        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Ra, obj.Ra))
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eoq, obj.eoq))
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Dec, obj.Dec))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eor, obj.eor))
+                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Telescope, obj.Telescope))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eos, obj.eos))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Instrument, obj.Instrument))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eot, obj.eot))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.FocalLength, obj.FocalLength))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eou, obj.eou))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Gain, obj.Gain))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eov, obj.eov))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Offset, obj.Offset))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eow, obj.eow))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.ReadoutMode, obj.ReadoutMode))
                                     {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.eox, obj.eox))
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.SensorTemp, obj.SensorTemp))
                                         {
                                             return EqualsFourthGroup(@this, obj, null);
                                         }

@@ -38,11 +38,12 @@ namespace FensaTor.Desktop
     [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class SourceConfig
     {
-        public SourceConfig(string id, string kind, bool recursive)
+        public SourceConfig(string id, string kind, bool recursive, FSharpOption<FSharpMap<string, string>> options)
         {
             Id = id;
             Kind = kind;
             Recursive = recursive;
+            Options = options;
         }
 
         [CompilationMapping(SourceConstructFlags.Field, 0)]
@@ -51,6 +52,9 @@ namespace FensaTor.Desktop
         public string Kind { get; }
         [CompilationMapping(SourceConstructFlags.Field, 2)]
         public bool Recursive { get; }
+        /// <summary>A cloud root's settings from library.json (account URL, container, bucket, prefix...).</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 3)]
+        public FSharpOption<FSharpMap<string, string>> Options { get; }
     }
 
     /// <summary>The credential of a cloud root, kept apart from library.json.</summary>
@@ -69,7 +73,7 @@ namespace FensaTor.Desktop
     /// machine; any other kind names a cloud source (the cloud kinds are issue 13's half).
     /// </summary>
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class StorageSource
+    public static partial class StorageSource
     {
         internal const string LocalKind = "local";
 
@@ -90,12 +94,13 @@ namespace FensaTor.Desktop
         /// the file system.
         /// </summary>
         public static IEnumerable<StorageObject> enumerateCounting(string root, bool recursive, FSharpFunc<Unit, Unit> onArchivedSkipped) =>
+            cloudSourceOf(root) is SourceConfig cloud ? enumerateCloud(cloud, recursive, onArchivedSkipped) :
             CatalogIndex.enumerateFrames(root, recursive, FSharpList<IntakeRule>.Empty)
                 .Select(fi => new StorageObject(fi.FullName, fi.Length, fi.LastWriteTimeUtc, null));
 
         /// <summary>Secrets of cloud roots, one file per root id under the app-data folder.</summary>
         [CompilationMapping(SourceConstructFlags.Module)]
-        public static class SecretStore
+        public static partial class SecretStore
         {
             static string fileFor(string id) =>
                 Path.Combine(CatalogConfig.appDataDir(), "secrets",

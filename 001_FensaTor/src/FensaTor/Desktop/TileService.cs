@@ -142,6 +142,8 @@ namespace FensaTor.Desktop
     {
         /// <summary>Level-1 blob of an artifact (queues a build on a miss).</summary>
         public FSharpFunc<string, TileResult> TryGetOrDecode { get; }
+        /// <summary>Completes when the artifact's tiles are in the cache (queues its build first if needed).</summary>
+        public FSharpFunc<string, FSharpFunc<CancellationToken, Task<Unit>>> BuildArtifact { get; }
         public FSharpFunc<FSharpList<string>, Unit> UnpinTiles { get; }
         public FSharpFunc<long, Unit> ReleaseReservedBytes { get; }
         public FSharpFunc<string, long> GetCachedBytes { get; }
@@ -154,14 +156,20 @@ namespace FensaTor.Desktop
         public FSharpFunc<Unit, QueueSnapshot<int, int, int, int, int>> csl { get; }
         /// <summary>Stops the lane dispatcher and the compute workers.</summary>
         public FSharpFunc<Unit, Unit> Dispose { get; }
+        /// <summary>The folder of the cached tile pyramids (cacheRoot/tiles, following a relocation).</summary>
+        public FSharpFunc<Unit, string> CacheDir { get; init; }
+        /// <summary>The folder of thumbnails, level-1 blobs and star sidecars.</summary>
+        public FSharpFunc<Unit, string> ThumbRoot { get; init; }
 
-        public TileService(FSharpFunc<string, TileResult> tryGetOrDecode, FSharpFunc<FSharpList<string>, Unit> unpinTiles,
+        public TileService(FSharpFunc<string, TileResult> tryGetOrDecode, FSharpFunc<string, FSharpFunc<CancellationToken, Task<Unit>>> buildArtifact,
+                           FSharpFunc<FSharpList<string>, Unit> unpinTiles,
                            FSharpFunc<long, Unit> releaseReservedBytes, FSharpFunc<string, long> getCachedBytes,
                            FSharpFunc<string, FSharpFunc<int, Unit>> recordTileBytes,
                            FSharpFunc<FSharpList<string>, Unit> csc, FSharpFunc<Unit, int> csk,
                            FSharpFunc<Unit, QueueSnapshot<int, int, int, int, int>> csl, FSharpFunc<Unit, Unit> dispose)
         {
             TryGetOrDecode = tryGetOrDecode;
+            BuildArtifact = buildArtifact;
             UnpinTiles = unpinTiles;
             ReleaseReservedBytes = releaseReservedBytes;
             GetCachedBytes = getCachedBytes;

@@ -240,7 +240,7 @@ public static partial class TileServiceModule
         return FSharpOption<double[]>.Some(ReadArtifactTile(cacheRoot, master.Value.Item1, master.Value.Item2, SampleFormat.Float32, w, h, x0, y0, tileW, tileH));
     }
 
-    private static string freshPath(string thumbRoot, string artifactId) => Path.Combine(thumbRoot, "fresh", artifactId + ".txt");
+    internal static string freshPath(string thumbRoot, string artifactId) => Path.Combine(thumbRoot, "fresh", artifactId + ".txt");
 
     private static string freshKey(CalibrationSpec spec) => spec.HasMasters ? "calibrated|" + spec.Signature : "raw|";
 

@@ -258,11 +258,11 @@ public static partial class TileServiceModule
                     if (failed) done.TrySetException(new InvalidOperationException(failure ?? "Unknown artifact " + id));
                     else done.TrySetResult(null);
                 }
+                forwardEvents();
                 pushBuildEvent(logger, telemetry, ring, ringGate, ringCount, ringNext,
                     new BuildEvent(id, job.Item.itemLane, failed ? "failed" : timing.cro ? "built" : "fresh", timing.crp, timing.crq,
                                    timing.crr, timing.crs, new CachedBytesLookup { pyramidSizes = pyramidSizes }.Invoke(id),
                                    (int)(DateTime.UtcNow - job.QueuedAt).TotalMilliseconds, DateTime.UtcNow));
-                forwardEvents();
             }
         }
 
@@ -290,11 +290,19 @@ public static partial class TileServiceModule
         // Every live catalogued frame is warmed at start, speculatively; new and changed frames follow.
         Task.Run(() => prefetch.Invoke(FSharpList<string>.Empty,
             ListModule.OfSeq(catalog.GetAll.Invoke(null).Where(r => r.bxt == null).Select(r => r.bux))));
+        TileInvalidator invalidate = new TileInvalidator { thumbRoot = thumbRoot, cacheRoot = cacheRoot, cacheBytes = cacheBytes,
+                                                          evictGate = evictGate, forget = new ForgetArtifactRecords(lastAccess, pyramidSizes) };
         FSharpFunc<Unit, Unit> unsubscribe = catalog.Subscribe.Invoke(FuncConvert.FromAction<CatalogDelta, DeltaOrigin>((delta, origin) =>
         {
             ArtifactRecord changed = delta is CatalogDelta.Added a ? a.Item : delta is CatalogDelta.Updated u ? u.Item : null;
             if (changed != null && changed.bxt == null)
             {
+                // A file rewritten since its tiles were built gets them built again.
+                string marker = freshPath(thumbRoot, changed.bux);
+                if (File.Exists(marker) && File.GetLastWriteTimeUtc(marker) < changed.bva)
+                {
+                    invalidate.Invoke(FSharpList<string>.Cons(changed.bux, FSharpList<string>.Empty));
+                }
                 prefetch.Invoke(FSharpList<string>.Empty, FSharpList<string>.Cons(changed.bux, FSharpList<string>.Empty));
             }
         }));
@@ -312,14 +320,20 @@ public static partial class TileServiceModule
         return new TileService(
             new ResolveL1Tile(catalog, thumbRoot, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, inFlight, pinTable, evictGate,
                 lastRequested, lastAccess, pyramidSizes, cacheBytes, lanes, pending, foregroundMasters, lastEviction, evictionGate, workGen),
+            new BuildArtifactClosure(catalog, cacheRoot, cacheByteCap, cacheEvictHeadroomBytes, inFlight, buildCompletions, lastBuildFailure,
+                pinTable, evictGate, lastRequested, lastAccess, pyramidSizes, cacheBytes, lanes, pending, foregroundMasters, lastEviction,
+                evictionGate, workGen),
             new PinReleaser(pinTable),
             new ReservationReleaser { reservedBytes = reservedBytes },
             new CachedBytesLookup { pyramidSizes = pyramidSizes },
             new TileBytesRecorder { pyramidSizes = pyramidSizes, cacheBytes = cacheBytes },
-            new TileInvalidator { thumbRoot = thumbRoot, cacheRoot = cacheRoot, cacheBytes = cacheBytes, evictGate = evictGate,
-                                  forget = new ForgetArtifactRecords(lastAccess, pyramidSizes) },
+            invalidate,
             new TileCounter { cacheRoot = cacheRoot },
             new ReadQueueDepths(metricsInFlight, finalizeInFlight, lanes, busyCompute, computeChannel),
-            dispose);
+            dispose)
+        {
+            CacheDir = FuncConvert.FromFunc((Unit _) => tilesDir(cacheRoot)),
+            ThumbRoot = FuncConvert.FromFunc((Unit _) => thumbRoot),
+        };
     }
 }

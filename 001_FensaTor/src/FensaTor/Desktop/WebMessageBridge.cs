@@ -45,6 +45,8 @@ public static partial class WebMessageBridge {
     FSharpFunc<Unit, Unit> onCheckUpdate) {
     // Gates push-message delivery until the UI confirms its JS is ready.
     var windowReady = new FSharpRef<bool>(false);
+    // The flush timer, made below; appReady arms it so changes queued before it follow at once.
+    var flushTimer = new FSharpRef<Timer>(null);
 
     // Runs for every webview message; each branch catches its own failures, so one bad request
     // does not stop the receiver.
@@ -91,6 +93,7 @@ public static partial class WebMessageBridge {
           // Once set, the flag is never cleared, so batches keep flowing for the life of the
           // window.
           windowReady.Value = true;
+          flushTimer.Value?.Change(CatalogDeltaHandler.FlushDelayMs, Timeout.Infinite);
           break;
 
         default:
@@ -148,6 +151,7 @@ public static partial class WebMessageBridge {
     });
 
     // Subscribing returns the unsubscribe function that the Bridge's Dispose later calls.
+    flushTimer.Value = pingTimer;
     var subscribeSnapshot = catalog.Subscribe;
     var unsubscribe = subscribeSnapshot.Invoke(new CatalogDeltaHandler(sendGate, pendingDeltas, pingTimer));
     return new Bridge(FSharpFunc<Unit, Unit>.FromConverter(_ =>

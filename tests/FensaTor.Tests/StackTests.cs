@@ -1,0 +1,146 @@
+using System.Text;
+using FensaTor.Desktop;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using XisfLib.Core;
+using Xunit;
+
+namespace FensaTor.Tests;
+
+// Stacking: calibration masters and target integrations, queued as stack jobs, run by the worker
+// and written as XISF files at the stack-output templates' paths.
+[Collection("appdata")]
+public class StackTests
+{
+    const int W = 600, H = 520;
+
+    static string WriteFits(string dir, string name, string imageType, Func<int, int, int> pixel, params string[] extraCards)
+    {
+        var values = new short[W * H];
+        for (int y = 0; y < H; y++)
+            for (int x = 0; x < W; x++)
+                values[y * W + x] = (short)(pixel(x, y) - 32768);
+        var path = Path.Combine(dir, name);
+        File.WriteAllBytes(path, FitsTests.Header(new[] { "SIMPLE  =                    T", "BITPIX  =                   16", "NAXIS   =                    2",
+            $"NAXIS1  = {W,20}", $"NAXIS2  = {H,20}", "BZERO   =                32768", $"IMAGETYP= '{imageType}'" }.Concat(extraCards).ToArray())
+            .Concat(FitsTests.Int16Data(values)).ToArray());
+        return path;
+    }
+
+    static ArtifactRecord Record(string id, string path, string subtype, params (string Field, object Value)[] more)
+    {
+        var ctor = typeof(ArtifactRecord).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+        var args = ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+        var set = new Dictionary<string, object>
+        {
+            ["bux"] = id, ["buy"] = path, ["bvc"] = "Frame", ["bvd"] = subtype, ["bve"] = "Ok",
+            ["bvh"] = FSharpOption<int>.Some(W), ["bvi"] = FSharpOption<int>.Some(H),
+        };
+        foreach (var (field, value) in more) set[field] = value;
+        foreach (var p in ctor.GetParameters())
+            if (set.TryGetValue(p.Name, out var v)) args[p.Position] = v;
+        return (ArtifactRecord)ctor.Invoke(args);
+    }
+
+    sealed class Setup
+    {
+        public Catalog Catalog;
+        public TileService Tiles;
+        public ComputeGovernor Governor;
+        public StackTypes.StackJobStore Stacks;
+        public string Outputs;
+    }
+
+    // The program's services over a catalogue of the given records, with the stack worker running
+    // and the stack-output templates pointing into a scratch folder.
+    static Setup Start(params ArtifactRecord[] records)
+    {
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("FENSATOR_APPDATA", appData);
+        var outputs = Directory.CreateTempSubdirectory().FullName;
+        StackOutputConfig.save(new StackOutputSettings(outputs + "/Bias/MasterBias.{NCombine}x{ExposureTime}s", outputs + "/Dark/MasterDark",
+            outputs + "/Flat/MasterFlat{.Filter?}", outputs + "/{Object}/{Object}_{Filter}"));
+        var catalog = CatalogModule.ofRecords(ListModule.OfArray(records));
+        var governor = new ComputeGovernor(2, 1, 1L << 30, null);
+        var tiles = TileServiceModule.create(NullLogger.Instance, governor, catalog, Directory.CreateTempSubdirectory().FullName,
+            new TileServiceModule.StarSummaryConsumer(catalog), TileServiceModule.DefaultStarParamsProvider.Instance,
+            FuncConvert.FromAction<BuildEvent>(_ => { }), FuncConvert.FromAction<DetectionEvent>(_ => { }), FuncConvert.FromAction<EvictionEvent>(_ => { }));
+        var stacks = StackTypes.StackJobStoreModule.create();
+        _ = StackTypes.StackJobStoreModule.runWorker(stacks, NullLogger.Instance, CancellationToken.None);
+        return new Setup { Catalog = catalog, Tiles = tiles, Governor = governor, Stacks = stacks, Outputs = outputs };
+    }
+
+    // POST /stacks with the given JSON body; the job it queued.
+    static StackTypes.StackJob PostStack(Setup s, string json)
+    {
+        var ctx = new DefaultHttpContext();
+        ctx.Request.Method = "POST";
+        ctx.Request.ContentType = "application/json";
+        ctx.Request.Body = new MemoryStream(Encoding.UTF8.GetBytes(json));
+        ctx.Response.Body = new MemoryStream();
+        new Routes.StackRunContext(s.Catalog, s.Tiles, null, s.Stacks, s.Governor).Invoke(ctx).GetAwaiter().GetResult();
+        Assert.Equal(200, ctx.Response.StatusCode);
+        return s.Stacks.hfd.Invoke(null).Head;
+    }
+
+    static StackTypes.StackJob WaitDone(StackTypes.StackJob job)
+    {
+        for (int i = 0; i < 1200 && job.hec.Tag < StackTypes.StackJobStatus.Complete.Tag; i++) Thread.Sleep(50);
+        return job;
+    }
+
+    static float[] ReadPixels(string path, out XisfImageHeader image)
+    {
+        image = XisfHeaderReader.Read(path).Images[0];
+        var bytes = new byte[image.AttachmentSize];
+        using (var fs = File.OpenRead(path))
+        {
+            fs.Position = image.AttachmentPosition;
+            fs.ReadExactly(bytes);
+        }
+        var pixels = new float[bytes.Length / 4];
+        Buffer.BlockCopy(bytes, 0, pixels, 0, bytes.Length);
+        return pixels;
+    }
+
+    [Fact]
+    public void A_master_bias_of_three_bias_frames_holds_their_mean_and_names_its_sources()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        static int Pattern(int x, int y) => (x * 3 + y * 5) % 17;
+        var records = Enumerable.Range(0, 3).Select(k => Record("b" + k,
+            WriteFits(dir, $"bias_{k}.fits", "Bias Frame", (x, y) => 500 + 10 * k + Pattern(x, y)), "Bias",
+            ("bvl", FSharpOption<double>.Some(0.001)))).ToArray();
+        var s = Start(records);
+
+        var job = WaitDone(PostStack(s, "{\"artifactIds\":[\"b0\",\"b1\",\"b2\"],\"normalization\":{\"method\":\"None\"},\"rejection\":{\"method\":\"None\"}}"));
+
+        Assert.True(job.hec == StackTypes.StackJobStatus.Complete, job.Error);
+        Assert.Equal(Path.Combine(s.Outputs, "Bias", "MasterBias.3x0.001s.xisf"), job.OutputPath);
+        var pixels = ReadPixels(job.OutputPath, out var image);
+        Assert.Equal((W, H), (image.Width, image.Height));
+        foreach (var (x, y) in new[] { (0, 0), (17, 3), (511, 200), (599, 519), (300, 515) })
+            Assert.Equal(510 + Pattern(x, y), pixels[y * W + x], 3);
+        var keywords = image.Keywords.ToLookup(k => k.Name, k => k.Value.Trim('\''));
+        Assert.Equal(new[] { "b0", "b1", "b2" }, keywords["EFSRCID"]);
+        Assert.Equal(new[] { "bias_0.fits", "bias_1.fits", "bias_2.fits" }, keywords["EFSRC"]);
+        Assert.Equal("3", keywords["NCOMBINE"].Single());
+        Assert.Equal("Complete", StackTypes.StackJobStatusModule.wireTag(job.hec));
+        s.Tiles.Dispose.Invoke(null);
+    }
+
+    [Fact]
+    public void A_stack_request_naming_no_frames_ends_its_job_in_error()
+    {
+        var s = Start();
+
+        var job = WaitDone(PostStack(s, "{\"artifactIds\":[]}"));
+
+        Assert.Equal("Error", StackTypes.StackJobStatusModule.wireTag(job.hec));
+        Assert.Contains("input array was empty", job.Error);
+        Assert.Null(job.OutputPath);
+        s.Tiles.Dispose.Invoke(null);
+    }
+}
