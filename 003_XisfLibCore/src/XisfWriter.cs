@@ -33,8 +33,8 @@ namespace XisfLib.Core
                 image.Add(new XElement(Ns + "FITSKeyword", new XAttribute("name", k.Name),
                     new XAttribute("value", k.Value ?? ""), new XAttribute("comment", k.Comment ?? "")));
             }
-            // The attachment position depends on the header length, which depends on the position's
-            // digits: pad the header to a 16-byte multiple, then fix the position in place.
+            // The attachment position is written in the header, so the header is sized with a wide
+            // position first; the data then starts at the next 4096-byte boundary after it.
             string Render(long position)
             {
                 image.SetAttributeValue("location", "attachment:" + position.ToString(CultureInfo.InvariantCulture) + ":" + dataSize.ToString(CultureInfo.InvariantCulture));
@@ -56,10 +56,6 @@ namespace XisfLib.Core
                 w.Write(new byte[dataPosition - 16 - xml.Length]);
                 byte[] data = new byte[dataSize];
                 Buffer.BlockCopy(pixels, 0, data, 0, (int)dataSize);
-                if (!BitConverter.IsLittleEndian)
-                {
-                    for (int i = 0; i < data.Length; i += 4) Array.Reverse(data, i, 4);
-                }
                 w.Write(data);
             }
             File.Move(temp, path, true);

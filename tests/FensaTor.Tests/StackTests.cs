@@ -122,12 +122,17 @@ public class StackTests
         var pixels = ReadPixels(job.OutputPath, out var image);
         Assert.Equal((W, H), (image.Width, image.Height));
         foreach (var (x, y) in new[] { (0, 0), (17, 3), (511, 200), (599, 519), (300, 515) })
-            Assert.Equal(510 + Pattern(x, y), pixels[y * W + x], 3);
+            Assert.Equal(510 + Pattern(x, y), pixels[y * W + x] * 65535.0, 0.01);
         var keywords = image.Keywords.ToLookup(k => k.Name, k => k.Value.Trim('\''));
         Assert.Equal(new[] { "b0", "b1", "b2" }, keywords["EFSRCID"]);
         Assert.Equal(new[] { "bias_0.fits", "bias_1.fits", "bias_2.fits" }, keywords["EFSRC"]);
         Assert.Equal("3", keywords["NCOMBINE"].Single());
-        Assert.Equal("Complete", StackTypes.StackJobStatusModule.wireTag(job.hec));
+        var list = new DefaultHttpContext();
+        list.Response.Body = new MemoryStream();
+        new Routes.StackListHandler(s.Catalog, s.Stacks).Invoke(list).GetAwaiter().GetResult();
+        var listed = System.Text.Json.JsonDocument.Parse(((MemoryStream)list.Response.Body).ToArray()).RootElement.GetProperty("items")[0];
+        Assert.Equal("Complete", listed.GetProperty("status").GetString());
+        Assert.Equal(job.OutputPath, listed.GetProperty("outputPath").GetString());
         s.Tiles.Dispose.Invoke(null);
     }
 
@@ -141,6 +146,86 @@ public class StackTests
         Assert.Equal("Error", StackTypes.StackJobStatusModule.wireTag(job.hec));
         Assert.Contains("input array was empty", job.Error);
         Assert.Null(job.OutputPath);
+        s.Tiles.Dispose.Invoke(null);
+    }
+
+    [Fact]
+    public void A_cancelled_queued_stack_job_ends_cancelled_and_writes_nothing()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var records = Enumerable.Range(0, 2).Select(k => Record("b" + k, WriteFits(dir, $"bias_{k}.fits", "Bias Frame", (x, y) => 500 + k), "Bias")).ToArray();
+        var s = Start(records);
+        var body = "{\"artifactIds\":[\"b0\",\"b1\"]}";
+        var first = PostStack(s, body);
+        var second = PostStack(s, body);
+
+        Assert.True(s.Stacks.Cancel.Invoke(second.hew));
+
+        Assert.Equal("Complete", StackTypes.StackJobStatusModule.wireTag(WaitDone(first).hec));
+        Assert.Equal("Cancelled", StackTypes.StackJobStatusModule.wireTag(WaitDone(second).hec));
+        Assert.Null(second.OutputPath);
+        Assert.False(s.Stacks.Cancel.Invoke(first.hew));
+        s.Tiles.Dispose.Invoke(null);
+    }
+
+    [Fact]
+    public void Integrating_a_target_writes_one_calibrated_aligned_xisf_per_filter()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        var random = new Random(7);
+        var stars = Enumerable.Range(0, 40).Select(_ => (X: 30 + random.NextDouble() * (W - 60), Y: 30 + random.NextDouble() * (H - 60),
+            A: 4000 + random.NextDouble() * 12000)).ToArray();
+        static int Bias(int x, int y) => 300 + (x * 3 + y * 5) % 17;
+        double Sky(double x, double y) => 1000 + stars.Sum(st => st.A * Math.Exp(-((x - st.X) * (x - st.X) + (y - st.Y) * (y - st.Y)) / (2 * 1.6 * 1.6)));
+        var shifts = new[] { (0, 0), (7, 4), (-5, 9) };
+        var lights = shifts.Select((d, k) => Record("l" + k,
+            WriteFits(dir, $"m42_L_{k}.fits", "Light Frame", (x, y) => Bias(x, y) + (int)Math.Round(Sky(x - d.Item1, y - d.Item2))), "Light",
+            ("bvn", FSharpOption<string>.Some("M42")), ("bvo", FSharpOption<string>.Some("L")), ("bvl", FSharpOption<double>.Some(120.0)))).ToArray();
+        var biasPath = Path.Combine(dir, "master_bias.xisf");
+        var biasPixels = new float[W * H];
+        for (int y = 0; y < H; y++)
+            for (int x = 0; x < W; x++)
+                biasPixels[y * W + x] = Bias(x, y) / 65535f;
+        XisfWriter.Write(biasPath, W, H, biasPixels, new XisfCoreElement[] { new XisfFitsKeyword("IMAGETYP", "'MasterBias'", "") });
+        var bias = Record("mb", biasPath, "Bias", ("bvc", "Master"), ("bvk", FSharpOption<string>.Some("Float32")));
+        var s = Start(lights.Append(bias).ToArray());
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        var calibration = FrameCalibrationStoreModule.createAt(Path.Combine(appData, "fc.litedb"));
+        foreach (var light in lights)
+            calibration.Add.Invoke(new FrameCalibration(light.bux, SlotBinding.NewSlotMaster("mb"), SlotBinding.SlotUnset, SlotBinding.SlotUnset, 0.0, null));
+        var targets = TargetStoreModule.createAt(Path.Combine(appData, "t.litedb"));
+        var alignments = AlignmentStoreModule.createAt(Path.Combine(appData, "a.litedb"));
+        var quality = IntegrationQualityConfigStoreModule.createAt(Path.Combine(appData, "q.litedb"));
+        var lastUsed = LastUsedIntegrationRecipeStoreModule.createAt(Path.Combine(appData, "l.litedb"));
+        var presets = IntegrationPresetStoreModule.createAt(Path.Combine(appData, "p.litedb"));
+        var rigLogbook = RigLogbookStoreModule.createAt(Path.Combine(appData, "r.litedb"));
+        var values = new List<StackValues>();
+        var handler = new Routes.IntegrateTargetHandler(s.Catalog, key => new Routes.IntegrateEnqueueFunction(s.Catalog, s.Tiles, null, s.Stacks,
+            calibration, rigLogbook, targets, alignments, quality, lastUsed, presets, s.Governor, new Projections.SessionDayLookup(s.Catalog),
+            FuncConvert.FromAction<StackValues>(values.Add), key));
+        var ctx = new DefaultHttpContext();
+        ctx.Request.Method = "POST";
+        ctx.Request.QueryString = new QueryString("?objectName=M42");
+        ctx.Response.Body = new MemoryStream();
+        handler.Invoke(ctx).GetAwaiter().GetResult();
+
+        var job = WaitDone(Assert.Single(s.Stacks.hfd.Invoke(null)));
+
+        Assert.True(job.hec == StackTypes.StackJobStatus.Complete, job.Error);
+        Assert.Equal(Path.Combine(s.Outputs, "M42", "M42_L.xisf"), job.OutputPath);
+        var pixels = ReadPixels(job.OutputPath, out var image);
+        Assert.Equal((W, H), (image.Width, image.Height));
+        Assert.Equal(new[] { "l0", "l1", "l2" }, image.Keywords.Where(k => k.Name == "EFSRCID").Select(k => k.Value.Trim('\'')).OrderBy(v => v));
+        // The stack lies on the reference frame's grid: bias removed, every star where the reference has it.
+        var (dx, dy) = shifts[int.Parse(job.heo.Substring(1))];
+        foreach (var st in stars.Where(st => st.X + dx > 40 && st.X + dx < W - 40 && st.Y + dy > 40 && st.Y + dy < H - 40))
+        {
+            int x = (int)Math.Round(st.X + dx), y = (int)Math.Round(st.Y + dy);
+            Assert.Equal(Sky(x - dx, y - dy), pixels[y * W + x] * 65535.0, Sky(x - dx, y - dy) * 0.05);
+        }
+        var sky = pixels.Select(v => v * 65535.0).OrderBy(v => v).ElementAt(pixels.Length / 2);
+        Assert.Equal(1000, sky, 15.0);
+        Assert.Equal("M42", Assert.Single(values).ObjectName);
         s.Tiles.Dispose.Invoke(null);
     }
 }

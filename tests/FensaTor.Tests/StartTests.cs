@@ -78,7 +78,7 @@ public class StartTests
     }
 
     [Fact]
-    public void Activity_lists_runs_clears_finished_ones_and_answers_cancel_with_its_status_and_message()
+    public void Activity_lists_runs_and_clears_finished_ones_and_refuses_to_cancel_a_finished_one()
     {
         var activity = ActivityRegistry.create(
             FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { new AlignmentRunInfo(FSharpOption<string>.Some("g1"), "M31", true) })),
@@ -93,12 +93,41 @@ public class StartTests
         Assert.Equal("Refractor", items.Head.category.Value);
         Assert.Equal(1, running);
 
-        var unknown = activity.cancel.Invoke("nope");
-        Assert.True(unknown.IsError);
-        Assert.Equal(Tuple.Create(404, "No activity with id 'nope'."), unknown.ErrorValue);
         Assert.Equal(409, activity.cancel.Invoke("flat-scan:Flats").ErrorValue.Item1);
 
         activity.ejh.Invoke(null);
         Assert.Equal(new[] { "alignment:M31:g1" }, activity.ejg.Invoke(null).Item1.Select(i => i.id));
+    }
+
+    [Fact]
+    public void Activity_routes_answer_from_the_running_program()
+    {
+        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        psi.Environment["FENSATOR_APPDATA"] = Directory.CreateTempSubdirectory().FullName;
+        using var p = Process.Start(psi)!;
+        try
+        {
+            // The window stays open while its input does; its first line names the page's address.
+            string line;
+            while ((line = p.StandardOutput.ReadLine()) != null && !line.StartsWith("window: loaded ")) { }
+            var url = line!.Split(' ')[2];
+            using var http = new HttpClient();
+
+            var cancel = http.PostAsync(url + "/cancel-activity/nope", null).Result;
+            Assert.Equal(404, (int)cancel.StatusCode);
+            Assert.Equal("{\"message\":\"No activity with id 'nope'.\"}", cancel.Content.ReadAsStringAsync().Result);
+            Assert.Equal("{\"items\":[],\"total\":0}", http.GetStringAsync(url + "/activity").Result);
+            Assert.Equal(204, (int)http.PostAsync(url + "/clear-activity", null).Result.StatusCode);
+        }
+        finally
+        {
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(120_000));
+        }
     }
 }

@@ -130,4 +130,43 @@ public class TargetRouteTests
             lib.Catalog.GetRoots.Invoke(null), StackOutputConfig.load(), key).Value;
         Assert.Equal(("ok", 2), (detail.Coverage.Single().Status, detail.Coverage.Single().FlatMissingCount));
     }
+
+    static async Task<(int Status, System.Text.Json.JsonElement Body)> Call(Func<Microsoft.AspNetCore.Http.HttpContext, Task> handler, string query)
+    {
+        var ctx = new Microsoft.AspNetCore.Http.DefaultHttpContext();
+        ctx.Request.QueryString = new Microsoft.AspNetCore.Http.QueryString(query);
+        var body = new MemoryStream();
+        ctx.Response.Body = body;
+        await handler(ctx);
+        var text = System.Text.Encoding.UTF8.GetString(body.ToArray());
+        return (ctx.Response.StatusCode, text.Length == 0 ? default : System.Text.Json.JsonDocument.Parse(text).RootElement);
+    }
+
+    [Fact]
+    public async Task The_target_routes_answer_from_the_catalogue_and_refuse_a_missing_or_unknown_target()
+    {
+        using var lib = new Library();
+        var group = Uri.EscapeDataString(lib.Key("M31").Source.Value);
+        var flatNightOf = lib.FlatNightOf;
+        var prior = FuncConvert.FromFunc<string, FensaTor.PreProcessing.Alignment.TransformPrior>(_ => FensaTor.PreProcessing.Alignment.defaultPrior);
+        var list = await Call(new Routes.TargetListHandler(lib.Catalog, lib.Equipment, lib.Targets).Invoke, "");
+        Assert.Equal(2, list.Body.GetProperty("total").GetInt32());
+        var detail = new Routes.TargetDetailHandler(lib.Catalog, lib.Equipment, lib.Calibration, lib.RigLog, lib.Targets, flatNightOf);
+        var m31 = await Call(detail.Invoke, $"?objectName=M31&equipmentGroupId={group}");
+        Assert.Equal((200, 4), (m31.Status, m31.Body.GetProperty("frameCount").GetInt32()));
+        Assert.Equal(404, (await Call(detail.Invoke, $"?objectName=M99&equipmentGroupId={group}")).Status);
+        Assert.Equal(400, (await Call(detail.Invoke, $"?equipmentGroupId={group}")).Status);
+        var frames = await Call(new Routes.TargetFramesHandler(lib.Catalog, lib.Equipment, lib.Targets, lib.Alignments, lib.Coarse, prior).Invoke,
+            $"?objectName=M31&equipmentGroupId={group}&filter=R");
+        Assert.Equal(2, frames.Body.GetProperty("items").GetArrayLength());
+        var candidates = await Call(new Routes.CalibrationArtifactsHandler(lib.Catalog, lib.Equipment).Invoke, $"?objectName=M42&equipmentGroupId={group}");
+        Assert.Equal(1, candidates.Body.GetProperty("total").GetInt32());
+        var resolve = await Call(new Routes.ResolveCalibrationHandler(lib.Catalog, lib.Tiles, lib.Equipment, lib.Calibration, lib.RigLog, lib.Alignments, flatNightOf).Invoke,
+            $"?objectName=M42&equipmentGroupId={group}");
+        Assert.Equal(1, resolve.Body.GetProperty("flat").GetProperty("filled").GetInt32());
+        Assert.Equal(400, (await Call(new Routes.CalibrationArtifactsHandler(lib.Catalog, lib.Equipment).Invoke, "")).Status);
+        var drop = await Call(new Routes.ArtifactInvalidationHandler(lib.Catalog, lib.Tiles, lib.Equipment, lib.Alignments, lib.Coarse, prior).Invoke,
+            $"?objectName=M31&equipmentGroupId={group}&filter=L");
+        Assert.Equal(204, drop.Status);
+    }
 }

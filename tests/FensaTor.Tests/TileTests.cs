@@ -1,3 +1,6 @@
+using System.Diagnostics;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using FensaTor.Desktop;
 using FensaTor.PreProcessing;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -71,8 +74,9 @@ public class TileTests
 
     static void WaitForBuild(List<object> events)
     {
-        for (int i = 0; i < 600 && !events.Any(e => e is BuildEvent { Outcome: "built" }); i++) Thread.Sleep(50);
-        lock (events) Assert.Contains(events, e => e is BuildEvent { ArtifactId: "f1", Outcome: "built" });
+        bool Built() { lock (events) return events.Any(e => e is BuildEvent { ArtifactId: "f1", Outcome: "built" }); }
+        for (int i = 0; i < 600 && !Built(); i++) Thread.Sleep(50);
+        Assert.True(Built());
     }
 
     [Fact]
@@ -126,6 +130,39 @@ public class TileTests
         finally
         {
             tiles.Dispose.Invoke(null);
+        }
+    }
+
+    [Fact]
+    public async Task Started_on_a_folder_of_frames_the_program_fills_the_cache_and_answers_tile_count_and_compute_stats()
+    {
+        var library = Directory.CreateTempSubdirectory().FullName;
+        WriteFrame(library);
+        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        psi.Environment["FENSATOR_APPDATA"] = Directory.CreateTempSubdirectory().FullName;
+        psi.Environment["FENSATOR_LIBRARY_ROOT"] = library;
+        using var p = Process.Start(psi)!;
+        _ = p.StandardError.ReadToEndAsync();
+        try
+        {
+            // The window stays open while its input does; the page address is on its first line.
+            var url = Regex.Match(p.StandardOutput.ReadLine() ?? "", @"loaded (http://\S+)").Groups[1].Value;
+            using var http = new HttpClient { BaseAddress = new Uri(url) };
+            int count = 0;
+            for (int i = 0; i < 600 && count < ExpectedTiles; i++, await Task.Delay(100))
+                count = JsonDocument.Parse(await http.GetStringAsync("/tile-count")).RootElement.GetProperty("count").GetInt32();
+            Assert.Equal(ExpectedTiles, count);
+            var stats = JsonDocument.Parse(await http.GetStringAsync("/compute-stats")).RootElement;
+            Assert.Equal(0, stats.GetProperty("lanesQueued").GetInt32());
+        }
+        finally
+        {
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(60_000));
         }
     }
 

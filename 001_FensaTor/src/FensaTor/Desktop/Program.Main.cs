@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Alignment.Helpers;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.FSharp.Core;
 using Photino.NET;
@@ -90,6 +91,32 @@ namespace FensaTor.Desktop
       var app = builder.Build();
       app.UseDefaultFiles();
       app.UseStaticFiles();
+
+      // Stacks: the job list, calibration masters and target integrations, queued for the stack worker.
+      var flatNightOf = new Projections.SessionDayLookup(catalog);
+      var stackValuesSink = FuncConvert.FromAction<StackValues>(Routes.trackStackValues);
+      app.MapGet("/stacks", (RequestDelegate)new Routes.StackListHandler(catalog, stacks).Invoke);
+      app.MapPost("/stacks", (RequestDelegate)new Routes.StackRunContext(catalog, tiles, equipment, stacks, governor).Invoke);
+      app.MapPost("/integrate-target", (RequestDelegate)new Routes.IntegrateTargetHandler(catalog, key => new Routes.IntegrateEnqueueFunction(catalog, tiles,
+        equipment, stacks, sessionCalibration, rigLogbook, targets, alignments, qualityConfig, lastUsedRecipes, integrationPresets, governor,
+        flatNightOf, stackValuesSink, key)).Invoke);
+      // Targets and calibration: list, detail, a target's frames and its reference candidates,
+      // dropping its cached tiles, and binding calibration masters to its lights.
+      var alignmentPriorOf = FuncConvert.FromFunc<string, global::FensaTor.PreProcessing.Alignment.TransformPrior>(_ => global::FensaTor.PreProcessing.Alignment.defaultPrior);
+      app.MapGet("/targets", (RequestDelegate)new Routes.TargetListHandler(catalog, equipment, targets).Invoke);
+      app.MapGet("/target", (RequestDelegate)new Routes.TargetDetailHandler(catalog, equipment, sessionCalibration, rigLogbook, targets, flatNightOf).Invoke);
+      app.MapGet("/target-frames", (RequestDelegate)new Routes.TargetFramesHandler(catalog, equipment, targets, alignments, coarseAlignments, alignmentPriorOf).Invoke);
+      app.MapPost("/invalidate-target-tiles", (RequestDelegate)new Routes.ArtifactInvalidationHandler(catalog, tiles, equipment, alignments, coarseAlignments, alignmentPriorOf).Invoke);
+      app.MapGet("/resolve-calibration", (RequestDelegate)new Routes.ResolveCalibrationHandler(catalog, tiles, equipment, sessionCalibration, rigLogbook, alignments, flatNightOf).Invoke);
+      app.MapGet("/calibration-artifacts", (RequestDelegate)new Routes.CalibrationArtifactsHandler(catalog, equipment).Invoke);
+      // Tiles: how many are cached, and how deep the build queues are.
+      app.MapGet("/tile-count", (RequestDelegate)new Routes.TileCountHandler(tiles).Invoke);
+      app.MapGet("/compute-stats", (RequestDelegate)new Routes.ComputeStatsHandler(tiles).Invoke);
+      // Activity: what runs, cancel one, clear what has finished.
+      app.MapGet("/activity", (RequestDelegate)new Routes.ActivityListHandler(activity).Invoke);
+      app.MapPost("/clear-activity", (RequestDelegate)new Routes.ActivityClearHandler(activity).Invoke);
+      var cancelActivity = new Routes.ActivityHandler(activity);
+      app.MapPost("/cancel-activity/{id}", (RequestDelegate)(ctx => cancelActivity.Invoke(ctx, (string)ctx.Request.RouteValues["id"])));
 
       var url = Hosting.startOnFreePort(app);
 

@@ -103,3 +103,9 @@ public static partial class Routes
         }
     }
 }
+
+public static partial class Routes
+{
+    /// <summary> The stack-values sink: one telemetry event per finished integration. </summary>
+    internal static void trackStackValues(StackValues values) => trackEvent("StackValues", values);
+}

@@ -106,8 +106,8 @@ public static partial class Routes
             StackTypes.StackJob job = jobOf(catalog, ListModule.OfArray(request.gup), null, null);
             stacks.Enqueue.Invoke(new StackTypes.QueuedStackJob(job,
                 new StackCalibrationRunner(catalog, tiles, equipment, governor, request), new CancellationTokenSource()));
-            await HttpHelpers.writeJson(ctx, new { jobId = job.hew.ToString("O", System.Globalization.CultureInfo.InvariantCulture),
-                status = StackTypes.StackJobStatusModule.wireTag(job.hec) });
+            await HttpHelpers.writeJson(ctx, new ApiContracts.LocalStackJobStatus(job.hew.ToString("O", System.Globalization.CultureInfo.InvariantCulture),
+                StackTypes.StackJobStatusModule.wireTag(job.hec), null, null, null, null, job.hej, job.OutputPath, job.Error));
         }
     }
 }

@@ -68,7 +68,10 @@ public static partial class StackService
         new SourceMetaLike(r.bux, FSharpOption<string>.Some(r.buy), r.bvl, r.bvm, r.bvn, r.bvo, r.bvp, r.bvq, r.bvt, r.bvu, r.bvv,
             r.bvw, r.bvx, r.bvy, r.bvz, r.bwa, r.bwb, r.bwc, r.bwd, r.bwe, null, FSharpOption<string>.Some(r.bvd), r.bwg, r.bwi, r.bwq);
 
-    /// <summary> The level-4 tile set under tempId, assembled into one row-major image. </summary>
+    /// <summary>
+    /// The level-4 tile set under tempId, assembled into one row-major image and brought from the
+    /// 16-bit range of the tiles to the [0, 1] range of XISF float images (as the tile service reads them).
+    /// </summary>
     internal static float[] assembleTiles(string cacheDir, string tempId, int width, int height)
     {
         float[] pixels = new float[width * height];
@@ -83,7 +86,7 @@ public static partial class StackService
                 {
                     for (int x = 0; x < tileW; x++)
                     {
-                        pixels[(ty * CatalogTileSize + y) * width + tx * CatalogTileSize + x] = (float)tile[y * tileW + x];
+                        pixels[(ty * CatalogTileSize + y) * width + tx * CatalogTileSize + x] = (float)(tile[y * tileW + x] / 65535.0);
                     }
                 }
             }

@@ -191,7 +191,7 @@ public static partial class StackTypes
                     {
                         lock (u.ac.Desktop.StackTypes.SyncRoot)
                         {
-                            store.inFlight.RemoveAll(e => ReferenceEquals(e.Item3, q.Cts));
+                            store.inFlight.RemoveAll(new Routes.CancellationSourcePredicate(q.Cts).Invoke);
                         }
                     }
                 }

@@ -114,11 +114,11 @@ public static partial class TileServiceModule
         }
     }
 
-    /// <summary>The local FITS or XISF file behind a record; None for a missing or other file.</summary>
+    /// <summary>The FITS or XISF file behind a record (local, or an object of a cloud root); None for a missing or other file.</summary>
     internal static FSharpOption<string> nativeDescriptor(ArtifactRecord record)
     {
         string path = record.buy;
-        if (string.IsNullOrEmpty(path) || !File.Exists(path))
+        if (string.IsNullOrEmpty(path) || (StorageSource.cloudSourceOfPath(path) == null && !File.Exists(path)))
         {
             return null;
         }
@@ -129,7 +129,13 @@ public static partial class TileServiceModule
     /// <summary>Decodes the first channel of a FITS or (uncompressed) XISF frame.</summary>
     internal static Tuple<ReadOnlyMemory<byte>, int, int, SampleFormat> decodeFrame(string path)
     {
-        byte[] file = File.ReadAllBytes(path);
+        byte[] file;
+        using (Stream input = StorageSource.openRead(path))
+        using (MemoryStream copy = new MemoryStream())
+        {
+            input.CopyTo(copy);
+            file = copy.ToArray();
+        }
         if (string.Equals(Path.GetExtension(path), ".xisf", StringComparison.OrdinalIgnoreCase))
         {
             XisfImageHeader image;
