@@ -78,25 +78,33 @@ public class StartTests
     }
 
     [Fact]
-    public void Activity_lists_runs_and_clears_finished_ones_and_refuses_to_cancel_a_finished_one()
+    public void Activity_lists_runs_clears_finished_ones_and_cancels_only_running_stack_jobs()
     {
+        var submitted = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        var job = new StackTypes.StackJob(StackTypes.StackJobStatus.Integrating, null, null, "g1", null, "Ha", FSharpList<string>.Empty, submitted);
+        var cancelled = new List<DateTime>();
         var activity = ActivityRegistry.create(
             FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { new AlignmentRunInfo(FSharpOption<string>.Some("g1"), "M31", true) })),
             FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { new FlatScanRunInfo("Flats", false) })),
-            FuncConvert.FromFunc(() => FSharpList<StackTypes.StackJob>.Empty),
+            FuncConvert.FromFunc(() => ListModule.OfSeq(new[] { job })),
             FuncConvert.FromFunc((StackTypes.StackJob _) => (FSharpOption<ArtifactRecord>)null),
-            FuncConvert.FromFunc((string gid) => gid == "g1" ? "Refractor" : null));
+            FuncConvert.FromFunc((string gid) => gid == "g1" ? "Refractor" : null),
+            FuncConvert.FromFunc((DateTime at) => { cancelled.Add(at); return true; }));
         activity.MarkCatalogChanged(null);
 
         var (items, running) = activity.ejg.Invoke(null);
-        Assert.Equal(new[] { "alignment:M31:g1", "flat-scan:Flats", "catalog" }, items.Select(i => i.id));
+        var stackId = "stack:" + submitted.ToString("O");
+        Assert.Equal(new[] { "alignment:M31:g1", "flat-scan:Flats", stackId, "catalog" }, items.Select(i => i.id));
         Assert.Equal("Refractor", items.Head.category.Value);
-        Assert.Equal(1, running);
+        Assert.Equal(2, running);
 
+        Assert.True(activity.cancel.Invoke(stackId).IsOk);
+        Assert.Equal(new[] { submitted }, cancelled);
+        Assert.Equal(409, activity.cancel.Invoke("alignment:M31:g1").ErrorValue.Item1);
         Assert.Equal(409, activity.cancel.Invoke("flat-scan:Flats").ErrorValue.Item1);
 
         activity.ejh.Invoke(null);
-        Assert.Equal(new[] { "alignment:M31:g1" }, activity.ejg.Invoke(null).Item1.Select(i => i.id));
+        Assert.Equal(new[] { "alignment:M31:g1", stackId }, activity.ejg.Invoke(null).Item1.Select(i => i.id));
     }
 
     [Fact]

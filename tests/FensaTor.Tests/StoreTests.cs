@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Http;
+using System.Text.Json;
 using FensaTor.Desktop;
 using LiteDB;
 using Microsoft.FSharp.Collections;
@@ -235,5 +237,74 @@ public class StoreTests
         store.DeleteGroups.Invoke(ListModule.OfArray(new[] { auto.Id }));
         Assert.False(store.GroupExists.Invoke(auto.Id));
         db.Dispose();
+    }
+}
+
+// GET /alignment-config, /integration-quality and /integration-recipe answer from the stores.
+public class SettingsRouteTests
+{
+    static FSharpOption<string> Some(string s) => FSharpOption<string>.Some(s);
+    static string NewFile(string name) => Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+
+    static (int Status, JsonElement Body) Get(Func<HttpContext, Task> handler, string query)
+    {
+        var ctx = new DefaultHttpContext();
+        ctx.Request.QueryString = new QueryString(query);
+        var body = new MemoryStream();
+        ctx.Response.Body = body;
+        handler(ctx).GetAwaiter().GetResult();
+        var json = body.Length == 0 ? default : JsonDocument.Parse(body.ToArray()).RootElement;
+        return (ctx.Response.StatusCode, json);
+    }
+
+    static JsonElement Field(JsonElement e, string name) =>
+        e.EnumerateObject().First(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)).Value;
+
+    [Fact]
+    public void Alignment_config_route_answers_stored_or_default_settings()
+    {
+        var store = AlignmentConfigStoreModule.createAt(NewFile("alignment-config.litedb"));
+        FSharpFunc<AlignmentConfigKey, AlignmentConfigRecord>.InvokeFast(store.Upsert, new AlignmentConfigKey(Some("rig1"), "M31", Some("Ha")),
+            new AlignmentConfigRecord { MaxStars = FSharpOption<int>.Some(320) });
+        var handler = new Routes.AlignmentConfigHandler(store);
+
+        var (status, stored) = Get(handler.Invoke, "?objectName=M31&equipmentGroupId=rig1&filter=Ha");
+        Assert.Equal(200, status);
+        Assert.Equal(("filter", 320), (Field(stored, "source").GetString(), Field(stored, "maxStars").GetInt32()));
+        var (_, other) = Get(handler.Invoke, "?objectName=M42&equipmentGroupId=rig1&filter=Ha");
+        Assert.Equal(("default", AlignmentEval.DefaultMaxStars), (Field(other, "source").GetString(), Field(other, "maxStars").GetInt32()));
+        Assert.Equal(400, Get(handler.Invoke, "?filter=Ha").Status);
+    }
+
+    [Fact]
+    public void Integration_quality_and_recipe_routes_answer_from_the_stores()
+    {
+        var rigQuality = new StoredIntegrationQualitySettings(FSharpOption<double>.Some(0.7), null, null, null, null, null, null, null, null, null);
+        var group = new StoredEquipmentGroup("rig1", "Rig", null, 0, FSharpList<PreProcessing.Grouping.GroupRule>.Empty, null, null, null, null,
+            StoredStarSettingsModule.empty, StoredAlignmentSettingsModule.empty, null, rigQuality, StoredStretchSettingsModule.empty, null, null, null, null, null, DateTime.UtcNow, DateTime.UtcNow);
+        var equipment = EquipmentStoreModule.ofGroups(ListModule.OfArray(new[] { group }));
+        var quality = IntegrationQualityConfigStoreModule.createAt(NewFile("integration-quality-config.litedb"));
+        FSharpFunc<IntegrationQualityConfigKey, IntegrationQualityConfigRecord>.InvokeFast(quality.Upsert, new IntegrationQualityConfigKey(Some("rig1"), "M31", null, true),
+            new IntegrationQualityConfigRecord("", null, "M31", null, true, 2.5, 1, 1, 1, 1, 1, 0.2, 5, null, null, DateTime.UtcNow));
+        var lastUsed = LastUsedIntegrationRecipeStoreModule.createAt(NewFile("last-used-integration-recipe.litedb"));
+        var presets = IntegrationPresetStoreModule.createAt(NewFile("integration-presets.litedb"));
+        FSharpFunc<LastUsedIntegrationRecipeKey, LastUsedIntegrationRecipeRecord>.InvokeFast(lastUsed.Upsert, new LastUsedIntegrationRecipeKey(Some("rig1"), "M31", Some("Ha")),
+            new LastUsedIntegrationRecipeRecord("", null, "M31", null, StoreTests.Recipe("LinearFit"), DateTime.UtcNow));
+        var qualityRoute = new Routes.IntegrationQualityHandler(equipment, quality);
+        var recipeRoute = new Routes.IntegrationRecipeResolveHandler(equipment, quality, lastUsed, presets);
+
+        var (status, m31) = Get(qualityRoute.Invoke, "?objectName=M31&equipmentGroupId=rig1&filter=Ha");
+        Assert.Equal(200, status);
+        Assert.Equal(("target", 2.5), (Field(m31, "source").GetString(), Field(Field(m31, "settings"), "fwhm").GetDouble()));
+        var (_, m42) = Get(qualityRoute.Invoke, "?objectName=M42&equipmentGroupId=rig1");
+        Assert.Equal(("rig", 0.7), (Field(m42, "source").GetString(), Field(Field(m42, "settings"), "fwhm").GetDouble()));
+        Assert.Equal("default", Field(Get(qualityRoute.Invoke, "?objectName=M42").Body, "source").GetString());
+        Assert.Equal(400, Get(qualityRoute.Invoke, "?equipmentGroupId=rig1").Status);
+
+        var (_, used) = Get(recipeRoute.Invoke, "?objectName=M31&equipmentGroupId=rig1&filter=Ha");
+        Assert.Equal(("lastUsed", "LinearFit"), (Field(used, "source").GetString(), Field(Field(used, "recipe"), "rejectionMethod").GetString()));
+        var (_, shipped) = Get(recipeRoute.Invoke, "?objectName=M31&equipmentGroupId=rig1&filter=OIII");
+        Assert.Equal(("shipped", 2.5), (Field(shipped, "source").GetString(), Field(Field(shipped, "recipe"), "fwhm").GetDouble()));
+        Assert.Equal(400, Get(recipeRoute.Invoke, "?filter=Ha").Status);
     }
 }

@@ -53,7 +53,7 @@ public static class ActivityRegistry
         public ActivityProfile(ActivityMode mode, ActivityScope scope, ActivityLevel level, ActivityPriority priority)
             : this(create(FuncConvert.FromFunc(() => FSharpList<AlignmentRunInfo>.Empty), FuncConvert.FromFunc(() => FSharpList<FlatScanRunInfo>.Empty),
                 FuncConvert.FromFunc(() => FSharpList<StackTypes.StackJob>.Empty), FuncConvert.FromFunc((StackTypes.StackJob _) => (FSharpOption<ArtifactRecord>)null),
-                FuncConvert.FromFunc((string _) => (string)null)))
+                FuncConvert.FromFunc((string _) => (string)null), FuncConvert.FromFunc((DateTime _) => false)))
         {
         }
 
@@ -72,7 +72,8 @@ public static class ActivityRegistry
         FSharpFunc<Unit, FSharpList<FlatScanRunInfo>> flatScanRuns,
         FSharpFunc<Unit, FSharpList<StackTypes.StackJob>> stackJobs,
         FSharpFunc<StackTypes.StackJob, FSharpOption<ArtifactRecord>> jobArtifact,
-        FSharpFunc<string, string> equipmentCategory)
+        FSharpFunc<string, string> equipmentCategory,
+        FSharpFunc<DateTime, bool> cancelStack)
     {
         var gate = new object();
         var dismissed = new HashSet<string>();
@@ -116,9 +117,12 @@ public static class ActivityRegistry
             FuncConvert.FromFunc((string id) =>
             {
                 var item = current().FirstOrDefault(i => i.id == id);
-                // Nothing here can stop a run or a job while it works, so a known id is refused too.
                 if (item == null) return FSharpResult<Unit, Tuple<int, string>>.NewError(Tuple.Create(404, $"No activity with id '{id}'."));
                 if (!item.active) return FSharpResult<Unit, Tuple<int, string>>.NewError(Tuple.Create(409, $"'{item.title}' has already finished."));
+                // Only stack jobs can be stopped from here, by the submission time their id carries.
+                if (item.kind == "stack" && cancelStack.Invoke(DateTime.Parse(id.Substring("stack:".Length),
+                        System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind)))
+                    return FSharpResult<Unit, Tuple<int, string>>.NewOk(null);
                 return FSharpResult<Unit, Tuple<int, string>>.NewError(Tuple.Create(409, $"'{item.title}' cannot be cancelled."));
             }),
             FuncConvert.FromFunc((Unit _) =>

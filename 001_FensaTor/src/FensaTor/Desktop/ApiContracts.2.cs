@@ -9,7 +9,7 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareSettingsResponses(System.Collections.IComparer comp, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse objTemp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        int textOrder = string.CompareOrdinal(@this.gtc, objTemp.gtc);
+        int textOrder = string.CompareOrdinal(@this.cacheLocation, objTemp.cacheLocation);
         if (textOrder < 0)
         {
             return textOrder;
@@ -19,8 +19,8 @@ public static partial class ApiContracts
             return textOrder;
         }
         int order = 0;
-        long left = @this.gtd;
-        long right = objTemp.gtd;
+        long left = @this.driveMinFreeBytes;
+        long right = objTemp.driveMinFreeBytes;
         // Builds the sign from two comparisons rather than subtracting. Subtracting two longs
         // could overflow and flip the sign, and the result fits in an int without a cast.
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
@@ -32,8 +32,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gte;
-        right = objTemp.gte;
+        left = @this.driveEvictTargetBytes;
+        right = objTemp.driveEvictTargetBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -44,8 +44,8 @@ public static partial class ApiContracts
             return order;
         }
         int intOrder = 0;
-        int leftInt = @this.gtf;
-        int rightInt = objTemp.gtf;
+        int leftInt = @this.stackJobConcurrency;
+        int rightInt = objTemp.stackJobConcurrency;
         intOrder = ((leftInt > rightInt) ? 1 : 0) - ((leftInt < rightInt) ? 1 : 0);
         if (intOrder < 0)
         {
@@ -69,8 +69,8 @@ public static partial class ApiContracts
         // Each step adds a fixed constant to the new field's hash plus the running hash shifted
         // left 6 and right 2. The result therefore depends on field order, not just on the set of
         // values.
-        hash = -1640531527 + ((@this.gto ? 1 : 0) + ((hash << 6) + (hash >> 2)));
-        string? text = @this.gtn;
+        hash = -1640531527 + ((@this.telemetryEnabled ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+        string? text = @this.telemetryConnectionString;
         int textHash;
         if (text == null)
         {
@@ -85,24 +85,24 @@ public static partial class ApiContracts
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
         // Hashes the array through the comparer so that arrays with equal elements hash alike,
         // matching the comparer-based array equality.
-        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<string[]>(comp, @this.gtm) + ((hash << 6) + (hash >> 2)));
-        long wide = @this.gtl;
+        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<string[]>(comp, @this.overriddenByEnv) + ((hash << 6) + (hash >> 2)));
+        long wide = @this.resolvedStackMemoryBudgetBytes;
         // Folds the long into 32 bits by XOR of its low and high halves. For example,
         // 0x1_0000_0001 gives 1 ^ 1 = 0, so values that differ only in matching bits collide.
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtk;
+        wide = @this.stackMemoryBudgetBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtj;
+        wide = @this.stackTileCacheBudgetBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gti + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gth + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtg + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtf + ((hash << 6) + (hash >> 2)));
-        wide = @this.gte;
+        hash = -1640531527 + (@this.alignmentEvalConcurrency + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.viewerComputeReserve + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.stackComputeReserve + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.stackJobConcurrency + ((hash << 6) + (hash >> 2)));
+        wide = @this.driveEvictTargetBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtd;
+        wide = @this.driveMinFreeBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        text = @this.gtc;
+        text = @this.cacheLocation;
         if (text == null)
         {
             textHash = 0;
@@ -114,16 +114,16 @@ public static partial class ApiContracts
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
         // The double goes through the comparer so its hash agrees with how that comparer treats
         // NaN and zero.
-        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, @this.gtb) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gta;
+        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, @this.sheddingWindowSeconds) + ((hash << 6) + (hash >> 2)));
+        wide = @this.cacheEvictHeadroomBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gsz;
+        wide = @this.cacheByteCap;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gsy;
+        wide = @this.inFlightMemoryBudgetBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gsx + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gsw + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gsv + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.scanConcurrency + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.computeConcurrency + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.readConcurrency + ((hash << 6) + (hash >> 2)));
         return hash;
     }
 
@@ -133,25 +133,25 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsResponseTail(FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse obj, System.Collections.IEqualityComparer comp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gtg == obj.gtg)
+        if (@this.stackComputeReserve == obj.stackComputeReserve)
         {
-            if (@this.gth == obj.gth)
+            if (@this.viewerComputeReserve == obj.viewerComputeReserve)
             {
-                if (@this.gti == obj.gti)
+                if (@this.alignmentEvalConcurrency == obj.alignmentEvalConcurrency)
                 {
-                    if (@this.gtj == obj.gtj)
+                    if (@this.stackTileCacheBudgetBytes == obj.stackTileCacheBudgetBytes)
                     {
-                        if (@this.gtk == obj.gtk)
+                        if (@this.stackMemoryBudgetBytes == obj.stackMemoryBudgetBytes)
                         {
-                            if (@this.gtl == obj.gtl)
+                            if (@this.resolvedStackMemoryBudgetBytes == obj.resolvedStackMemoryBudgetBytes)
                             {
                                 // Arrays are compared element by element through the comparer, not
                                 // by reference.
-                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, @this.gtm, obj.gtm))
+                                if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, @this.overriddenByEnv, obj.overriddenByEnv))
                                 {
-                                    if (string.Equals(@this.gtn, obj.gtn))
+                                    if (string.Equals(@this.telemetryConnectionString, obj.telemetryConnectionString))
                                     {
-                                        return @this.gto == obj.gto;
+                                        return @this.telemetryEnabled == obj.telemetryEnabled;
                                     }
                                     return false;
                                 }
@@ -176,23 +176,23 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsResponseWithComparer(FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse obj, System.Collections.IEqualityComparer comp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gsx == obj.gsx)
+        if (@this.scanConcurrency == obj.scanConcurrency)
         {
-            if (@this.gsy == obj.gsy)
+            if (@this.inFlightMemoryBudgetBytes == obj.inFlightMemoryBudgetBytes)
             {
-                if (@this.gsz == obj.gsz)
+                if (@this.cacheByteCap == obj.cacheByteCap)
                 {
-                    if (@this.gta == obj.gta)
+                    if (@this.cacheEvictHeadroomBytes == obj.cacheEvictHeadroomBytes)
                     {
-                        if (@this.gtb == obj.gtb)
+                        if (@this.sheddingWindowSeconds == obj.sheddingWindowSeconds)
                         {
-                            if (string.Equals(@this.gtc, obj.gtc))
+                            if (string.Equals(@this.cacheLocation, obj.cacheLocation))
                             {
-                                if (@this.gtd == obj.gtd)
+                                if (@this.driveMinFreeBytes == obj.driveMinFreeBytes)
                                 {
-                                    if (@this.gte == obj.gte)
+                                    if (@this.driveEvictTargetBytes == obj.driveEvictTargetBytes)
                                     {
-                                        if (@this.gtf == obj.gtf)
+                                        if (@this.stackJobConcurrency == obj.stackJobConcurrency)
                                         {
                                             return EqualsSettingsResponseTail(@this, obj, comp, null);
                                         }
@@ -221,27 +221,27 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsResponseTailDefault(FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gtf == obj.gtf)
+        if (@this.stackJobConcurrency == obj.stackJobConcurrency)
         {
-            if (@this.gtg == obj.gtg)
+            if (@this.stackComputeReserve == obj.stackComputeReserve)
             {
-                if (@this.gth == obj.gth)
+                if (@this.viewerComputeReserve == obj.viewerComputeReserve)
                 {
-                    if (@this.gti == obj.gti)
+                    if (@this.alignmentEvalConcurrency == obj.alignmentEvalConcurrency)
                     {
-                        if (@this.gtj == obj.gtj)
+                        if (@this.stackTileCacheBudgetBytes == obj.stackTileCacheBudgetBytes)
                         {
-                            if (@this.gtk == obj.gtk)
+                            if (@this.stackMemoryBudgetBytes == obj.stackMemoryBudgetBytes)
                             {
-                                if (@this.gtl == obj.gtl)
+                                if (@this.resolvedStackMemoryBudgetBytes == obj.resolvedStackMemoryBudgetBytes)
                                 {
                                     // Uses the ER variant, under which NaN elements inside the
                                     // array count as equal.
-                                    if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<string[]>(@this.gtm, obj.gtm))
+                                    if (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<string[]>(@this.overriddenByEnv, obj.overriddenByEnv))
                                     {
-                                        if (string.Equals(@this.gtn, obj.gtn))
+                                        if (string.Equals(@this.telemetryConnectionString, obj.telemetryConnectionString))
                                         {
-                                            return @this.gto == obj.gto;
+                                            return @this.telemetryEnabled == obj.telemetryEnabled;
                                         }
                                         return false;
                                     }
@@ -268,16 +268,16 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsResponseDefault(FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsResponse obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gsx == obj.gsx)
+        if (@this.scanConcurrency == obj.scanConcurrency)
         {
-            if (@this.gsy == obj.gsy)
+            if (@this.inFlightMemoryBudgetBytes == obj.inFlightMemoryBudgetBytes)
             {
-                if (@this.gsz == obj.gsz)
+                if (@this.cacheByteCap == obj.cacheByteCap)
                 {
-                    if (@this.gta == obj.gta)
+                    if (@this.cacheEvictHeadroomBytes == obj.cacheEvictHeadroomBytes)
                     {
-                        double left = @this.gtb;
-                        double right = obj.gtb;
+                        double left = @this.sheddingWindowSeconds;
+                        double right = obj.sheddingWindowSeconds;
                         bool same;
                         // Equal values, including +0.0 and -0.0, match here.
                         if (left == right)
@@ -294,11 +294,11 @@ public static partial class ApiContracts
                         }
                         if (same)
                         {
-                            if (string.Equals(@this.gtc, obj.gtc))
+                            if (string.Equals(@this.cacheLocation, obj.cacheLocation))
                             {
-                                if (@this.gtd == obj.gtd)
+                                if (@this.driveMinFreeBytes == obj.driveMinFreeBytes)
                                 {
-                                    if (@this.gte == obj.gte)
+                                    if (@this.driveEvictTargetBytes == obj.driveEvictTargetBytes)
                                     {
                                         return EqualsSettingsResponseTailDefault(@this, obj, null);
                                     }
@@ -329,8 +329,8 @@ public static partial class ApiContracts
         {
             return previousOrder;
         }
-        long left = @this.gud;
-        long right = obj.gud;
+        long left = @this.stackTileCacheBudgetBytes;
+        long right = obj.stackTileCacheBudgetBytes;
         int order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -340,8 +340,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gue;
-        right = obj.gue;
+        left = @this.stackMemoryBudgetBytes;
+        right = obj.stackMemoryBudgetBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -351,7 +351,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        order = string.CompareOrdinal(@this.guf, obj.guf);
+        order = string.CompareOrdinal(@this.telemetryConnectionString, obj.telemetryConnectionString);
         if (order < 0)
         {
             return order;
@@ -361,7 +361,7 @@ public static partial class ApiContracts
             return order;
         }
         // bool difference gives -1, 0 or 1, with false ordered before true.
-        return (@this.gug ? 1 : 0) - (obj.gug ? 1 : 0);
+        return (@this.telemetryEnabled ? 1 : 0) - (obj.telemetryEnabled ? 1 : 0);
     }
 
     /// <summary>
@@ -371,8 +371,8 @@ public static partial class ApiContracts
     internal static int CompareSettingsRequests(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest obj, Microsoft.FSharp.Core.Unit unitVar)
     {
         System.Collections.IComparer comparer = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        double leftReal = @this.gtv;
-        double rightReal = obj.gtv;
+        double leftReal = @this.SheddingWindowSeconds2;
+        double rightReal = obj.SheddingWindowSeconds2;
         int order;
         // Ordinary comparisons settle every non-NaN pair. At least one NaN falls through to the
         // generic comparison so that NaN still gets a consistent place in the order.
@@ -400,7 +400,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        order = string.CompareOrdinal(@this.gtw, obj.gtw);
+        order = string.CompareOrdinal(@this.CacheLocation2, obj.CacheLocation2);
         if (order < 0)
         {
             return order;
@@ -409,8 +409,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        long left = @this.gtx;
-        long right = obj.gtx;
+        long left = @this.DriveMinFreeBytes2;
+        long right = obj.DriveMinFreeBytes2;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -420,8 +420,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gty;
-        right = obj.gty;
+        left = @this.DriveEvictTargetBytes2;
+        right = obj.DriveEvictTargetBytes2;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -440,8 +440,8 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareSettingsRequestTailDefault(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest objTemp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        int leftInt = @this.guc;
-        int rightInt = objTemp.guc;
+        int leftInt = @this.alignmentEvalConcurrency;
+        int rightInt = objTemp.alignmentEvalConcurrency;
         int order = ((leftInt > rightInt) ? 1 : 0) - ((leftInt < rightInt) ? 1 : 0);
         if (order < 0)
         {
@@ -451,8 +451,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        long left = @this.gud;
-        long right = objTemp.gud;
+        long left = @this.stackTileCacheBudgetBytes;
+        long right = objTemp.stackTileCacheBudgetBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -462,8 +462,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gue;
-        right = objTemp.gue;
+        left = @this.stackMemoryBudgetBytes;
+        right = objTemp.stackMemoryBudgetBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -473,7 +473,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        order = string.CompareOrdinal(@this.guf, objTemp.guf);
+        order = string.CompareOrdinal(@this.telemetryConnectionString, objTemp.telemetryConnectionString);
         if (order < 0)
         {
             return order;
@@ -482,7 +482,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        return (@this.gug ? 1 : 0) - (objTemp.gug ? 1 : 0);
+        return (@this.telemetryEnabled ? 1 : 0) - (objTemp.telemetryEnabled ? 1 : 0);
     }
 
     /// <summary>
@@ -491,8 +491,8 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareSettingsRequestsWithComparer(System.Collections.IComparer comp, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest objTemp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        double leftReal = @this.gtv;
-        double rightReal = objTemp.gtv;
+        double leftReal = @this.SheddingWindowSeconds2;
+        double rightReal = objTemp.SheddingWindowSeconds2;
         int order;
         if (leftReal < rightReal)
         {
@@ -518,7 +518,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        order = string.CompareOrdinal(@this.gtw, objTemp.gtw);
+        order = string.CompareOrdinal(@this.CacheLocation2, objTemp.CacheLocation2);
         if (order < 0)
         {
             return order;
@@ -527,8 +527,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        long left = @this.gtx;
-        long right = objTemp.gtx;
+        long left = @this.DriveMinFreeBytes2;
+        long right = objTemp.DriveMinFreeBytes2;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -548,8 +548,8 @@ public static partial class ApiContracts
     internal static int GetSettingsRequestHashCode(System.Collections.IEqualityComparer comp, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, Microsoft.FSharp.Core.Unit unitVar)
     {
         int hash = 0;
-        hash = -1640531527 + ((@this.gug ? 1 : 0) + ((hash << 6) + (hash >> 2)));
-        string? text = @this.guf;
+        hash = -1640531527 + ((@this.telemetryEnabled ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+        string? text = @this.telemetryConnectionString;
         int textHash;
         if (text == null)
         {
@@ -560,20 +560,20 @@ public static partial class ApiContracts
             textHash = ((object)text).GetHashCode();
         }
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
-        long wide = @this.gue;
+        long wide = @this.stackMemoryBudgetBytes;
         // Long folded to 32 bits by XOR of its halves, as in the response hash.
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gud;
+        wide = @this.stackTileCacheBudgetBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.guc + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gub + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gua + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtz + ((hash << 6) + (hash >> 2)));
-        wide = @this.gty;
+        hash = -1640531527 + (@this.alignmentEvalConcurrency + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.viewerComputeReserve + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.stackComputeReserve + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.stackJobConcurrency + ((hash << 6) + (hash >> 2)));
+        wide = @this.DriveEvictTargetBytes2;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtx;
+        wide = @this.DriveMinFreeBytes2;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        text = @this.gtw;
+        text = @this.CacheLocation2;
         if (text == null)
         {
             textHash = 0;
@@ -585,16 +585,16 @@ public static partial class ApiContracts
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
         // Hashed through the comparer so NaN and signed zeros hash consistently with that
         // comparer's equality.
-        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, @this.gtv) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtu;
+        hash = -1640531527 + (Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<double>(comp, @this.SheddingWindowSeconds2) + ((hash << 6) + (hash >> 2)));
+        wide = @this.CacheEvictHeadroomBytes2;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gtt;
+        wide = @this.CacheByteCap2;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gts;
+        wide = @this.InFlightMemoryBudgetBytes2;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtr + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtq + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + (@this.gtp + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.ScanConcurrency2 + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.ComputeConcurrency2 + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + (@this.ReadConcurrency2 + ((hash << 6) + (hash >> 2)));
         return hash;
     }
 
@@ -604,23 +604,23 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsRequestTail(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gty == obj.gty)
+        if (@this.DriveEvictTargetBytes2 == obj.DriveEvictTargetBytes2)
         {
-            if (@this.gtz == obj.gtz)
+            if (@this.stackJobConcurrency == obj.stackJobConcurrency)
             {
-                if (@this.gua == obj.gua)
+                if (@this.stackComputeReserve == obj.stackComputeReserve)
                 {
-                    if (@this.gub == obj.gub)
+                    if (@this.viewerComputeReserve == obj.viewerComputeReserve)
                     {
-                        if (@this.guc == obj.guc)
+                        if (@this.alignmentEvalConcurrency == obj.alignmentEvalConcurrency)
                         {
-                            if (@this.gud == obj.gud)
+                            if (@this.stackTileCacheBudgetBytes == obj.stackTileCacheBudgetBytes)
                             {
-                                if (@this.gue == obj.gue)
+                                if (@this.stackMemoryBudgetBytes == obj.stackMemoryBudgetBytes)
                                 {
-                                    if (string.Equals(@this.guf, obj.guf))
+                                    if (string.Equals(@this.telemetryConnectionString, obj.telemetryConnectionString))
                                     {
-                                        return @this.gug == obj.gug;
+                                        return @this.telemetryEnabled == obj.telemetryEnabled;
                                     }
                                     return false;
                                 }
@@ -645,23 +645,23 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsRequest(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gtp == obj.gtp)
+        if (@this.ReadConcurrency2 == obj.ReadConcurrency2)
         {
-            if (@this.gtq == obj.gtq)
+            if (@this.ComputeConcurrency2 == obj.ComputeConcurrency2)
             {
-                if (@this.gtr == obj.gtr)
+                if (@this.ScanConcurrency2 == obj.ScanConcurrency2)
                 {
-                    if (@this.gts == obj.gts)
+                    if (@this.InFlightMemoryBudgetBytes2 == obj.InFlightMemoryBudgetBytes2)
                     {
-                        if (@this.gtt == obj.gtt)
+                        if (@this.CacheByteCap2 == obj.CacheByteCap2)
                         {
-                            if (@this.gtu == obj.gtu)
+                            if (@this.CacheEvictHeadroomBytes2 == obj.CacheEvictHeadroomBytes2)
                             {
-                                if (@this.gtv == obj.gtv)
+                                if (@this.SheddingWindowSeconds2 == obj.SheddingWindowSeconds2)
                                 {
-                                    if (string.Equals(@this.gtw, obj.gtw))
+                                    if (string.Equals(@this.CacheLocation2, obj.CacheLocation2))
                                     {
-                                        if (@this.gtx == obj.gtx)
+                                        if (@this.DriveMinFreeBytes2 == obj.DriveMinFreeBytes2)
                                         {
                                             return EqualsSettingsRequestTail(@this, obj, null);
                                         }
@@ -690,25 +690,25 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsRequestTailDefault(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gtx == obj.gtx)
+        if (@this.DriveMinFreeBytes2 == obj.DriveMinFreeBytes2)
         {
-            if (@this.gty == obj.gty)
+            if (@this.DriveEvictTargetBytes2 == obj.DriveEvictTargetBytes2)
             {
-                if (@this.gtz == obj.gtz)
+                if (@this.stackJobConcurrency == obj.stackJobConcurrency)
                 {
-                    if (@this.gua == obj.gua)
+                    if (@this.stackComputeReserve == obj.stackComputeReserve)
                     {
-                        if (@this.gub == obj.gub)
+                        if (@this.viewerComputeReserve == obj.viewerComputeReserve)
                         {
-                            if (@this.guc == obj.guc)
+                            if (@this.alignmentEvalConcurrency == obj.alignmentEvalConcurrency)
                             {
-                                if (@this.gud == obj.gud)
+                                if (@this.stackTileCacheBudgetBytes == obj.stackTileCacheBudgetBytes)
                                 {
-                                    if (@this.gue == obj.gue)
+                                    if (@this.stackMemoryBudgetBytes == obj.stackMemoryBudgetBytes)
                                     {
-                                        if (string.Equals(@this.guf, obj.guf))
+                                        if (string.Equals(@this.telemetryConnectionString, obj.telemetryConnectionString))
                                         {
-                                            return @this.gug == obj.gug;
+                                            return @this.telemetryEnabled == obj.telemetryEnabled;
                                         }
                                         return false;
                                     }
@@ -735,20 +735,20 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsSettingsRequestDefault(FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest @this, FensaTor.Desktop.ApiContracts.PerformanceSettingsRequest obj, Microsoft.FSharp.Core.Unit unitVar)
     {
-        if (@this.gtp == obj.gtp)
+        if (@this.ReadConcurrency2 == obj.ReadConcurrency2)
         {
-            if (@this.gtq == obj.gtq)
+            if (@this.ComputeConcurrency2 == obj.ComputeConcurrency2)
             {
-                if (@this.gtr == obj.gtr)
+                if (@this.ScanConcurrency2 == obj.ScanConcurrency2)
                 {
-                    if (@this.gts == obj.gts)
+                    if (@this.InFlightMemoryBudgetBytes2 == obj.InFlightMemoryBudgetBytes2)
                     {
-                        if (@this.gtt == obj.gtt)
+                        if (@this.CacheByteCap2 == obj.CacheByteCap2)
                         {
-                            if (@this.gtu == obj.gtu)
+                            if (@this.CacheEvictHeadroomBytes2 == obj.CacheEvictHeadroomBytes2)
                             {
-                                double left = @this.gtv;
-                                double right = obj.gtv;
+                                double left = @this.SheddingWindowSeconds2;
+                                double right = obj.SheddingWindowSeconds2;
                                 bool same;
                                 if (left == right)
                                 {
@@ -764,7 +764,7 @@ public static partial class ApiContracts
                                 }
                                 if (same)
                                 {
-                                    if (string.Equals(@this.gtw, obj.gtw))
+                                    if (string.Equals(@this.CacheLocation2, obj.CacheLocation2))
                                     {
                                         return EqualsSettingsRequestTailDefault(@this, obj, null);
                                     }
@@ -795,7 +795,7 @@ public static partial class ApiContracts
         {
             return previousOrder;
         }
-        int order = string.CompareOrdinal(@this.gul, obj.gul);
+        int order = string.CompareOrdinal(@this.newLocation, obj.newLocation);
         if (order < 0)
         {
             return order;
@@ -804,8 +804,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        long left = @this.gum;
-        long right = obj.gum;
+        long left = @this.copiedBytes;
+        long right = obj.copiedBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -815,8 +815,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gun;
-        right = obj.gun;
+        left = @this.totalBytes;
+        right = obj.totalBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -827,7 +827,7 @@ public static partial class ApiContracts
             return order;
         }
         // Last field ordinal. A null guo sorts before any text.
-        return string.CompareOrdinal(@this.guo, obj.guo);
+        return string.CompareOrdinal(@this.error, obj.error);
     }
 
     /// <summary>
@@ -835,7 +835,7 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareCacheMigrationStatusesDefault(FensaTor.Desktop.ApiContracts.CacheMigrationStatus @this, FensaTor.Desktop.ApiContracts.CacheMigrationStatus objTemp, Microsoft.FSharp.Core.Unit unitVar)
     {
-        int order = string.CompareOrdinal(@this.guk, objTemp.guk);
+        int order = string.CompareOrdinal(@this.mode, objTemp.mode);
         if (order < 0)
         {
             return order;
@@ -844,7 +844,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        order = string.CompareOrdinal(@this.gul, objTemp.gul);
+        order = string.CompareOrdinal(@this.newLocation, objTemp.newLocation);
         if (order < 0)
         {
             return order;
@@ -853,8 +853,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        long left = @this.gum;
-        long right = objTemp.gum;
+        long left = @this.copiedBytes;
+        long right = objTemp.copiedBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -864,8 +864,8 @@ public static partial class ApiContracts
         {
             return order;
         }
-        left = @this.gun;
-        right = objTemp.gun;
+        left = @this.totalBytes;
+        right = objTemp.totalBytes;
         order = ((left > right) ? 1 : 0) - ((left < right) ? 1 : 0);
         if (order < 0)
         {
@@ -875,7 +875,7 @@ public static partial class ApiContracts
         {
             return order;
         }
-        return string.CompareOrdinal(@this.guo, objTemp.guo);
+        return string.CompareOrdinal(@this.error, objTemp.error);
     }
 
     /// <summary>
@@ -885,7 +885,7 @@ public static partial class ApiContracts
     internal static int GetCacheMigrationStatusHashCode(FensaTor.Desktop.ApiContracts.CacheMigrationStatus @this, Microsoft.FSharp.Core.Unit unitVar)
     {
         int hash = 0;
-        string? text = @this.guo;
+        string? text = @this.error;
         int textHash;
         if (text == null)
         {
@@ -898,11 +898,11 @@ public static partial class ApiContracts
         // A null string contributes 0, so null and any string whose hash happens to be 0 mix
         // identically.
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
-        long wide = @this.gun;
+        long wide = @this.totalBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        wide = @this.gum;
+        wide = @this.copiedBytes;
         hash = -1640531527 + (((int)wide ^ (int)(wide >> 32)) + ((hash << 6) + (hash >> 2)));
-        text = @this.gul;
+        text = @this.newLocation;
         if (text == null)
         {
             textHash = 0;
@@ -912,7 +912,7 @@ public static partial class ApiContracts
             textHash = ((object)text).GetHashCode();
         }
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
-        text = @this.guk;
+        text = @this.mode;
         if (text == null)
         {
             textHash = 0;
@@ -922,7 +922,7 @@ public static partial class ApiContracts
             textHash = ((object)text).GetHashCode();
         }
         hash = -1640531527 + (textHash + ((hash << 6) + (hash >> 2)));
-        text = @this.guj;
+        text = @this.state;
         if (text == null)
         {
             textHash = 0;

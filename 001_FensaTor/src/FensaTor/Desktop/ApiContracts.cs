@@ -13,31 +13,31 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareAddCloudSourceLastFive(AddCloudSourceRequest @this, AddCloudSourceRequest obj, Unit unitVar)
     {
-        int result = string.CompareOrdinal(@this.SecretAccessKey, obj.SecretAccessKey);
+        int result = string.CompareOrdinal(@this.Bucket, obj.Bucket);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.SessionToken, obj.SessionToken);
+        result = string.CompareOrdinal(@this.Region, obj.Region);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.SharedAccessSignature, obj.SharedAccessSignature);
+        result = string.CompareOrdinal(@this.Endpoint, obj.Endpoint);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.HeaderName, obj.HeaderName);
+        result = string.CompareOrdinal(@this.AccessKeyId, obj.AccessKeyId);
         if (result != 0)
         {
             return result;
         }
 
-        return string.CompareOrdinal(@this.AuthToken, obj.AuthToken);
+        return string.CompareOrdinal(@this.SecretAccessKey, obj.SecretAccessKey);
     }
 
     /// <summary>
@@ -52,25 +52,25 @@ public static partial class ApiContracts
             return n;
         }
 
-        int result = string.CompareOrdinal(@this.AccountName, obj.AccountName);
+        int result = string.CompareOrdinal(@this.AccountKey, obj.AccountKey);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Endpoint, obj.Endpoint);
+        result = string.CompareOrdinal(@this.TenantId, obj.TenantId);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Uri, obj.Uri);
+        result = string.CompareOrdinal(@this.ClientId, obj.ClientId);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.AccessKeyId, obj.AccessKeyId);
+        result = string.CompareOrdinal(@this.ClientSecret, obj.ClientSecret);
         if (result != 0)
         {
             return result;
@@ -87,31 +87,31 @@ public static partial class ApiContracts
     internal static int CompareAddCloudSourceLeading(AddCloudSourceRequest @this, AddCloudSourceRequest obj, Unit unitVar)
     {
         // false sorts before true. The difference is always -1, 0 or 1.
-        int result = (@this.UsePathStyle ? 1 : 0) - (obj.UsePathStyle ? 1 : 0);
+        int result = (@this.SkipArchiveTier ? 1 : 0) - (obj.SkipArchiveTier ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.StorageType, obj.StorageType);
+        result = string.CompareOrdinal(@this.Prefix, obj.Prefix);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.BucketOrContainer, obj.BucketOrContainer);
+        result = string.CompareOrdinal(@this.AccountUrl, obj.AccountUrl);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Region, obj.Region);
+        result = string.CompareOrdinal(@this.Container, obj.Container);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.RootPrefix, obj.RootPrefix);
+        result = string.CompareOrdinal(@this.SasUrl, obj.SasUrl);
         // Only a negative result returns here. A positive one is passed on as n and returned by
         // the middle stage, so the outcome matches returning on any nonzero value.
         if (result < 0)
@@ -127,31 +127,31 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareAddCloudSourceLastFiveOrdinal(AddCloudSourceRequest @this, AddCloudSourceRequest objTemp, Unit unitVar)
     {
-        int result = string.CompareOrdinal(@this.SecretAccessKey, objTemp.SecretAccessKey);
+        int result = string.CompareOrdinal(@this.Bucket, objTemp.Bucket);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.SessionToken, objTemp.SessionToken);
+        result = string.CompareOrdinal(@this.Region, objTemp.Region);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.SharedAccessSignature, objTemp.SharedAccessSignature);
+        result = string.CompareOrdinal(@this.Endpoint, objTemp.Endpoint);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.HeaderName, objTemp.HeaderName);
+        result = string.CompareOrdinal(@this.AccessKeyId, objTemp.AccessKeyId);
         if (result != 0)
         {
             return result;
         }
 
-        return string.CompareOrdinal(@this.AuthToken, objTemp.AuthToken);
+        return string.CompareOrdinal(@this.SecretAccessKey, objTemp.SecretAccessKey);
     }
 
     /// <summary>
@@ -165,25 +165,25 @@ public static partial class ApiContracts
             return n;
         }
 
-        int result = string.CompareOrdinal(@this.AccountName, objTemp.AccountName);
+        int result = string.CompareOrdinal(@this.AccountKey, objTemp.AccountKey);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Endpoint, objTemp.Endpoint);
+        result = string.CompareOrdinal(@this.TenantId, objTemp.TenantId);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Uri, objTemp.Uri);
+        result = string.CompareOrdinal(@this.ClientId, objTemp.ClientId);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.AccessKeyId, objTemp.AccessKeyId);
+        result = string.CompareOrdinal(@this.ClientSecret, objTemp.ClientSecret);
         if (result != 0)
         {
             return result;
@@ -198,31 +198,31 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareAddCloudSourceLeadingOrdinal(AddCloudSourceRequest @this, AddCloudSourceRequest objTemp, Unit unitVar)
     {
-        int result = (@this.UsePathStyle ? 1 : 0) - (objTemp.UsePathStyle ? 1 : 0);
+        int result = (@this.SkipArchiveTier ? 1 : 0) - (objTemp.SkipArchiveTier ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.StorageType, objTemp.StorageType);
+        result = string.CompareOrdinal(@this.Prefix, objTemp.Prefix);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.BucketOrContainer, objTemp.BucketOrContainer);
+        result = string.CompareOrdinal(@this.AccountUrl, objTemp.AccountUrl);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Region, objTemp.Region);
+        result = string.CompareOrdinal(@this.Container, objTemp.Container);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.RootPrefix, objTemp.RootPrefix);
+        result = string.CompareOrdinal(@this.SasUrl, objTemp.SasUrl);
         if (result < 0)
         {
             return result;
@@ -242,22 +242,22 @@ public static partial class ApiContracts
     {
         int hash = 0;
         // hash starts at 0, so the shifts add nothing on this first step.
-        hash = -1640531527 + ((@this.AuthToken?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.HeaderName?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.SharedAccessSignature?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.SessionToken?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         hash = -1640531527 + ((@this.SecretAccessKey?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         hash = -1640531527 + ((@this.AccessKeyId?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.Uri?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         hash = -1640531527 + ((@this.Endpoint?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.AccountName?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.RootPrefix?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         hash = -1640531527 + ((@this.Region?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.BucketOrContainer?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.StorageType?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.UsePathStyle ? 1 : 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.UseManagedIdentity ? 1 : 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.RootLabel?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Bucket?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.ClientSecret?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.ClientId?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.TenantId?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.AccountKey?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.SasUrl?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Container?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.AccountUrl?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Prefix?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.SkipArchiveTier ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Recursive ? 1 : 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Kind?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         return hash;
     }
 
@@ -267,15 +267,15 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsAddCloudSourceTail(AddCloudSourceRequest @this, AddCloudSourceRequest obj, Unit unitVar)
     {
-        return string.Equals(@this.AccountName, obj.AccountName)
+        return string.Equals(@this.AccountKey, obj.AccountKey)
+            && string.Equals(@this.TenantId, obj.TenantId)
+            && string.Equals(@this.ClientId, obj.ClientId)
+            && string.Equals(@this.ClientSecret, obj.ClientSecret)
+            && string.Equals(@this.Bucket, obj.Bucket)
+            && string.Equals(@this.Region, obj.Region)
             && string.Equals(@this.Endpoint, obj.Endpoint)
-            && string.Equals(@this.Uri, obj.Uri)
             && string.Equals(@this.AccessKeyId, obj.AccessKeyId)
-            && string.Equals(@this.SecretAccessKey, obj.SecretAccessKey)
-            && string.Equals(@this.SessionToken, obj.SessionToken)
-            && string.Equals(@this.SharedAccessSignature, obj.SharedAccessSignature)
-            && string.Equals(@this.HeaderName, obj.HeaderName)
-            && string.Equals(@this.AuthToken, obj.AuthToken);
+            && string.Equals(@this.SecretAccessKey, obj.SecretAccessKey);
     }
 
     /// <summary>
@@ -283,16 +283,16 @@ public static partial class ApiContracts
     /// </summary>
     internal static bool EqualsAddCloudSourceAllFields(AddCloudSourceRequest @this, AddCloudSourceRequest obj, Unit unitVar)
     {
-        return string.Equals(@this.RootPrefix, obj.RootPrefix)
-            && string.Equals(@this.AccountName, obj.AccountName)
+        return string.Equals(@this.SasUrl, obj.SasUrl)
+            && string.Equals(@this.AccountKey, obj.AccountKey)
+            && string.Equals(@this.TenantId, obj.TenantId)
+            && string.Equals(@this.ClientId, obj.ClientId)
+            && string.Equals(@this.ClientSecret, obj.ClientSecret)
+            && string.Equals(@this.Bucket, obj.Bucket)
+            && string.Equals(@this.Region, obj.Region)
             && string.Equals(@this.Endpoint, obj.Endpoint)
-            && string.Equals(@this.Uri, obj.Uri)
             && string.Equals(@this.AccessKeyId, obj.AccessKeyId)
-            && string.Equals(@this.SecretAccessKey, obj.SecretAccessKey)
-            && string.Equals(@this.SessionToken, obj.SessionToken)
-            && string.Equals(@this.SharedAccessSignature, obj.SharedAccessSignature)
-            && string.Equals(@this.HeaderName, obj.HeaderName)
-            && string.Equals(@this.AuthToken, obj.AuthToken);
+            && string.Equals(@this.SecretAccessKey, obj.SecretAccessKey);
     }
 
     /// <summary>
@@ -301,8 +301,8 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareCloudPreviewItem(CloudPreviewItem @this, CloudPreviewItem obj, Unit unitVar)
     {
-        long left = @this.SizeBytes;
-        long right = obj.SizeBytes;
+        long left = @this.Size;
+        long right = obj.Size;
         // (a > b) - (a < b) yields -1, 0 or 1 without subtracting. left - right could overflow a
         // long, and casting the difference to int drops the high bits: 4294967296 - 0 would cast
         // to 0.
@@ -312,25 +312,25 @@ public static partial class ApiContracts
             return result;
         }
 
-        result = string.CompareOrdinal(@this.LastModifiedUtc, obj.LastModifiedUtc);
+        result = string.CompareOrdinal(@this.LastModified, obj.LastModified);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.DetectedEntryType, obj.DetectedEntryType);
+        result = string.CompareOrdinal(@this.Tier, obj.Tier);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Extension, obj.Extension);
+        result = string.CompareOrdinal(@this.Subtype, obj.Subtype);
         if (result != 0)
         {
             return result;
         }
 
-        return string.CompareOrdinal(@this.ETag, obj.ETag);
+        return string.CompareOrdinal(@this.Category, obj.Category);
     }
 
     /// <summary>
@@ -338,48 +338,48 @@ public static partial class ApiContracts
     /// </summary>
     internal static int CompareCloudPreviewItemOrdinal(CloudPreviewItem @this, CloudPreviewItem objTemp, Unit unitVar)
     {
-        long left = @this.SizeBytes;
-        long right = objTemp.SizeBytes;
+        long left = @this.Size;
+        long right = objTemp.Size;
         int result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.LastModifiedUtc, objTemp.LastModifiedUtc);
+        result = string.CompareOrdinal(@this.LastModified, objTemp.LastModified);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.DetectedEntryType, objTemp.DetectedEntryType);
+        result = string.CompareOrdinal(@this.Tier, objTemp.Tier);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.Extension, objTemp.Extension);
+        result = string.CompareOrdinal(@this.Subtype, objTemp.Subtype);
         if (result != 0)
         {
             return result;
         }
 
-        return string.CompareOrdinal(@this.ETag, objTemp.ETag);
+        return string.CompareOrdinal(@this.Category, objTemp.Category);
     }
 
     internal static int GetCloudPreviewItemHashCode(CloudPreviewItem @this, Unit unitVar)
     {
         int hash = 0;
-        hash = -1640531527 + ((@this.ETag?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.Extension?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.DetectedEntryType?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.LastModifiedUtc?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Category?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Subtype?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Tier?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.LastModified?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         // A long cannot be added to the int hash directly, so it is folded first.
-        long size = @this.SizeBytes;
+        long size = @this.Size;
         // The two 32-bit halves are XORed together. 4294967298 gives 2 ^ 1 = 3, the same value as
         // a size of 3.
         hash = -1640531527 + (((int)size ^ (int)(size >> 32)) + ((hash << 6) + (hash >> 2)));
-        hash = -1640531527 + ((@this.StoragePath?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
+        hash = -1640531527 + ((@this.Name?.GetHashCode() ?? 0) + ((hash << 6) + (hash >> 2)));
         return hash;
     }
 
@@ -596,16 +596,16 @@ public static partial class ApiContracts
     /// </summary>
     internal static int ComparePerformanceSettings(PerformanceSettingsResponse @this, PerformanceSettingsResponse obj, Unit unitVar)
     {
-        long left = @this.SelectedThreadCount;
-        long right = obj.SelectedThreadCount;
+        long left = @this.StackMemoryBudgetBytes;
+        long right = obj.StackMemoryBudgetBytes;
         int result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        left = @this.DetectedCoreCount;
-        right = obj.DetectedCoreCount;
+        left = @this.ResolvedStackMemoryBudgetBytes;
+        right = obj.ResolvedStackMemoryBudgetBytes;
         result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
@@ -614,20 +614,20 @@ public static partial class ApiContracts
 
         // F# structural array comparison checks lengths first, then compares elements in order.
         // Here it uses the default GenericComparer.
-        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(LanguagePrimitives.GenericComparer, @this.AvailableThreadCounts, obj.AvailableThreadCounts);
+        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(LanguagePrimitives.GenericComparer, @this.OverriddenByEnv, obj.OverriddenByEnv);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.LiveDiagnosticMode, obj.LiveDiagnosticMode);
+        result = string.CompareOrdinal(@this.TelemetryConnectionString, obj.TelemetryConnectionString);
         if (result != 0)
         {
             return result;
         }
 
         // false sorts before true, giving -1, 0 or 1.
-        return (@this.AutoSaveEnabled ? 1 : 0) - (obj.AutoSaveEnabled ? 1 : 0);
+        return (@this.TelemetryEnabled ? 1 : 0) - (obj.TelemetryEnabled ? 1 : 0);
     }
 
     /// <summary>
@@ -636,7 +636,7 @@ public static partial class ApiContracts
     /// </summary>
     internal static int ComparePerformanceSettingsOrdinal(PerformanceSettingsResponse @this, PerformanceSettingsResponse obj, Unit unitVar)
     {
-        int result = string.CompareOrdinal(@this.ProfileName, obj.ProfileName);
+        int result = string.CompareOrdinal(@this.CacheLocation, obj.CacheLocation);
         if (result != 0)
         {
             return result;
@@ -644,24 +644,24 @@ public static partial class ApiContracts
 
         // The byte budgets are compared by sign only, so very large or negative values cannot
         // overflow the result.
-        long left = @this.MemoryBudgetBytes;
-        long right = obj.MemoryBudgetBytes;
+        long left = @this.DriveMinFreeBytes;
+        long right = obj.DriveMinFreeBytes;
         result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        left = @this.CacheSizeBytes;
-        right = obj.CacheSizeBytes;
+        left = @this.DriveEvictTargetBytes;
+        right = obj.DriveEvictTargetBytes;
         result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        int leftWorkers = @this.WorkerCount;
-        int rightWorkers = obj.WorkerCount;
+        int leftWorkers = @this.StackJobConcurrency;
+        int rightWorkers = obj.StackJobConcurrency;
         result = (leftWorkers > rightWorkers ? 1 : 0) - (leftWorkers < rightWorkers ? 1 : 0);
         if (result != 0)
         {
@@ -677,16 +677,16 @@ public static partial class ApiContracts
     /// </summary>
     internal static int ComparePerformanceSettingsWithComparer(IComparer comp, PerformanceSettingsResponse @this, PerformanceSettingsResponse objTemp, Unit unitVar)
     {
-        long left = @this.SelectedThreadCount;
-        long right = objTemp.SelectedThreadCount;
+        long left = @this.StackMemoryBudgetBytes;
+        long right = objTemp.StackMemoryBudgetBytes;
         int result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
             return result;
         }
 
-        left = @this.DetectedCoreCount;
-        right = objTemp.DetectedCoreCount;
+        left = @this.ResolvedStackMemoryBudgetBytes;
+        right = objTemp.ResolvedStackMemoryBudgetBytes;
         result = (left > right ? 1 : 0) - (left < right ? 1 : 0);
         if (result != 0)
         {
@@ -694,18 +694,18 @@ public static partial class ApiContracts
         }
 
         // With comp, nested comparisons follow the caller's rules instead of GenericComparer.
-        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(comp, @this.AvailableThreadCounts, objTemp.AvailableThreadCounts);
+        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(comp, @this.OverriddenByEnv, objTemp.OverriddenByEnv);
         if (result != 0)
         {
             return result;
         }
 
-        result = string.CompareOrdinal(@this.LiveDiagnosticMode, objTemp.LiveDiagnosticMode);
+        result = string.CompareOrdinal(@this.TelemetryConnectionString, objTemp.TelemetryConnectionString);
         if (result != 0)
         {
             return result;
         }
 
-        return (@this.AutoSaveEnabled ? 1 : 0) - (objTemp.AutoSaveEnabled ? 1 : 0);
+        return (@this.TelemetryEnabled ? 1 : 0) - (objTemp.TelemetryEnabled ? 1 : 0);
     }
 }

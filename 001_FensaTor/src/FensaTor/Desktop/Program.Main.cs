@@ -77,7 +77,8 @@ namespace FensaTor.Desktop
       var stopStacks = new System.Threading.CancellationTokenSource();
       var stackWorker = StackTypes.StackJobStoreModule.runWorker(stacks, logger, stopStacks.Token);
       var activity = ActivityRegistry.create(FuncConvert.FromFunc(ListAlignmentRuns(governor)), FuncConvert.FromFunc(ListFlatScanRuns(governor)),
-        FuncConvert.FromFunc(ListStackJobs(stacks)), FuncConvert.FromFunc(FindJobArtifact(catalog)), FuncConvert.FromFunc(EquipmentCategory(equipment)));
+        FuncConvert.FromFunc(ListStackJobs(stacks)), FuncConvert.FromFunc(FindJobArtifact(catalog)), FuncConvert.FromFunc(EquipmentCategory(equipment)),
+        stacks.Cancel);
       var unsubscribeActivity = catalog.Subscribe.Invoke(FuncConvert.FromAction(OnCatalogDelta(activity)));
 
       var builder = WebApplication.CreateBuilder(new WebApplicationOptions
@@ -109,6 +110,10 @@ namespace FensaTor.Desktop
       app.MapPost("/invalidate-target-tiles", (RequestDelegate)new Routes.ArtifactInvalidationHandler(catalog, tiles, equipment, alignments, coarseAlignments, alignmentPriorOf).Invoke);
       app.MapGet("/resolve-calibration", (RequestDelegate)new Routes.ResolveCalibrationHandler(catalog, tiles, equipment, sessionCalibration, rigLogbook, alignments, flatNightOf).Invoke);
       app.MapGet("/calibration-artifacts", (RequestDelegate)new Routes.CalibrationArtifactsHandler(catalog, equipment).Invoke);
+      // Settings lookups for a target: alignment config, integration quality and recipe.
+      app.MapGet("/alignment-config", (RequestDelegate)new Routes.AlignmentConfigHandler(alignmentConfig).Invoke);
+      app.MapGet("/integration-quality", (RequestDelegate)new Routes.IntegrationQualityHandler(equipment, qualityConfig).Invoke);
+      app.MapGet("/integration-recipe", (RequestDelegate)new Routes.IntegrationRecipeResolveHandler(equipment, qualityConfig, lastUsedRecipes, integrationPresets).Invoke);
       // Tiles: how many are cached, and how deep the build queues are.
       app.MapGet("/tile-count", (RequestDelegate)new Routes.TileCountHandler(tiles).Invoke);
       app.MapGet("/compute-stats", (RequestDelegate)new Routes.ComputeStatsHandler(tiles).Invoke);

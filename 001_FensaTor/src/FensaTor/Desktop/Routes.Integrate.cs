@@ -26,12 +26,14 @@ public static partial class Routes
         return StackService.AlignedIntegration.requestOfRecipe(key.Source?.Value, key.Name, filterOpt?.Value, resolved.Recipe);
     }
 
-    /// <summary> The live lights of a target (and filter, when given), in the catalogue. </summary>
-    internal static ArtifactRecord[] targetLights(Catalog catalog, FSharpOption<string> group, string objectName, FSharpOption<string> filter) =>
+    /// <summary> The live lights of a target in the catalogue. </summary>
+    internal static ArtifactRecord[] targetLights(Catalog catalog, FSharpOption<string> group, string objectName) =>
         catalog.GetAll.Invoke(null).Where(r => r.bxt == null && !r.bwu && string.Equals(r.bvd, "Light")
             && r.bvn != null && string.Equals(r.bvn.Value, objectName)
-            && AlignmentRebase.egMatches(group, r.bwv)
-            && (filter == null || (r.bvo != null && string.Equals(r.bvo.Value, filter.Value)))).ToArray();
+            && AlignmentRebase.egMatches(group, r.bwv)).ToArray();
+
+    /// <summary> A light's filter, "" when it has none (as the per-filter requests name it). </summary>
+    internal static string filterOf(ArtifactRecord r) => r.bvo == null ? "" : r.bvo.Value;
 
     /// <summary>
     /// Queues the integration of one filter (a job run by StackLightsAlignedRunner) and records the
@@ -45,7 +47,7 @@ public static partial class Routes
     {
         FSharpOption<string> group = string.IsNullOrEmpty(request.EquipmentGroupId) ? null : FSharpOption<string>.Some(request.EquipmentGroupId);
         FSharpOption<string> filter = string.IsNullOrEmpty(request.FilterName) ? null : FSharpOption<string>.Some(request.FilterName);
-        ArtifactRecord[] lights = targetLights(catalog, group, request.ObjectName, filter);
+        ArtifactRecord[] lights = targetLights(catalog, group, request.ObjectName).Where(r => filterOf(r) == (request.FilterName ?? "")).ToArray();
         if (lights.Length == 0)
         {
             return IntegrateEnqueueOutcome.NewNoFrames(request.FilterName);
@@ -90,8 +92,7 @@ public static partial class Routes
                 return Task.CompletedTask;
             }
             var key = new TargetKey(HttpHelpers.qStr(ctx, "equipmentGroupId"), objectName.Value);
-            string[] filters = targetLights(catalog, key.Source, key.Name, null)
-                .Select(r => r.bvo == null ? "" : r.bvo.Value).Distinct().OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            string[] filters = targetLights(catalog, key.Source, key.Name).Select(filterOf).Distinct().OrderBy(f => f, StringComparer.Ordinal).ToArray();
             IntegrateEnqueueOutcome[] outcomes = filters.Select(enqueueFor(key).Invoke).ToArray();
             int queued = outcomes.Count(EnqueueSucceededPredicate.Instance.Invoke);
             return HttpHelpers.writeJson(ctx, new
