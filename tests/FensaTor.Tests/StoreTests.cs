@@ -307,4 +307,38 @@ public class SettingsRouteTests
         Assert.Equal(("shipped", 2.5), (Field(shipped, "source").GetString(), Field(Field(shipped, "recipe"), "fwhm").GetDouble()));
         Assert.Equal(400, Get(recipeRoute.Invoke, "?filter=Ha").Status);
     }
+
+    [Fact]
+    public void Settings_routes_answer_from_the_app_data_stores_when_the_program_runs()
+    {
+        var appData = Directory.CreateTempSubdirectory().FullName;
+        var dir = Directory.CreateDirectory(Path.Combine(appData, "FensaTor")).FullName;
+        FSharpFunc<AlignmentConfigKey, AlignmentConfigRecord>.InvokeFast(AlignmentConfigStoreModule.createAt(Path.Combine(dir, "alignment-config.litedb")).Upsert,
+            new AlignmentConfigKey(null, "M31", null), new AlignmentConfigRecord { MaxStars = FSharpOption<int>.Some(321) });
+        var psi = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory,
+        };
+        psi.Environment["FENSATOR_APPDATA"] = appData;
+        using var p = System.Diagnostics.Process.Start(psi)!;
+        try
+        {
+            string line, url = null;
+            while (url == null && (line = p.StandardOutput.ReadLine()) != null)
+                url = System.Text.RegularExpressions.Regex.Match(line, @"window: loaded (http://\S+)").Groups[1].Value is { Length: > 0 } u ? u.TrimEnd('/') : null;
+            Assert.NotNull(url);
+            using var http = new HttpClient();
+            JsonElement GetJson(string path) => JsonDocument.Parse(http.GetStringAsync(url + path).Result).RootElement;
+            var alignment = GetJson("/alignment-config?objectName=M31&filter=Ha");
+            Assert.Equal(("target", 321), (Field(alignment, "source").GetString(), Field(alignment, "maxStars").GetInt32()));
+            Assert.Equal("default", Field(GetJson("/integration-quality?objectName=M31"), "source").GetString());
+            Assert.Equal("shipped", Field(GetJson("/integration-recipe?objectName=M31"), "source").GetString());
+            Assert.Equal(System.Net.HttpStatusCode.BadRequest, http.GetAsync(url + "/alignment-config?filter=Ha").Result.StatusCode);
+        }
+        finally
+        {
+            p.StandardInput.Close();
+            p.WaitForExit(60_000);
+        }
+    }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 public static partial class Hosting
 {
@@ -30,23 +31,28 @@ public static partial class Hosting
 
     internal static bool portIsFree(int port) => canBind(IPAddress.Loopback, port);
 
-    // Starts the app on the first port that binds and returns its loopback URL; a port taken
-    // between the probe and the bind moves on to the next one.
+    // Starts the app on the first free port and returns its loopback URL. Probing and binding
+    // happen under one machine-wide lock, so two instances starting together do not both take the
+    // port found free: a WebApplication whose start failed cannot be started again.
     internal static string bindFreePort(IEnumerable<int> ports, WebApplication app)
     {
-        foreach (var port in ports)
+        using var portGate = new Mutex(false, "FensaTor.Hosting.bindFreePort");
+        try { portGate.WaitOne(); }
+        catch (AbandonedMutexException) { }
+        try
         {
-            var url = $"http://127.0.0.1:{port}";
-            app.Urls.Clear();
-            app.Urls.Add(url);
-            try
+            foreach (var port in ports)
             {
+                var url = $"http://127.0.0.1:{port}";
+                app.Urls.Clear();
+                app.Urls.Add(url);
                 app.StartAsync().GetAwaiter().GetResult();
                 return url;
             }
-            catch (System.IO.IOException)
-            {
-            }
+        }
+        finally
+        {
+            portGate.ReleaseMutex();
         }
         throw new InvalidOperationException("No free loopback port in 8000-8099.");
     }

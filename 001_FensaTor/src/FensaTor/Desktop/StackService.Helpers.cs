@@ -76,7 +76,8 @@ public static partial class AlignmentEval
             using JsonDocument doc = JsonDocument.Parse(File.ReadAllBytes(path));
             JsonElement root = doc.RootElement;
             Stars.DetectedStar[] stars = root.GetProperty("stars").EnumerateArray()
-                .Select(row => row.EnumerateArray().Select(v => v.GetDouble()).ToArray())
+                .Select(row => row.EnumerateArray().Select(v => v.ValueKind == JsonValueKind.String
+                    ? double.Parse(v.GetString(), System.Globalization.CultureInfo.InvariantCulture) : v.GetDouble()).ToArray())
                 .Select(v => new Stars.DetectedStar(v[0], v[1], v[2], v[3], v[4], v[5], v[6], v[7], v[8])).ToArray();
             return FSharpOption<Tuple<Stars.DetectedStar[], int, int>>.Some(Tuple.Create(stars, root.GetProperty("width").GetInt32(), root.GetProperty("height").GetInt32()));
         }

@@ -416,7 +416,9 @@ public static partial class TileServiceModule
             height,
             stars = accepted.Select(s => new[] { s.PosX, s.PosY, s.NetFlux, s.Background, s.Peak, s.Fwhm, s.Hfr, s.Roundness, s.Snr }).ToArray(),
         };
-        writeAtomic(Path.Combine(starsDir, artifactId + ".json"), JsonSerializer.SerializeToUtf8Bytes(sidecar));
+        // A star on a noise-free background has an infinite SNR, written as the literal "Infinity".
+        writeAtomic(Path.Combine(starsDir, artifactId + ".json"), JsonSerializer.SerializeToUtf8Bytes(sidecar,
+            new JsonSerializerOptions { NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals }));
         FSharpFunc<string, StarSummary>.InvokeFast(onStars, artifactId, summary, "stage1", StarsVersion);
         DetectionEvent ev = new DetectionEvent(artifactId, start, sw.ElapsedMilliseconds, candidates.Length, accepted.Length);
         lock (detRingGate)
