@@ -15,7 +15,7 @@ public class BridgeTests
         var appData = Directory.CreateTempSubdirectory().FullName;
         var (exit, output) = StartTests.RunProgram(
             "{\"type\":\"appReady\"}\n{\"type\":\"pickFolderPath\"}\n/frames/M31\n{\"type\":\"pickFolderPath\"}\n\n", appData);
-        Assert.Equal(0, exit);
+        Assert.True(exit == 0, output);
         Assert.Equal(2, output.Split("window: folder picker: Select your frames folder").Length - 1);
         Assert.Equal("window <- {\"folder\":\"/frames/M31\",\"type\":\"folderPicked\"}",
             Assert.Single(output.Split('\n'), l => l.Contains("folderPicked")).TrimEnd());

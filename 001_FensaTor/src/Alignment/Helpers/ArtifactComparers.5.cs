@@ -267,33 +267,33 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// Compares the trailing fields cfx, cfy, cfz, cga and cgb with the default generic
+        /// Compares the trailing fields ColumnTruncationFractionMax, SharpnessMin, RoundnessMin, MinimumStarCount and FlatFieldHotPixelSigmaThreshold with the default generic
         /// comparer. The option values order None before Some, and Some values compare by the value
         /// they hold.
         /// </summary>
         internal static int CompareStarSettings(global::FensaTor.Desktop.StoredStarSettings @this, global::FensaTor.Desktop.StoredStarSettings obj, Unit unitVar)
         {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfx, obj.cfx);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.ColumnTruncationFractionMax, obj.ColumnTruncationFractionMax);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfy, obj.cfy);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.SharpnessMin, obj.SharpnessMin);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfz, obj.cfz);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.RoundnessMin, obj.RoundnessMin);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.cga, obj.cga);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.MinimumStarCount, obj.MinimumStarCount);
             if (num4 != 0)
             {
                 return num4;
             }
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgb, obj.cgb);
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.FlatFieldHotPixelSigmaThreshold, obj.FlatFieldHotPixelSigmaThreshold);
         }
 
         /// <summary>
@@ -308,22 +308,22 @@ namespace Alignment.Helpers
             }
             // The earlier fields are compared first; CompareStarSettings then breaks any remaining
             // tie.
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cft, obj.cft);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.FwhmMaximumPx, obj.FwhmMaximumPx);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfu, obj.cfu);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.BackgroundEccentricityMax, obj.BackgroundEccentricityMax);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfv, obj.cfv);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.MassBelowFocusFractionMax, obj.MassBelowFocusFractionMax);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cfw, obj.cfw);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.MassAboveFocusFractionMax, obj.MassAboveFocusFractionMax);
             if (num4 != 0)
             {
                 return num4;
@@ -337,27 +337,27 @@ namespace Alignment.Helpers
         /// </summary>
         internal static int CompareStarSettingsWithComparer(IComparer comp, global::FensaTor.Desktop.StoredStarSettings @this, global::FensaTor.Desktop.StoredStarSettings objTemp, Unit unitVar)
         {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfx, objTemp.cfx);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.ColumnTruncationFractionMax, objTemp.ColumnTruncationFractionMax);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfy, objTemp.cfy);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.SharpnessMin, objTemp.SharpnessMin);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfz, objTemp.cfz);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.RoundnessMin, objTemp.RoundnessMin);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, @this.cga, objTemp.cga);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, @this.MinimumStarCount, objTemp.MinimumStarCount);
             if (num4 != 0)
             {
                 return num4;
             }
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgb, objTemp.cgb);
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FlatFieldHotPixelSigmaThreshold, objTemp.FlatFieldHotPixelSigmaThreshold);
         }
 
         /// <summary>
@@ -370,22 +370,22 @@ namespace Alignment.Helpers
             {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cft, objTemp.cft);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FwhmMaximumPx, objTemp.FwhmMaximumPx);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfu, objTemp.cfu);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.BackgroundEccentricityMax, objTemp.BackgroundEccentricityMax);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfv, objTemp.cfv);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassBelowFocusFractionMax, objTemp.MassBelowFocusFractionMax);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfw, objTemp.cfw);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassAboveFocusFractionMax, objTemp.MassAboveFocusFractionMax);
             if (num4 != 0)
             {
                 return num4;
@@ -394,47 +394,47 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// Hashes cgb back to cfr. Every option field goes through the supplied comparer, so the
+        /// Hashes FlatFieldHotPixelSigmaThreshold back to HfrLateNightImprovementFraction. Every option field goes through the supplied comparer, so the
         /// hash stays consistent with comparer-based equality.
         /// </summary>
         internal static int HashStarSettings(IEqualityComparer comp, global::FensaTor.Desktop.StoredStarSettings @this, Unit unitVar)
         {
             int num = 0;
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgb) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<int>>(comp, @this.cga) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfz) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfy) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfx) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfw) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfv) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfu) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cft) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfs) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfr) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FlatFieldHotPixelSigmaThreshold) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<int>>(comp, @this.MinimumStarCount) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.RoundnessMin) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.SharpnessMin) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.ColumnTruncationFractionMax) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassAboveFocusFractionMax) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassBelowFocusFractionMax) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.BackgroundEccentricityMax) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FwhmMaximumPx) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FwhmMinimumPx) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<double>>(comp, @this.HfrLateNightImprovementFraction) + ((num << 6) + (num >> 2)));
             return num;
         }
 
         /// <summary>
-        /// This equality check starts at cfu and does not look at cfr, cfs or cft. Records that
+        /// This equality check starts at BackgroundEccentricityMax and does not look at HfrLateNightImprovementFraction, FwhmMinimumPx or FwhmMaximumPx. Records that
         /// differ only in those fields compare equal here.
         /// </summary>
         internal static bool EqualStarSettingsWithComparer(global::FensaTor.Desktop.StoredStarSettings @this, global::FensaTor.Desktop.StoredStarSettings obj, IEqualityComparer comp, Unit unitVar)
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfu, obj.cfu))
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.BackgroundEccentricityMax, obj.BackgroundEccentricityMax))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfv, obj.cfv))
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassBelowFocusFractionMax, obj.MassBelowFocusFractionMax))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfw, obj.cfw))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MassAboveFocusFractionMax, obj.MassAboveFocusFractionMax))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfx, obj.cfx))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.ColumnTruncationFractionMax, obj.ColumnTruncationFractionMax))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfy, obj.cfy))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.SharpnessMin, obj.SharpnessMin))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cfz, obj.cfz))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.RoundnessMin, obj.RoundnessMin))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<int>>(comp, @this.cga, obj.cga))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<int>>(comp, @this.MinimumStarCount, obj.MinimumStarCount))
                                     {
-                                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgb, obj.cgb);
+                                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpOption<double>>(comp, @this.FlatFieldHotPixelSigmaThreshold, obj.FlatFieldHotPixelSigmaThreshold);
                                     }
                                     return false;
                                 }
@@ -453,29 +453,29 @@ namespace Alignment.Helpers
 
         /// <summary>
         /// Uses ER equality, the F# mode in which NaN inside Some equals NaN, so a record holding
-        /// NaN still equals itself. It starts at cfs, so cfr is not compared.
+        /// NaN still equals itself. It starts at FwhmMinimumPx, so HfrLateNightImprovementFraction is not compared.
         /// </summary>
         internal static bool EqualStarSettings(global::FensaTor.Desktop.StoredStarSettings @this, global::FensaTor.Desktop.StoredStarSettings obj, Unit unitVar)
         {
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfs, obj.cfs))
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.FwhmMinimumPx, obj.FwhmMinimumPx))
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cft, obj.cft))
+                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.FwhmMaximumPx, obj.FwhmMaximumPx))
                 {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfu, obj.cfu))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.BackgroundEccentricityMax, obj.BackgroundEccentricityMax))
                     {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfv, obj.cfv))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.MassBelowFocusFractionMax, obj.MassBelowFocusFractionMax))
                         {
-                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfw, obj.cfw))
+                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.MassAboveFocusFractionMax, obj.MassAboveFocusFractionMax))
                             {
-                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfx, obj.cfx))
+                                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.ColumnTruncationFractionMax, obj.ColumnTruncationFractionMax))
                                 {
-                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfy, obj.cfy))
+                                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.SharpnessMin, obj.SharpnessMin))
                                     {
-                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cfz, obj.cfz))
+                                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.RoundnessMin, obj.RoundnessMin))
                                         {
-                                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<int>>(@this.cga, obj.cga))
+                                            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<int>>(@this.MinimumStarCount, obj.MinimumStarCount))
                                             {
-                                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.cgb, obj.cgb);
+                                                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpOption<double>>(@this.FlatFieldHotPixelSigmaThreshold, obj.FlatFieldHotPixelSigmaThreshold);
                                             }
                                             return false;
                                         }
@@ -497,36 +497,36 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// Orders by cgk, cgl, cgm, cgn and cgo. For the boolean options, None sorts before
+        /// Orders by Background, MinWeight, Iters, ContributionValidation and BestContiguous. For the boolean options, None sorts before
         /// Some(false), and Some(false) sorts before Some(true).
         /// </summary>
         internal static int CompareIntegrationSettings(global::FensaTor.Desktop.StoredIntegrationQualitySettings @this, global::FensaTor.Desktop.StoredIntegrationQualitySettings obj, Unit unitVar)
         {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgk, obj.cgk);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Background, obj.Background);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgl, obj.cgl);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.MinWeight, obj.MinWeight);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.cgm, obj.cgm);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(LanguagePrimitives.GenericComparer, @this.Iters, obj.Iters);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.cgn, obj.cgn);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.ContributionValidation, obj.ContributionValidation);
             if (num4 != 0)
             {
                 return num4;
             }
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.cgo, obj.cgo);
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(LanguagePrimitives.GenericComparer, @this.BestContiguous, obj.BestContiguous);
         }
 
         /// <summary>
-        /// A nonzero n from an earlier comparison wins outright. Otherwise cgg through cgj are
+        /// A nonzero n from an earlier comparison wins outright. Otherwise Hfr through Snr are
         /// compared, and CompareIntegrationSettings settles the remainder.
         /// </summary>
         internal static int CompareIntegrationSettingsFrom(global::FensaTor.Desktop.StoredIntegrationQualitySettings @this, global::FensaTor.Desktop.StoredIntegrationQualitySettings obj, int n, Unit unitVar)
@@ -535,22 +535,22 @@ namespace Alignment.Helpers
             {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgg, obj.cgg);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Hfr, obj.Hfr);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgh, obj.cgh);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Eccentricity, obj.Eccentricity);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgi, obj.cgi);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.StarCount, obj.StarCount);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.cgj, obj.cgj);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(LanguagePrimitives.GenericComparer, @this.Snr, obj.Snr);
             if (num4 != 0)
             {
                 return num4;
@@ -564,27 +564,27 @@ namespace Alignment.Helpers
         /// </summary>
         internal static int CompareIntegrationSettingsWithComparer(IComparer comp, global::FensaTor.Desktop.StoredIntegrationQualitySettings @this, global::FensaTor.Desktop.StoredIntegrationQualitySettings objTemp, Unit unitVar)
         {
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgk, objTemp.cgk);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.Background, objTemp.Background);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgl, objTemp.cgl);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.MinWeight, objTemp.MinWeight);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, @this.cgm, objTemp.cgm);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<int>>(comp, @this.Iters, objTemp.Iters);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cgn, objTemp.cgn);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.ContributionValidation, objTemp.ContributionValidation);
             if (num4 != 0)
             {
                 return num4;
             }
-            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.cgo, objTemp.cgo);
+            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.BestContiguous, objTemp.BestContiguous);
         }
 
         /// <summary>
@@ -597,22 +597,22 @@ namespace Alignment.Helpers
             {
                 return n;
             }
-            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgg, objTemp.cgg);
+            int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.Hfr, objTemp.Hfr);
             if (num != 0)
             {
                 return num;
             }
-            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgh, objTemp.cgh);
+            int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.Eccentricity, objTemp.Eccentricity);
             if (num2 != 0)
             {
                 return num2;
             }
-            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgi, objTemp.cgi);
+            int num3 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.StarCount, objTemp.StarCount);
             if (num3 != 0)
             {
                 return num3;
             }
-            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.cgj, objTemp.cgj);
+            int num4 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.Snr, objTemp.Snr);
             if (num4 != 0)
             {
                 return num4;

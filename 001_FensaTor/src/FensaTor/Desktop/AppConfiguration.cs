@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using FensaTor.PreProcessing;
 using static FensaTor.PreProcessing.Warp;
+// The inverse mapping Warp back-projects through: SpatialMatch's similarity transform.
+using InverseMapping = FensaTor.PreProcessing.SpatialMatch.SimilarityTransform;
 using Microsoft.FSharp.Core;
 
 namespace FensaTor.Desktop;

@@ -144,7 +144,8 @@ namespace FensaTor.Desktop
       catalog.Dispose.Invoke(null);
       scanDigests.Dispose();
       Routes.flushTelemetry();
-      u.ac.Desktop.Program.LogStream.Value.Dispose();
+      logFile.Dispose();
+      u.ac.Desktop.Program.LogStream = null;
       return 0;
     }
 
@@ -178,28 +179,37 @@ namespace FensaTor.Desktop
         });
       });
 
-    /// <summary>Writes log lines to the log file that Main opens.</summary>
+    /// <summary>Writes log lines to the log file that Main opens, until Main closes it.</summary>
     private sealed class LogFileProvider(FileStream stream) : ILoggerProvider
     {
       private readonly StreamWriter writer = new(stream) { AutoFlush = true };
+      private bool closed;
 
-      public ILogger CreateLogger(string categoryName) => new FileLogger(writer, categoryName);
+      public ILogger CreateLogger(string categoryName) => new FileLogger(this, categoryName);
 
-      public void Dispose() { }
+      private void Write(string text)
+      {
+        lock (writer)
+          if (!closed) writer.WriteLine(text);
+      }
 
-      private sealed class FileLogger(StreamWriter writer, string category) : ILogger
+      // Lines logged later, by work still winding down, are dropped.
+      public void Dispose()
+      {
+        lock (writer)
+        {
+          closed = true;
+          writer.Dispose();
+        }
+      }
+
+      private sealed class FileLogger(LogFileProvider owner, string category) : ILogger
       {
         public IDisposable BeginScope<TState>(TState state) where TState : notnull => null;
         public bool IsEnabled(LogLevel logLevel) => logLevel != LogLevel.None;
 
-        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
-        {
-          lock (writer)
-          {
-            writer.WriteLine($"{DateTime.UtcNow:O} {logLevel} {category}: {formatter(state, exception)}");
-            if (exception != null) writer.WriteLine(exception);
-          }
-        }
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter) =>
+          owner.Write($"{DateTime.UtcNow:O} {logLevel} {category}: {formatter(state, exception)}" + (exception == null ? "" : Environment.NewLine + exception));
       }
     }
   }
