@@ -68,8 +68,6 @@ namespace Photino.NET
             return this;
         }
 
-        public PhotinoWindow SetSize(int width, int height) => SetSize(new Size(width, height));
-
         public PhotinoWindow SetMaximized(bool value)
         {
             maximized = value;

@@ -146,7 +146,7 @@ public static class AlignmentStoreModule {
     [Literal] public const string CollectionName = "alignments";
 
     public static AlignmentStore createAt(string dbPath) {
-        var db = new LiteDatabase($"Filename={dbPath};Connection=shared") { UtcDate = true };
+        var db = new LiteDatabase($"Filename={dbPath};Connection=shared", StoreBson.registerOptions(new BsonMapper())) { UtcDate = true };
         var col = db.GetCollection<AlignmentRecord>(CollectionName);
         var gate = new object();
         return new AlignmentStore(
@@ -162,7 +162,7 @@ public static class CoarseAlignmentStoreModule {
     [Literal] public const string CollectionName = "coarse_alignments";
 
     public static CoarseAlignmentStore createAt(string dbPath) {
-        var db = new LiteDatabase($"Filename={dbPath};Connection=shared") { UtcDate = true };
+        var db = new LiteDatabase($"Filename={dbPath};Connection=shared", StoreBson.registerOptions(new BsonMapper())) { UtcDate = true };
         var col = db.GetCollection<CoarseAlignmentRecord>(CollectionName);
         var gate = new object();
         return new CoarseAlignmentStore(
@@ -178,7 +178,7 @@ public static class RigLogbookStoreModule {
     [Literal] public const string CollectionName = "rig_logbook";
 
     public static RigLogbookStore createAt(string dbPath) {
-        var db = new LiteDatabase($"Filename={dbPath};Connection=shared") { UtcDate = true };
+        var db = new LiteDatabase($"Filename={dbPath};Connection=shared", StoreBson.registerOptions(new BsonMapper())) { UtcDate = true };
         var col = db.GetCollection<RigLogbookRecord>(CollectionName);
         var gate = new object();
         FSharpList<RigLogbookRecord> forGroup(string gid) {
@@ -200,7 +200,7 @@ public static class AlignmentConfigStoreModule {
         (k.EquipmentGroupId is null ? "∅" : k.EquipmentGroupId.Value) + "#" + k.ObjectName + "#" + (k.Filter is null ? "∅" : k.Filter.Value);
 
     public static AlignmentConfigStore createAt(string dbPath) {
-        var db = new LiteDatabase($"Filename={dbPath};Connection=shared") { UtcDate = true };
+        var db = new LiteDatabase($"Filename={dbPath};Connection=shared", StoreBson.registerOptions(new BsonMapper())) { UtcDate = true };
         var col = db.GetCollection<AlignmentConfigRecord>(CollectionName);
         var gate = new object();
         return new AlignmentConfigStore(

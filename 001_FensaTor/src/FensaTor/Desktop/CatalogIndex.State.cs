@@ -17,7 +17,8 @@ namespace FensaTor.Desktop
 {
     public static partial class CatalogIndex
     {
-        static readonly ParameterInfo[] recordParams = typeof(ArtifactRecord).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First().GetParameters();
+        static readonly ConstructorInfo recordCtor = typeof(ArtifactRecord).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+        static readonly ParameterInfo[] recordParams = recordCtor.GetParameters();
 
         /// <summary>
         /// A copy of [r] with the named fields replaced (F#'s { r with ... }); the names are the
@@ -32,7 +33,7 @@ namespace FensaTor.Desktop
                         return value;
                 return typeof(ArtifactRecord).GetProperty(p.Name).GetValue(r);
             }).ToArray();
-            return (ArtifactRecord)typeof(ArtifactRecord).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First().Invoke(args);
+            return (ArtifactRecord)recordCtor.Invoke(args);
         }
 
         /// <summary>The record with the pixel statistics of a decoded sample of w × h pixels.</summary>

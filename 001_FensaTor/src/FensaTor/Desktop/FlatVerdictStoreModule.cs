@@ -134,7 +134,7 @@ namespace FensaTor.Desktop
             // A shared connection opens and closes the file for each operation, which lets more
             // than one process use the same database file.
             var db = new LiteDatabase(
-                $"Filename={path};Connection=shared");
+                $"Filename={path};Connection=shared", StoreBson.registerOptions(new BsonMapper()));
             // Dates are read back as UTC, to match the DateTime.UtcNow written by stamp.
             db.UtcDate = true;
             return db;

@@ -37,7 +37,7 @@ public static partial class FrameCalibrationStoreModule
     ///     handle and must dispose it on shutdown.
     /// </summary>
     public static LiteDatabase openDb(string path) =>
-        new LiteDatabase($"Filename={path};Connection=shared") { UtcDate = true };
+        new LiteDatabase($"Filename={path};Connection=shared", StoreBson.registerOptions(new BsonMapper())) { UtcDate = true };
 
     /// <summary>
     ///     Splits a <see cref="SlotBinding"/> into its stored shape: whether

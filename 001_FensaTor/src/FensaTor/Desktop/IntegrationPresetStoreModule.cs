@@ -23,12 +23,12 @@ namespace FensaTor.Desktop {
 
     /// <summary>
     /// Opens the file in LiteDB shared mode, which opens it per operation instead of holding it for
-    /// this object's lifetime, so several stores or processes can use one file. A null mapper makes
-    /// LiteDB use its global BsonMapper. UtcDate returns DateTime values as UTC instead of
+    /// this object's lifetime, so several stores or processes can use one file. The store's own mapper
+    /// keeps it apart from other threads' stores. UtcDate returns DateTime values as UTC instead of
     /// converting them to local time.
     /// </summary>
     public static LiteDatabase openDb(string path) {
-      BsonMapper mapper = null;
+      BsonMapper mapper = StoreBson.registerOptions(new BsonMapper());
       LiteDatabase database = new LiteDatabase($"Filename={path};Connection=shared", mapper);
       database.UtcDate = true;
       return database;

@@ -25,7 +25,7 @@ namespace FensaTor.Desktop {
     /// withKey therefore comes back as UTC.
     /// </summary>
     public static LiteDatabase openDb(string path) {
-      BsonMapper mapper = null;
+      BsonMapper mapper = StoreBson.registerOptions(new BsonMapper());
       LiteDatabase database = new LiteDatabase($"Filename={path};Connection=shared", mapper);
       database.UtcDate = true;
       return database;

@@ -28,7 +28,7 @@ public static class PrefsStoreModule {
 
     /// One document per key: _id is the key, "value" the text.
     public static PrefsStore createAt(string dbPath) {
-        var db = new LiteDatabase($"Filename={dbPath};Connection=shared");
+        var db = new LiteDatabase($"Filename={dbPath};Connection=shared", StoreBson.registerOptions(new BsonMapper()));
         var gate = new object();
         return new PrefsStore(new PrefsLoader(db, gate), new PrefSaver(db, gate));
     }

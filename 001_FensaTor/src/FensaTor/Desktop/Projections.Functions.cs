@@ -150,8 +150,6 @@ namespace FensaTor.Desktop
             return new TargetListResponseDto(items, summaries.Length, p, size);
         }
 
-        private static FSharpOption<string> groupOf(TargetKey key) => key.Source;
-
         private static string groupTokOf(TargetKey key) => key.Source != null ? key.Source.Value : "<unassigned>";
 
         /// <summary>One target: its filters, totals, calibration coverage per session day and the rig log of its group; None when it has no lights.</summary>

@@ -32,23 +32,8 @@ public static partial class StackService
         }
 
         /// <summary> Copies the candidate flags of [x0, x1) × [y0, y1) into buf (row-major, x1 - x0 wide). </summary>
-        internal void GatherCandidates(string darkId, int tileSize, int x0, int y0, int x1, int y1, byte[] buf)
-        {
-            int regionW = x1 - x0;
-            int yEnd = Math.Min(y1, height), xEnd = Math.Min(x1, width);
-            for (int ty = Math.Max(0, y0) / tileSize; ty * tileSize < yEnd; ty++)
-            {
-                for (int tx = Math.Max(0, x0) / tileSize; tx * tileSize < xEnd; tx++)
-                {
-                    byte[] flags = tiles.GetOrAdd((darkId, tx, ty), new DarkTileLazyFactory(this, darkId, tileSize, ty, tx).Invoke).Value;
-                    int tileW = Math.Min((tx + 1) * tileSize, width) - tx * tileSize;
-                    int xa = Math.Max(x0, tx * tileSize), xb = Math.Min(xEnd, (tx + 1) * tileSize);
-                    for (int y = Math.Max(y0, ty * tileSize); y < Math.Min(yEnd, (ty + 1) * tileSize); y++)
-                    {
-                        Array.Copy(flags, (y - ty * tileSize) * tileW + (xa - tx * tileSize), buf, (y - y0) * regionW + (xa - x0), xb - xa);
-                    }
-                }
-            }
-        }
+        internal void GatherCandidates(string darkId, int tileSize, int x0, int y0, int x1, int y1, byte[] buf) =>
+            gatherTiles((tx, ty) => tiles.GetOrAdd((darkId, tx, ty), new DarkTileLazyFactory(this, darkId, tileSize, ty, tx).Invoke).Value,
+                tileSize, width, height, x0, y0, x1, y1, buf);
     }
 }

@@ -49,21 +49,7 @@ namespace FensaTor.Desktop
                                        int x0, int y0, int x1, int y1, double[] buf)
             {
                 CachedTileGetter tile = new CachedTileGetter(this, cacheDir, artifactId, tileSize, fmt, width, height);
-                int regionW = x1 - x0;
-                int yEnd = Math.Min(y1, height), xEnd = Math.Min(x1, width);
-                for (int ty = Math.Max(0, y0) / tileSize; ty * tileSize < yEnd; ty++)
-                {
-                    for (int tx = Math.Max(0, x0) / tileSize; tx * tileSize < xEnd; tx++)
-                    {
-                        double[] samples = tile.Invoke(tx, ty);
-                        int tileW = Math.Min((tx + 1) * tileSize, width) - tx * tileSize;
-                        int xa = Math.Max(x0, tx * tileSize), xb = Math.Min(xEnd, (tx + 1) * tileSize);
-                        for (int y = Math.Max(y0, ty * tileSize); y < Math.Min(yEnd, (ty + 1) * tileSize); y++)
-                        {
-                            Array.Copy(samples, (y - ty * tileSize) * tileW + (xa - tx * tileSize), buf, (y - y0) * regionW + (xa - x0), xb - xa);
-                        }
-                    }
-                }
+                gatherTiles(tile.Invoke, tileSize, width, height, x0, y0, x1, y1, buf);
                 if (Interlocked.Read(ref currentBytes) > capacity)
                 {
                     foreach (var entry in entries.OrderBy(EntryTickSelector.Instance.Invoke))
@@ -76,6 +62,31 @@ namespace FensaTor.Desktop
                         {
                             Interlocked.Add(ref currentBytes, -removed.Bytes);
                         }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies the region [x0, x1) x [y0, y1) of a width x height level into buf (row-major,
+        /// x1 - x0 wide) from its tiles, tileOf(column, row) giving one; parts outside the level
+        /// are left as they are.
+        /// </summary>
+        internal static void gatherTiles<T>(Func<int, int, T[]> tileOf, int tileSize, int width, int height,
+                                            int x0, int y0, int x1, int y1, T[] buf)
+        {
+            int regionW = x1 - x0;
+            int yEnd = Math.Min(y1, height), xEnd = Math.Min(x1, width);
+            for (int ty = Math.Max(0, y0) / tileSize; ty * tileSize < yEnd; ty++)
+            {
+                for (int tx = Math.Max(0, x0) / tileSize; tx * tileSize < xEnd; tx++)
+                {
+                    T[] tile = tileOf(tx, ty);
+                    int tileW = Math.Min((tx + 1) * tileSize, width) - tx * tileSize;
+                    int xa = Math.Max(x0, tx * tileSize), xb = Math.Min(xEnd, (tx + 1) * tileSize);
+                    for (int y = Math.Max(y0, ty * tileSize); y < Math.Min(yEnd, (ty + 1) * tileSize); y++)
+                    {
+                        Array.Copy(tile, (y - ty * tileSize) * tileW + (xa - tx * tileSize), buf, (y - y0) * regionW + (xa - x0), xb - xa);
                     }
                 }
             }

@@ -19,8 +19,8 @@ namespace FensaTor.Desktop;
 
 public static partial class StackService
 {
-    /// <summary> Options of the recipe and request JSON (rejection parameters). </summary>
-    internal static JsonSerializerOptions jsonOptions { get; } = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+    /// <summary> Options of the recipe and request JSON (rejection parameters): the shared web defaults. </summary>
+    internal static JsonSerializerOptions jsonOptions => u.ac.Desktop.ApiContracts.CamelCaseOptions;
 
     /// <summary> The rejection parameters a request carries as JSON {low, high, maxIterations}, or null. </summary>
     internal static ApiContracts.RecipeRejectionParams parseRejectionParams(string json) =>

@@ -9,10 +9,8 @@ namespace FensaTor.Desktop;
 /// reads a missing field back as null; these mappers handle Some: the value itself is stored.
 /// </summary>
 internal static class StoreBson {
-    /// The stores' openDb pass no mapper, so LiteDB uses the global one: registered at load.
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void registerGlobal() => registerOptions(BsonMapper.Global);
-
+    /// Each store opens its file with a mapper of its own: LiteDB's global mapper caches a type's
+    /// mapping before it is filled, so two stores mapping one type at once could read it half-built.
     internal static BsonMapper registerOptions(BsonMapper mapper) {
         mapper.RegisterType<FSharpOption<string>>(o => new BsonValue(o.Value), b => FSharpOption<string>.Some(b.AsString));
         mapper.RegisterType<FSharpOption<double>>(o => new BsonValue(o.Value), b => FSharpOption<double>.Some(b.AsDouble));

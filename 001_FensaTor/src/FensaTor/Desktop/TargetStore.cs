@@ -40,7 +40,7 @@ public static partial class TargetStoreModule {
     public static LiteDatabase openDb(string path) {
         // LiteDB's shared connection mode opens the file for each operation instead of holding it
         // exclusively, so other connections to the same file can get in between calls.
-        var db = new LiteDatabase($"Filename={path};Connection=shared");
+        var db = new LiteDatabase($"Filename={path};Connection=shared", StoreBson.registerOptions(new BsonMapper()));
         // Dates come back as UTC rather than converted to local time, matching the DateTime.UtcNow
         // stamps written by the update steps.
         db.UtcDate = true;

@@ -265,6 +265,11 @@ public static partial class TileServiceModule
         return File.Exists(Path.Combine(dir, artifactId, "L1.bin")) && File.Exists(tileCachePath(dir, artifactId, 4, 0, 0));
     }
 
+    /// <summary>A build writes a frame's tile folder, and invalidation deletes it, under the folder's lock.</summary>
+    static readonly ConcurrentDictionary<string, object> folderLocks = new ConcurrentDictionary<string, object>();
+
+    internal static object folderLock(string dir) => folderLocks.GetOrAdd(dir, _ => new object());
+
     /// <summary>
     /// Decodes the frame and writes its whole pyramid, thumbnail, statistics and (for lights)
     /// stars. A spec with masters calibrates levels 3 and below from the cached level-4 tiles.
@@ -288,6 +293,7 @@ public static partial class TileServiceModule
         {
             return false;
         }
+        lock (folderLock(Path.Combine(tilesDir(cacheRoot), artifactId)))
         try
         {
             BuildTiming timing = new BuildTiming();

@@ -33,16 +33,18 @@ public static partial class TileServiceModule
 
         public override Unit Invoke(FSharpList<string> ids)
         {
-            lock (evictGate)
+            foreach (string id in ids)
             {
-                foreach (string id in ids)
+                string dir = Path.Combine(tilesDir(cacheRoot), id);
+                // A build of the id writes its folder under the same lock: it is not deleted mid-build.
+                lock (folderLock(dir))
+                lock (evictGate)
                 {
                     if (forget.pyramidSizes.TryGetValue(id, out long size))
                     {
                         addRef(cacheBytes, -size);
                     }
                     forget.Invoke(id);
-                    string dir = Path.Combine(tilesDir(cacheRoot), id);
                     if (Directory.Exists(dir))
                     {
                         Directory.Delete(dir, true);

@@ -253,11 +253,6 @@ public static partial class Alignment
         return MatchExpanding(config, fileName, detected, ct, detected.detectedStars, detected.imageData.pixelWidth, detected.imageData.pixelHeight, null);
     }
 
-    /// <summary>Seeded expanding match around a known transform (e.g. a previous alignment).</summary>
-    [CompilationArgumentCounts(new int[] { 1, 1, 1, 1, 1, 1 })]
-    public static FSharpResult<MatchedImage, AlignmentError> matchImageFromSeed(MatchingConfig config, SpatialMatch.SimilarityTransform seed, double seedRadius, string fileName, DetectedImage detected, CancellationToken ct) =>
-        MatchExpandingFromSeed(config, seed, seedRadius, fileName, detected, ct, null);
-
     /// <summary>Turns a match with fewer than three inliers, or an inlier share below
     /// MinAcceptedInlierRatio, into an error.</summary>
     internal static FSharpResult<MatchedImage, AlignmentError> gateInliers(MatchedImage m) =>
