@@ -11,8 +11,9 @@ namespace FensaTor.Tests;
 [Collection("console")]
 public class StartTests
 {
-    // Runs the program as the README starts it, with the stand-in window fed on standard input.
-    internal static (int Exit, string Output) RunProgram(string input, string appData, string libraryRoot = null)
+    // Starts the program as the README does, with the stand-in window fed on standard input. The
+    // library root is set only when given, never inherited from another test.
+    internal static Process StartProgram(string appData, string libraryRoot = null)
     {
         var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
         {
@@ -22,8 +23,29 @@ public class StartTests
             WorkingDirectory = AppContext.BaseDirectory,
         };
         psi.Environment["FENSATOR_APPDATA"] = appData;
+        psi.Environment.Remove("FENSATOR_LIBRARY_ROOT");
         if (libraryRoot != null) psi.Environment["FENSATOR_LIBRARY_ROOT"] = libraryRoot;
-        using var p = Process.Start(psi)!;
+        return Process.Start(psi)!;
+    }
+
+    // The page address the window loaded, from the program's output (the window stays open while
+    // its input does); errors go to the test output.
+    internal static string PageUrl(Process p)
+    {
+        var stderr = p.StandardError.ReadToEndAsync();
+        string line;
+        while ((line = p.StandardOutput.ReadLine()) != null)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(line, @"window: loaded (http://\S+)");
+            if (m.Success) return m.Groups[1].Value.TrimEnd('/');
+        }
+        Assert.Fail("the program ended before its window loaded the page: " + stderr.Result);
+        return null;
+    }
+
+    internal static (int Exit, string Output) RunProgram(string input, string appData, string libraryRoot = null)
+    {
+        using var p = StartProgram(appData, libraryRoot);
         var stderr = p.StandardError.ReadToEndAsync();
         p.StandardInput.Write(input);
         p.StandardInput.Close();
@@ -110,20 +132,10 @@ public class StartTests
     [Fact]
     public void Activity_routes_answer_from_the_running_program()
     {
-        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            WorkingDirectory = AppContext.BaseDirectory,
-        };
-        psi.Environment["FENSATOR_APPDATA"] = Directory.CreateTempSubdirectory().FullName;
-        using var p = Process.Start(psi)!;
+using var p = StartProgram(Directory.CreateTempSubdirectory().FullName);
         try
         {
-            // The window stays open while its input does; its first line names the page's address.
-            string line;
-            while ((line = p.StandardOutput.ReadLine()) != null && !line.StartsWith("window: loaded ")) { }
-            var url = line!.Split(' ')[2];
+            var url = PageUrl(p);
             using var http = new HttpClient();
 
             var cancel = http.PostAsync(url + "/cancel-activity/nope", null).Result;

@@ -315,18 +315,10 @@ public class SettingsRouteTests
         var dir = Directory.CreateDirectory(Path.Combine(appData, "FensaTor")).FullName;
         FSharpFunc<AlignmentConfigKey, AlignmentConfigRecord>.InvokeFast(AlignmentConfigStoreModule.createAt(Path.Combine(dir, "alignment-config.litedb")).Upsert,
             new AlignmentConfigKey(null, "M31", null), new AlignmentConfigRecord { MaxStars = FSharpOption<int>.Some(321) });
-        var psi = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
-        {
-            RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory,
-        };
-        psi.Environment["FENSATOR_APPDATA"] = appData;
-        using var p = System.Diagnostics.Process.Start(psi)!;
+        using var p = StartTests.StartProgram(appData);
         try
         {
-            string line, url = null;
-            while (url == null && (line = p.StandardOutput.ReadLine()) != null)
-                url = System.Text.RegularExpressions.Regex.Match(line, @"window: loaded (http://\S+)").Groups[1].Value is { Length: > 0 } u ? u.TrimEnd('/') : null;
-            Assert.NotNull(url);
+            var url = StartTests.PageUrl(p);
             using var http = new HttpClient();
             JsonElement GetJson(string path) => JsonDocument.Parse(http.GetStringAsync(url + path).Result).RootElement;
             var alignment = GetJson("/alignment-config?objectName=M31&filter=Ha");

@@ -138,19 +138,10 @@ public class TileTests
     {
         var library = Directory.CreateTempSubdirectory().FullName;
         WriteFrame(library);
-        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "FensaTor.Desktop.dll"))
-        {
-            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-            WorkingDirectory = AppContext.BaseDirectory,
-        };
-        psi.Environment["FENSATOR_APPDATA"] = Directory.CreateTempSubdirectory().FullName;
-        psi.Environment["FENSATOR_LIBRARY_ROOT"] = library;
-        using var p = Process.Start(psi)!;
-        _ = p.StandardError.ReadToEndAsync();
+        using var p = StartTests.StartProgram(Directory.CreateTempSubdirectory().FullName, library);
         try
         {
-            // The window stays open while its input does; the page address is on its first line.
-            var url = Regex.Match(p.StandardOutput.ReadLine() ?? "", @"loaded (http://\S+)").Groups[1].Value;
+            var url = StartTests.PageUrl(p);
             using var http = new HttpClient { BaseAddress = new Uri(url) };
             int count = 0;
             for (int i = 0; i < 600 && count < ExpectedTiles; i++, await Task.Delay(100))
