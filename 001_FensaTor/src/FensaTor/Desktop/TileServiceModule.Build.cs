@@ -122,8 +122,7 @@ public static partial class TileServiceModule
         {
             return null;
         }
-        string ext = Path.GetExtension(path).ToLowerInvariant();
-        return ext == ".fits" || ext == ".fit" || ext == ".fts" || ext == ".xisf" ? FSharpOption<string>.Some(path) : null;
+        return FrameFormats.isSupportedExtension(Path.GetExtension(path)) ? FSharpOption<string>.Some(path) : null;
     }
 
     /// <summary>Decodes the first channel of a FITS or (uncompressed) XISF frame.</summary>
