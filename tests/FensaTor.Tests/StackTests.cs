@@ -55,14 +55,16 @@ public class StackTests
 
     // The program's services over a catalogue of the given records, with the stack worker running
     // and the stack-output templates pointing into a scratch folder.
-    static Setup Start(params ArtifactRecord[] records)
+    static Setup Start(params ArtifactRecord[] records) => Start(() => CatalogModule.ofRecords(ListModule.OfArray(records)));
+
+    static Setup Start(Func<Catalog> catalogOf)
     {
         var appData = Directory.CreateTempSubdirectory().FullName;
         Environment.SetEnvironmentVariable("FENSATOR_APPDATA", appData);
         var outputs = Directory.CreateTempSubdirectory().FullName;
         StackOutputConfig.save(new StackOutputSettings(outputs + "/Bias/MasterBias.{NCombine}x{ExposureTime}s", outputs + "/Dark/MasterDark",
             outputs + "/Flat/MasterFlat{.Filter?}", outputs + "/{Object}/{Object}_{Filter}"));
-        var catalog = CatalogModule.ofRecords(ListModule.OfArray(records));
+        var catalog = catalogOf();
         var governor = new ComputeGovernor(2, 1, 1L << 30, null);
         var tiles = TileServiceModule.create(NullLogger.Instance, governor, catalog, Directory.CreateTempSubdirectory().FullName,
             new TileServiceModule.StarSummaryConsumer(catalog), TileServiceModule.DefaultStarParamsProvider.Instance,
@@ -227,5 +229,66 @@ public class StackTests
         Assert.Equal(1000, sky, 15.0);
         Assert.Equal("M42", Assert.Single(values).ObjectName);
         s.Tiles.Dispose.Invoke(null);
+    }
+    [Fact]
+    public void Masters_made_through_the_routes_calibrate_the_target_and_its_integration_shows_on_the_target()
+    {
+        var library = Directory.CreateTempSubdirectory().FullName;
+        string[] rig = { "INSTRUME= 'ASI2600MM'", "TELESCOP= 'RedCat 51'", "GAIN    =                  100", "DATE-LOC= '2024-03-10T22:00:00'" };
+        string[] Cards(params string[] more) => rig.Concat(more).ToArray();
+        var random = new Random(3);
+        var stars = Enumerable.Range(0, 40).Select(_ => (X: 30 + random.NextDouble() * (W - 60), Y: 30 + random.NextDouble() * (H - 60))).ToArray();
+        for (int k = 0; k < 2; k++)
+        {
+            WriteFits(library, $"bias_{k}.fits", "Bias Frame", (x, y) => 300 + k, Cards());
+            WriteFits(library, $"dark_{k}.fits", "Dark Frame", (x, y) => 310, Cards("EXPTIME =                120.0"));
+            WriteFits(library, $"flat_{k}.fits", "Flat Field", (x, y) => 20000, Cards("FILTER  = 'L'", "EXPTIME =                  1.0"));
+            WriteFits(library, $"m42_{k}.fits", "Light Frame", (x, y) => 1310 + (int)stars.Sum(st =>
+                8000 * Math.Exp(-((x - st.X - 6 * k) * (x - st.X - 6 * k) + (y - st.Y - 4 * k) * (y - st.Y - 4 * k)) / 5.0)),
+                Cards("OBJECT  = 'M42'", "FILTER  = 'L'", "EXPTIME =                120.0"));
+        }
+        Environment.SetEnvironmentVariable("FENSATOR_LIBRARY_ROOT", library);
+        EquipmentStore equipment = null;
+        var s = Start(() =>
+        {
+            var created = CatalogIndex.create(NullLogger.Instance, CatalogConfig.load(), Path.Combine(CatalogConfig.appDataDir(), "catalog.litedb"));
+            equipment = created.Item2;
+            return created.Item1;
+        });
+        var catalog = s.Catalog;
+        for (int i = 0; i < 200 && catalog.GetAll.Invoke(null).Length < 8; i++) Thread.Sleep(100);
+        string Ids(string kind) => string.Join(",", catalog.GetAll.Invoke(null).Where(r => r.bvd == kind).Select(r => $"\"{r.bux}\""));
+        var masters = new[] { "Bias", "Dark", "Flat" }.Select(kind => WaitDone(PostStack(s, $"{{\"artifactIds\":[{Ids(kind)}]}}"))).ToArray();
+        Assert.All(masters, m => Assert.Equal("Master", catalog.GetById.Invoke(m.hej).Value.bvc));
+
+        var light = catalog.GetAll.Invoke(null).First(r => r.bvd == "Light");
+        var query = new QueryString($"?objectName=M42&equipmentGroupId={Uri.EscapeDataString(light.bwv.Value)}");
+        var (calibration, targets) = (FrameCalibrationStoreModule.inMemory(), TargetStoreModule.inMemory());
+        var rigLog = RigLogbookStoreModule.createAt(Path.Combine(s.Outputs, "r.litedb"));
+        var alignments = AlignmentStoreModule.createAt(Path.Combine(s.Outputs, "a.litedb"));
+        var flatNightOf = new Projections.SessionDayLookup(catalog);
+        string Call(Func<HttpContext, Task> handler)
+        {
+            var ctx = new DefaultHttpContext();
+            ctx.Request.QueryString = query;
+            ctx.Response.Body = new MemoryStream();
+            handler(ctx).GetAwaiter().GetResult();
+            return Encoding.UTF8.GetString(((MemoryStream)ctx.Response.Body).ToArray());
+        }
+        var resolved = System.Text.Json.JsonDocument.Parse(Call(new Routes.ResolveCalibrationHandler(catalog, s.Tiles, equipment, calibration, rigLog, alignments, flatNightOf).Invoke)).RootElement;
+        Assert.Equal(new[] { 2, 2, 2 }, new[] { "bias", "dark", "flat" }.Select(slot => resolved.GetProperty(slot).GetProperty("filled").GetInt32()));
+        var bound = calibration.TryGet.Invoke(light.bux).Value;
+        Assert.Equal(masters.Select(m => m.hej), new[] { bound.Bias, bound.Dark, bound.Flat }.Select(b => SlotBindingModule.masterId(b).Value));
+
+        Call(new Routes.IntegrateTargetHandler(catalog, key => new Routes.IntegrateEnqueueFunction(catalog, s.Tiles, equipment, s.Stacks, calibration, rigLog,
+            targets, alignments, IntegrationQualityConfigStoreModule.inMemory(), LastUsedIntegrationRecipeStoreModule.inMemory(), IntegrationPresetStoreModule.inMemory(),
+            s.Governor, flatNightOf, FuncConvert.FromAction<StackValues>(_ => { }), key)).Invoke);
+        var integration = WaitDone(s.Stacks.hfd.Invoke(null).Head);
+        Assert.True(integration.hec == StackTypes.StackJobStatus.Complete, integration.Error);
+        var chip = System.Text.Json.JsonDocument.Parse(Call(new Routes.TargetDetailHandler(catalog, equipment, calibration, rigLog, targets, flatNightOf).Invoke))
+            .RootElement.GetProperty("filters")[0];
+        Assert.Equal((integration.hej, 2), (chip.GetProperty("integrationId").GetString(), chip.GetProperty("integrationFrames").GetInt32()));
+        s.Tiles.Dispose.Invoke(null);
+        catalog.Dispose.Invoke(null);
     }
 }

@@ -192,6 +192,8 @@ namespace FensaTor.Desktop
 
             public override bool Invoke(ArtifactRecord r)
             {
+                // A light or flat master joins its equipment group as the intake groups a frame.
+                r = state.AssignEquipmentGroup(r);
                 bool known = state.byPath.TryGetValue(r.buy, out ArtifactRecord old) && old.bxt == null;
                 if (old != null && old.bux != r.bux)
                     state.byId.TryRemove(old.bux, out _);

@@ -99,6 +99,54 @@ public static partial class StackService
         catalog.GetAll.Invoke(null).FirstOrDefault(r => string.Equals(Path.GetFullPath(r.buy), Path.GetFullPath(path)))?.bux;
 
     /// <summary>
+    /// The HISTORY line that marks an output as integrated (so the catalogue reads its EFNIGHT), what
+    /// all its sources share as keywords (a varied value as a HISTORY note) and its session nights:
+    /// the catalogue reads the output's equipment, exposure and filter back from them.
+    /// </summary>
+    internal static void AddSourceKeywords(List<XisfCoreElement> keywords, ArtifactRecord[] sources)
+    {
+        keywords.Add(new XisfFitsKeyword("HISTORY", "", "Integration of " + sources.Length.ToString(CultureInfo.InvariantCulture) + " frames", null));
+        SourceMetaLike[] metas = sources.Select(sourceMetaOf).ToArray();
+        AddStringKeyword(metas, keywords, keywords, "OBJECT", MetaStringSelectorA.Instance);
+        AddStringKeyword(metas, keywords, keywords, "FILTER", MetaStringSelectorB.Instance);
+        AddDoubleKeyword(metas, keywords, keywords, "EXPTIME", MetaDoubleSelectorA.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "RA", MetaDoubleSelectorB.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "XBINNING", OptionIntToDoubleA.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "YBINNING", OptionIntToDoubleB.Instance, "R");
+        AddStringKeyword(metas, keywords, keywords, "TELESCOP", MetaStringSelectorC.Instance);
+        AddDoubleKeyword(metas, keywords, keywords, "DEC", MetaDoubleSelectorC.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "FOCALLEN", MetaDoubleSelectorD.Instance, "R");
+        AddStringKeyword(metas, keywords, keywords, "INSTRUME", MetaStringSelectorD.Instance);
+        AddDoubleKeyword(metas, keywords, keywords, "GAIN", MetaDoubleSelectorE.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "OFFSET", MetaDoubleSelectorF.Instance, "R");
+        AddStringKeyword(metas, keywords, keywords, "READOUTM", MetaStringSelectorE.Instance);
+        AddDoubleKeyword(metas, keywords, keywords, "CCD-TEMP", MetaDoubleSelectorG.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "XPIXSZ", MetaDoubleSelectorH.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "USBLIMIT", OptionIntToDoubleC.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "YPIXSZ", MetaDoubleSelectorI.Instance, "R");
+        AddDoubleKeyword(metas, keywords, keywords, "SET-TEMP", MetaDoubleSelectorJ.Instance, "R");
+        DateTime[] nights = sources.Where(r => r.bwq != null).Select(r => r.bwq.Value).ToArray();
+        if (nights.Length > 0) AddNightKeywords(keywords, nights, null);
+    }
+
+    /// <summary>
+    /// Hands a written output to the catalogue as a master this program wrote: read from its header
+    /// as the catalogue reads every frame, under the id its path already has, with its sources' ids.
+    /// Returns that id.
+    /// </summary>
+    internal static string registerOutput(Catalog catalog, string path, ArtifactRecord[] sources)
+    {
+        FileInfo file = new FileInfo(path);
+        FSharpResult<FrameHeader, string> header = FrameFormats.readHeader(file.FullName);
+        if (header.IsError) throw new InvalidOperationException(header.ErrorValue);
+        ArtifactRecord record = CatalogIndex.copyRecord(CatalogScan.CreateArtifactRecord(catalogIdOfPath(catalog, path) ?? Guid.NewGuid().ToString("N"),
+            file.FullName, file.Length, CatalogIndex.toBsonPrecision(file.LastWriteTimeUtc), CatalogIndex.toBsonPrecision(DateTime.UtcNow), header.ResultValue, null),
+            ("bxg", FSharpOption<FSharpList<string>>.Some(ListModule.OfSeq(sources.Select(r => r.bux)))));
+        catalog.RegisterMaster.Invoke(record);
+        return record.bux;
+    }
+
+    /// <summary>
     /// Builds a calibration master from the request's frames: warms their tiles, stacks each output
     /// tile (StackRunClosure → StackTile: bias subtraction, normalization, rejection), and writes the
     /// result as XISF at the path the stack-output template for the frames' type gives.
@@ -152,8 +200,7 @@ public static partial class StackService
                 List<XisfCoreElement> keywords = new List<XisfCoreElement>();
                 AddStringKeyword(keywords, "IMAGETYP", "Master" + subtype, "type of image");
                 AddNumericKeyword(keywords, "NCOMBINE", sourceRecords.Length, "number of combined frames");
-                DateTime[] nights = sourceRecords.Where(r => r.bwq != null).Select(r => r.bwq.Value).ToArray();
-                if (nights.Length > 0) AddNightKeywords(keywords, nights, null);
+                AddSourceKeywords(keywords, sourceRecords);
                 if (biasRecord != null)
                 {
                     AddMasterKeywords(keywords, "EFBIAS", "EFBIASID", "bias master",
@@ -174,7 +221,7 @@ public static partial class StackService
                 string path = expandTemplate(template, outputVariables(sourceRecords, request.gur)) + ".xisf";
                 XisfWriter.Write(path, refW, refH, pixels, keywords);
                 job.OutputPath = path;
-                job.hej = catalogIdOfPath(catalog, path);
+                job.hej = registerOutput(catalog, path, sourceRecords);
             }
             finally
             {

@@ -215,11 +215,8 @@ public static partial class StackService
                 List<XisfCoreElement> keywords = new List<XisfCoreElement>();
                 AddStringKeyword(keywords, "IMAGETYP", "Light", "type of image");
                 AddNumericKeyword(keywords, "NCOMBINE", numSources, "number of combined frames");
-                if (request.FilterName != null) AddStringKeyword(keywords, "FILTER", request.FilterName, "filter");
-                AddStringKeyword(keywords, "OBJECT", request.ObjectName, "target");
                 AddStringKeyword(keywords, "EFREFID", refRecord.bux, "reference frame id");
-                DateTime[] nights = records.Where(r => r.bwq != null).Select(r => r.bwq.Value).ToArray();
-                if (nights.Length > 0) AddNightKeywords(keywords, nights, null);
+                AddSourceKeywords(keywords, records);
                 string[] completeness = sources.Select(s => s.Completeness.Equals(CalibrationCompleteness.FullyCalibrated) ? "full" : s.Completeness.ToString()).ToArray();
                 SourceKeywordWriter writeSource = new SourceKeywordWriter(sourceWeights, completeness, keywords);
                 for (int i = 0; i < records.Length; i++)
@@ -230,7 +227,7 @@ public static partial class StackService
                 string path = expandTemplate(StackOutputConfig.load().LightTemplate, vars) + ".xisf";
                 XisfWriter.Write(path, refW, refH, pixels, keywords);
                 job.OutputPath = path;
-                job.hej = catalogIdOfPath(catalog, path);
+                job.hej = registerOutput(catalog, path, records);
                 stackValuesSink.Invoke(new StackValues(request.ObjectName, request.FilterName, numSources, refW, refH, path, watch.ElapsedMilliseconds));
             }
             finally
