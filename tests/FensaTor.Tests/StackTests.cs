@@ -257,7 +257,7 @@ public class StackTests
         });
         var catalog = s.Catalog;
         for (int i = 0; i < 200 && catalog.GetAll.Invoke(null).Length < 8; i++) Thread.Sleep(100);
-        string Ids(string kind) => string.Join(",", catalog.GetAll.Invoke(null).Where(r => r.bvd == kind).Select(r => $"\"{r.bux}\""));
+        string Ids(string kind) => string.Join(",", catalog.GetAll.Invoke(null).Where(r => r.bvd == kind && r.bvc == "Frame").Select(r => $"\"{r.bux}\""));
         var masters = new[] { "Bias", "Dark", "Flat" }.Select(kind => WaitDone(PostStack(s, $"{{\"artifactIds\":[{Ids(kind)}]}}"))).ToArray();
         Assert.All(masters, m => Assert.Equal("Master", catalog.GetById.Invoke(m.hej).Value.bvc));
 
@@ -280,14 +280,24 @@ public class StackTests
         var bound = calibration.TryGet.Invoke(light.bux).Value;
         Assert.Equal(masters.Select(m => m.hej), new[] { bound.Bias, bound.Dark, bound.Flat }.Select(b => SlotBindingModule.masterId(b).Value));
 
-        Call(new Routes.IntegrateTargetHandler(catalog, key => new Routes.IntegrateEnqueueFunction(catalog, s.Tiles, equipment, s.Stacks, calibration, rigLog,
-            targets, alignments, IntegrationQualityConfigStoreModule.inMemory(), LastUsedIntegrationRecipeStoreModule.inMemory(), IntegrationPresetStoreModule.inMemory(),
-            s.Governor, flatNightOf, FuncConvert.FromAction<StackValues>(_ => { }), key)).Invoke);
-        var integration = WaitDone(s.Stacks.hfd.Invoke(null).Head);
+        StackTypes.StackJob Integrate()
+        {
+            Call(new Routes.IntegrateTargetHandler(catalog, key => new Routes.IntegrateEnqueueFunction(catalog, s.Tiles, equipment, s.Stacks, calibration, rigLog,
+                targets, alignments, IntegrationQualityConfigStoreModule.inMemory(), LastUsedIntegrationRecipeStoreModule.inMemory(), IntegrationPresetStoreModule.inMemory(),
+                s.Governor, flatNightOf, FuncConvert.FromAction<StackValues>(_ => { }), key)).Invoke);
+            return WaitDone(s.Stacks.hfd.Invoke(null).Head);
+        }
+        double Median(StackTypes.StackJob job) => ReadPixels(job.OutputPath, out _).Select(v => v * 65535.0).OrderBy(v => v).ElementAt(W * H / 2);
+        var integration = Integrate();
         Assert.True(integration.hec == StackTypes.StackJobStatus.Complete, integration.Error);
         var chip = System.Text.Json.JsonDocument.Parse(Call(new Routes.TargetDetailHandler(catalog, equipment, calibration, rigLog, targets, flatNightOf).Invoke))
             .RootElement.GetProperty("filters")[0];
         Assert.Equal((integration.hej, 2), (chip.GetProperty("integrationId").GetString(), chip.GetProperty("integrationFrames").GetInt32()));
+        // The dark master made again at its path, now bias-subtracted, is what the next integration of light frames alone subtracts.
+        var before = Median(integration);
+        Assert.Equal(masters[1].OutputPath, WaitDone(PostStack(s, $"{{\"artifactIds\":[{Ids("Dark")}],\"biasSubtractionArtifactId\":\"{masters[0].hej}\"}}")).OutputPath);
+        var again = Integrate();
+        Assert.Equal((2, 300.5), (again.heu.Length, Math.Round(Median(again) - before, 1)));
         s.Tiles.Dispose.Invoke(null);
         catalog.Dispose.Invoke(null);
     }

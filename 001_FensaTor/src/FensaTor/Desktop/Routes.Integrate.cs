@@ -28,7 +28,7 @@ public static partial class Routes
 
     /// <summary> The live lights of a target in the catalogue. </summary>
     internal static ArtifactRecord[] targetLights(Catalog catalog, FSharpOption<string> group, string objectName) =>
-        catalog.GetAll.Invoke(null).Where(r => r.bxt == null && !r.bwu && string.Equals(r.bvd, "Light")
+        catalog.GetAll.Invoke(null).Where(r => r.bxt == null && !r.bwu && Projections.isLight(r)
             && r.bvn != null && string.Equals(r.bvn.Value, objectName)
             && AlignmentRebase.egMatches(group, r.bwv)).ToArray();
 

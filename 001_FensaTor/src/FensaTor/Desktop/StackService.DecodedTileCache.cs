@@ -67,6 +67,21 @@ namespace FensaTor.Desktop
             }
         }
 
+        /// <summary>Drops the decoded tiles of an artifact whose file was rewritten.</summary>
+        internal static void forgetDecodedTiles(string artifactId)
+        {
+            foreach (DecodedTileCache cache in new[] { masterTileCache, labSourceTileCache })
+            {
+                foreach (var key in cache.entries.Keys.Where(k => k.Item1 == artifactId))
+                {
+                    if (cache.entries.TryRemove(key, out DecodedTileEntry removed))
+                    {
+                        Interlocked.Add(ref cache.currentBytes, -removed.Bytes);
+                    }
+                }
+            }
+        }
+
         /// <summary>
         /// Copies the region [x0, x1) x [y0, y1) of a width x height level into buf (row-major,
         /// x1 - x0 wide) from its tiles, tileOf(column, row) giving one; parts outside the level

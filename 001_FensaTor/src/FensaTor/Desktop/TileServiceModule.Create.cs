@@ -22,7 +22,7 @@ public static partial class TileServiceModule
 
     private static readonly CalibrationSpec RawSpec = new CalibrationSpec(null, null, null, false, false, 0.0, 0.0);
 
-    /// <summary>Drops every cached file of each artifact id (tiles, thumbnail, level-1 copy, freshness marker).</summary>
+    /// <summary>Drops every cached file of each artifact id (tiles, thumbnail, level-1 copy, freshness marker) and its decoded tiles.</summary>
     internal sealed class TileInvalidator : FSharpFunc<FSharpList<string>, Unit>
     {
         internal string thumbRoot;
@@ -45,6 +45,7 @@ public static partial class TileServiceModule
                         addRef(cacheBytes, -size);
                     }
                     forget.Invoke(id);
+                    StackService.forgetDecodedTiles(id);
                     if (Directory.Exists(dir))
                     {
                         Directory.Delete(dir, true);
