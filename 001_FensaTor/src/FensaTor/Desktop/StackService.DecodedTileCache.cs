@@ -58,11 +58,17 @@ namespace FensaTor.Desktop
                         {
                             break;
                         }
-                        if (entries.TryRemove(entry.Key, out DecodedTileEntry removed))
-                        {
-                            Interlocked.Add(ref currentBytes, -removed.Bytes);
-                        }
+                        drop(entry.Key);
                     }
+                }
+            }
+
+            /// <summary>Removes one tile, if still cached, and its bytes from the total.</summary>
+            internal void drop((string, int, int) key)
+            {
+                if (entries.TryRemove(key, out DecodedTileEntry removed))
+                {
+                    Interlocked.Add(ref currentBytes, -removed.Bytes);
                 }
             }
         }
@@ -74,10 +80,7 @@ namespace FensaTor.Desktop
             {
                 foreach (var key in cache.entries.Keys.Where(k => k.Item1 == artifactId))
                 {
-                    if (cache.entries.TryRemove(key, out DecodedTileEntry removed))
-                    {
-                        Interlocked.Add(ref cache.currentBytes, -removed.Bytes);
-                    }
+                    cache.drop(key);
                 }
             }
         }
