@@ -570,11 +570,11 @@ namespace Alignment.Helpers
 
 
         /// <summary>
-        /// Covers byi through byp. byh is not checked.
+        /// Covers byh through byp.
         /// </summary>
         internal static bool ScanRunTelemetryEqualsNanAware(ScanRunTelemetry @this, ScanRunTelemetry obj, Unit unitVar)
         {
-            if (string.Equals(@this.byi, obj.byi))
+            if (string.Equals(@this.byh, obj.byh) && string.Equals(@this.byi, obj.byi))
             {
                 if (string.Equals(@this.byj, obj.byj))
                 {
