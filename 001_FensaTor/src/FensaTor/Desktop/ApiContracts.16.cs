@@ -287,13 +287,13 @@ public static partial class ApiContracts {
 
                 int hash = 0;
                 hash = Combine(hash, outputFormat?.GetHashCode() ?? 0);
-                // rejection, normalization and groupSpec are called directly, so each must be
-                // non-null before hashing; the parameterless constructor leaves them null.
-                hash = Combine(hash, rejection.GetHashCode(comp));
-                hash = Combine(hash, normalization.GetHashCode(comp));
+                // rejection, normalization and groupSpec may be null, since the parameterless
+                // constructor leaves them null; a null one contributes 0.
+                hash = Combine(hash, rejection?.GetHashCode(comp) ?? 0);
+                hash = Combine(hash, normalization?.GetHashCode(comp) ?? 0);
                 hash = Combine(hash, label?.GetHashCode() ?? 0);
                 hash = Combine(hash, biasSubtractionArtifactId?.GetHashCode() ?? 0);
-                hash = Combine(hash, groupSpec.GetHashCode(comp));
+                hash = Combine(hash, groupSpec?.GetHashCode(comp) ?? 0);
                 // F# generic hashing hashes the array by its elements, so two requests holding
                 // equal ids in different array instances hash alike.
                 hash = Combine(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, artifactIds));
