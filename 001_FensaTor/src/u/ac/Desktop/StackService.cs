@@ -40,7 +40,7 @@ internal static class StackService
         },
         {
             "ParameterBackendVersion",
-            StackService.OptionalValue
+            StackService.OptionalValue.Value
         },
         {
             "ParameterBackendAssemblyName",
@@ -48,7 +48,7 @@ internal static class StackService
         },
         {
             "ParameterBackendAssemblyVersion",
-            StackService.OptionalValue
+            StackService.OptionalValue.Value
         },
         {
             "TileModeCompatible",
@@ -56,7 +56,7 @@ internal static class StackService
         },
         {
             "PreProcessingVersion",
-            StackService.OptionalValue
+            StackService.OptionalValue.Value
         }
     });
     internal static readonly string RootPath = "FensaTor-StarDetection-WinsorizedStarLevelMain-v8";
