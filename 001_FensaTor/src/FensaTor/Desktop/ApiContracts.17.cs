@@ -14,8 +14,9 @@ public sealed partial class CreateStackApiRequest : IEquatable<ApiContracts.Crea
     {
         // Members are checked in a fixed order and the first mismatch returns false. The id arrays
         // must hold the same ids in the same order, so a reordered list is unequal. Strings
-        // compare ordinally and case-sensitively, and two nulls count as equal.
-        if (this != null) { if (obj != null) { if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<string[]>(this.artifactIds, obj.artifactIds)) { if (this.groupSpec.Equals(obj.groupSpec)) { if (string.Equals(this.biasSubtractionArtifactId, obj.biasSubtractionArtifactId)) { if (string.Equals(this.label, obj.label)) { if (this.normalization.Equals(obj.normalization)) { if (this.rejection.Equals(obj.rejection)) { return string.Equals(this.outputFormat, obj.outputFormat); } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return !(obj != null); }
+        // compare ordinally and case-sensitively, and two nulls count as equal, for the nested
+        // requests too, which the parameterless constructor leaves null.
+        if (this != null) { if (obj != null) { if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<string[]>(this.artifactIds, obj.artifactIds)) { if (object.Equals(this.groupSpec, obj.groupSpec)) { if (string.Equals(this.biasSubtractionArtifactId, obj.biasSubtractionArtifactId)) { if (string.Equals(this.label, obj.label)) { if (object.Equals(this.normalization, obj.normalization)) { if (object.Equals(this.rejection, obj.rejection)) { return string.Equals(this.outputFormat, obj.outputFormat); } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return !(obj != null); }
     }
 
     /// <summary>
@@ -30,7 +31,7 @@ public sealed partial class CreateStackApiRequest : IEquatable<ApiContracts.Crea
     {
         // The comparer reaches only the array and the nested members. The three strings are always
         // compared ordinally, whatever comparer is passed.
-        if (this != null) { if (obj != null) { if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, this.artifactIds, obj.artifactIds)) { if (this.groupSpec.Equals(obj.groupSpec, comp)) { if (string.Equals(this.biasSubtractionArtifactId, obj.biasSubtractionArtifactId)) { if (string.Equals(this.label, obj.label)) { if (this.normalization.Equals(obj.normalization, comp)) { if (this.rejection.Equals(obj.rejection, comp)) { return string.Equals(this.outputFormat, obj.outputFormat); } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return !(obj != null); }
+        if (this != null) { if (obj != null) { if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, this.artifactIds, obj.artifactIds)) { if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.groupSpec, obj.groupSpec)) { if (string.Equals(this.biasSubtractionArtifactId, obj.biasSubtractionArtifactId)) { if (string.Equals(this.label, obj.label)) { if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.normalization, obj.normalization)) { if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, this.rejection, obj.rejection)) { return string.Equals(this.outputFormat, obj.outputFormat); } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return false; } } else { return !(obj != null); }
     }
 
     public sealed override bool Equals(object obj)
