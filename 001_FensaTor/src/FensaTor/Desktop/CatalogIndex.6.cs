@@ -162,43 +162,41 @@ namespace FensaTor.Desktop
     }
 
     [Serializable]
-    internal sealed class CreateEventScheduler : FSharpFunc<FileSystemEventArgs, Unit>
+    internal sealed class CreateOrChangeEventScheduler : FSharpFunc<FileSystemEventArgs, Unit>
     {
       public CatalogIndex.Debouncer debouncer;
 
       [DebuggerNonUserCode]
-      internal CreateEventScheduler(CatalogIndex.Debouncer debouncer)
+      internal CreateOrChangeEventScheduler(CatalogIndex.Debouncer debouncer)
       {
         this.debouncer = debouncer;
       }
 
       public override Unit Invoke(FileSystemEventArgs e)
       {
-        var fullPath = e.FullPath;
         // Only supported frame extensions are scheduled; other files in a watched folder are
-        // ignored. A created file is scheduled as a non-removal, i.e. an index.
-        if (FrameFormats.isSupportedExtension(Path.GetExtension(fullPath)))
+        // ignored. A created or changed file is scheduled as a non-removal, i.e. an index.
+        if (FrameFormats.isSupportedExtension(Path.GetExtension(e.FullPath)))
           this.debouncer.Schedule(e.FullPath, false);
         return null;
       }
     }
 
     [Serializable]
-    internal sealed class ChangeEventScheduler : FSharpFunc<FileSystemEventArgs, Unit>
+    internal sealed class DeleteEventScheduler : FSharpFunc<FileSystemEventArgs, Unit>
     {
       public CatalogIndex.Debouncer debouncer;
 
       [DebuggerNonUserCode]
-      internal ChangeEventScheduler(CatalogIndex.Debouncer debouncer)
+      internal DeleteEventScheduler(CatalogIndex.Debouncer debouncer)
       {
         this.debouncer = debouncer;
       }
 
       public override Unit Invoke(FileSystemEventArgs e)
       {
-        var fullPath = e.FullPath;
-        // A change is scheduled with the flag set to true, which the flush treats as a removal.
-        if (FrameFormats.isSupportedExtension(Path.GetExtension(fullPath)))
+        // A deletion is scheduled with the flag set to true, which the flush treats as a removal.
+        if (FrameFormats.isSupportedExtension(Path.GetExtension(e.FullPath)))
           this.debouncer.Schedule(e.FullPath, true);
         return null;
       }
@@ -222,12 +220,10 @@ namespace FensaTor.Desktop
       /// </summary>
       public override Unit Invoke(RenamedEventArgs e)
       {
-        var fullPath = e.OldFullPath;
-        if (FrameFormats.isSupportedExtension(Path.GetExtension(fullPath)))
+        if (FrameFormats.isSupportedExtension(Path.GetExtension(e.OldFullPath)))
           this.debouncer.Schedule(e.OldFullPath, true);
 
-        string path = e.FullPath;
-        if (FrameFormats.isSupportedExtension(Path.GetExtension(path)))
+        if (FrameFormats.isSupportedExtension(Path.GetExtension(e.FullPath)))
           this.debouncer.Schedule(e.FullPath, false);
         return null;
       }

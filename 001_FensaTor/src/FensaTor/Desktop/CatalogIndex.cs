@@ -214,8 +214,8 @@ public static partial class CatalogIndex
 
             // Created and Changed share one handler, so both only feed the debouncer; bursts of
             // writes merge into one flush after DebounceMs.
-            FSharpFunc<FileSystemEventArgs, Unit> onCreatedOrChanged = new CreateEventScheduler(debouncer);
-            FSharpFunc<FileSystemEventArgs, Unit> onDeleted = new ChangeEventScheduler(debouncer);
+            FSharpFunc<FileSystemEventArgs, Unit> onCreatedOrChanged = new CreateOrChangeEventScheduler(debouncer);
+            FSharpFunc<FileSystemEventArgs, Unit> onDeleted = new DeleteEventScheduler(debouncer);
             FSharpFunc<RenamedEventArgs, Unit> onRenamed = new DebouncedRenameHandler(debouncer);
 
             CommonExtensions.AddToObservable(
