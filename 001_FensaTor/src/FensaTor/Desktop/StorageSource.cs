@@ -70,7 +70,7 @@ namespace FensaTor.Desktop
 
     /// <summary>
     /// Where the catalogue's frames live. A root whose kind is empty or "local" is a folder on this
-    /// machine; any other kind names a cloud source (the cloud kinds are issue 13's half).
+    /// machine; any other kind names a cloud source (azure-blob or s3).
     /// </summary>
     [CompilationMapping(SourceConstructFlags.Module)]
     public static partial class StorageSource
