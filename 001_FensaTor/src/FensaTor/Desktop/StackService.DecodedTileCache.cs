@@ -119,9 +119,9 @@ namespace FensaTor.Desktop
         }
 
         /// <summary>Decoded master tiles (calibration masters).</summary>
-        internal static DecodedTileCache masterTileCache => u.ac.Desktop.StackService.PrimaryTileCache;
+        internal static DecodedTileCache masterTileCache => u.ac.Desktop.StackService.MasterTileCache;
 
         /// <summary>Decoded tiles of the light frames being integrated.</summary>
-        internal static DecodedTileCache labSourceTileCache => u.ac.Desktop.StackService.SecondaryTileCache;
+        internal static DecodedTileCache labSourceTileCache => u.ac.Desktop.StackService.LabSourceTileCache;
     }
 }

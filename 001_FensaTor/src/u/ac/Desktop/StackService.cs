@@ -16,15 +16,15 @@ using Microsoft.FSharp.Core;
 
 internal static class StackService
 {
-    internal static readonly string ConfigText = "MmfNormalization";
+    internal static readonly string NormalizationName = "MmfNormalization";
     internal static readonly Assembly HostAssembly = typeof(Stars.DetectedStar).Assembly;
-    internal static readonly FSharpOption<string> OptionalName = FSharpOption<string>.Some(StackService.ConfigText);
+    internal static readonly FSharpOption<string> OptionalNormalizationName = FSharpOption<string>.Some(StackService.NormalizationName);
     /// <summary>
     /// The host assembly version string, reused for every version entry in the normalization
     /// metadata below.
     /// </summary>
-    internal static readonly FSharpOption<object> OptionalValue = FSharpOption<object>.Some(StackService.HostAssembly.GetName().Version.ToString());
-    internal static readonly FSharpOption<object> OptionalState = FSharpOption<object>.Some(new Dictionary<string, object>()
+    internal static readonly FSharpOption<object> HostVersion = FSharpOption<object>.Some(StackService.HostAssembly.GetName().Version.ToString());
+    internal static readonly FSharpOption<object> NormalizationMetadata = FSharpOption<object>.Some(new Dictionary<string, object>()
     {
         {
             "Method",
@@ -40,7 +40,7 @@ internal static class StackService
         },
         {
             "ParameterBackendVersion",
-            StackService.OptionalValue.Value
+            StackService.HostVersion.Value
         },
         {
             "ParameterBackendAssemblyName",
@@ -48,7 +48,7 @@ internal static class StackService
         },
         {
             "ParameterBackendAssemblyVersion",
-            StackService.OptionalValue.Value
+            StackService.HostVersion.Value
         },
         {
             "TileModeCompatible",
@@ -56,11 +56,11 @@ internal static class StackService
         },
         {
             "PreProcessingVersion",
-            StackService.OptionalValue.Value
+            StackService.HostVersion.Value
         }
     });
-    internal static readonly string RootPath = "FensaTor-StarDetection-WinsorizedStarLevelMain-v8";
-    internal static readonly char[] Separators = new char[1]
+    internal static readonly string ParameterBackend = "FensaTor-StarDetection-WinsorizedStarLevelMain-v8";
+    internal static readonly char[] CommaSeparator = new char[1]
     {
         ','
     };
@@ -69,7 +69,7 @@ internal static class StackService
     /// Each number must be bounded by a start, separator or end, so "row3col12" with no separator
     /// between the parts does not match.
     /// </summary>
-    internal static readonly Regex PatternMatcher = new Regex("(?i)(?:^|[\\/_.-])(?:r|row)[-_ ]?(\\d+)(?:^|[\\/_.-])(?:c|col)[-_ ]?(\\d+)(?:$|[\\/_.-])", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+    internal static readonly Regex TileNamePattern = new Regex("(?i)(?:^|[\\/_.-])(?:r|row)[-_ ]?(\\d+)(?:^|[\\/_.-])(?:c|col)[-_ ]?(\\d+)(?:$|[\\/_.-])", RegexOptions.Compiled | RegexOptions.CultureInvariant);
     /// <summary>
     /// At least one worker even if the processor count reports zero.
     /// </summary>
@@ -84,14 +84,14 @@ internal static class StackService
     /// A quarter of available memory, e.g. 16 GiB available gives 4 GiB; the unsigned shift avoids
     /// sign extension.
     /// </summary>
-    internal static readonly long LastTicks = (long)((ulong)PreProcessingMemoryLimiter.getAvailableMemoryBytes >> 2);
+    internal static readonly long MemoryBudgetBytes = (long)((ulong)PreProcessingMemoryLimiter.getAvailableMemoryBytes >> 2);
     /// <summary>
     /// A further quarter, a sixteenth of available memory, e.g. 1 GiB of 16 GiB, given to each of
     /// the two tile caches.
     /// </summary>
-    internal static readonly long ElapsedTicks = (long)((ulong)StackService.LastTicks >> 2);
-    internal static readonly FensaTor.Desktop.StackService.DecodedTileCache PrimaryTileCache = new FensaTor.Desktop.StackService.DecodedTileCache(StackService.ElapsedTicks);
-    internal static readonly FensaTor.Desktop.StackService.DecodedTileCache SecondaryTileCache = new FensaTor.Desktop.StackService.DecodedTileCache(StackService.ElapsedTicks);
+    internal static readonly long TileCacheBudgetBytes = (long)((ulong)StackService.MemoryBudgetBytes >> 2);
+    internal static readonly FensaTor.Desktop.StackService.DecodedTileCache MasterTileCache = new FensaTor.Desktop.StackService.DecodedTileCache(StackService.TileCacheBudgetBytes);
+    internal static readonly FensaTor.Desktop.StackService.DecodedTileCache LabSourceTileCache = new FensaTor.Desktop.StackService.DecodedTileCache(StackService.TileCacheBudgetBytes);
     /// <summary>
     /// Guards PendingSurfaces and SurfaceTasksByKey; neither List nor Dictionary is thread-safe.
     /// </summary>
