@@ -6,8 +6,8 @@ namespace FensaTor.Desktop;
 
 public static partial class ApiContracts
 {
-    // F# record equality and order of LocalStackRequest, through ApiContracts.2's helpers; joins
-    // the build together with ApiContracts.15.cs (which declares the interfaces).
+    // F# record equality and order of LocalStackRequest, through ApiContracts.SettingsComparers' helpers; joins
+    // the build together with ApiContracts.CacheMigration.cs (which declares the interfaces).
     public sealed partial class LocalStackRequest
     {
         public int CompareTo(LocalStackRequest obj) => obj == null ? 1 : ApiContracts.CompareLocalStackRequests(this, obj, null);

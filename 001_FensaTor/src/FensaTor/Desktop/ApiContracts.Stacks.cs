@@ -8,7 +8,7 @@ public static partial class ApiContracts
     /// <summary>
     /// A calibration stack as the stacking code takes it: CreateStackApiRequest with the
     /// normalization and rejection flattened to their method names (fields gup..guw, the order of
-    /// ApiContracts.2's comparers).
+    /// ApiContracts.SettingsComparers' comparers).
     /// </summary>
     public sealed partial class LocalStackRequest
     {

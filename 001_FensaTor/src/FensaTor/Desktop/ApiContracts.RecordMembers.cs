@@ -2,7 +2,8 @@ using System;
 using System.Collections;
 using Microsoft.FSharp.Core;
 
-// More other halves (for ApiContracts.5/.6/.12/.17, which join with them):
+// More other halves (for ApiContracts.ArtifactCulling, .DarkMatching, .RootUpdateRequests and
+// .StackPreflight, which join with them):
 // the other halves of ApiContracts records whose first part stands in ApiContracts*.cs: fields,
 // constructors and the equality / order members their interfaces name, field by field in
 // declaration order, as F# generates them.

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using Microsoft.FSharp.Core;
 
-// The root dashboard's records, which ApiContracts.cs compares and ApiContracts.13.cs's
-// RootDashboardResponse holds, and SetRulesRequest's other half (.12): they join with
-// ApiContracts.cs/.11/.12/.13; the other halves of ApiContracts records whose first part stands in ApiContracts*.cs: fields,
+// The root dashboard's records, which ApiContracts.cs compares and ApiContracts.RootDashboard.cs's
+// RootDashboardResponse holds, and SetRulesRequest's other half (ApiContracts.RootUpdateRequests):
+// they join with ApiContracts.cs, .CloudSources, .RootUpdateRequests and .RootDashboard; the other halves of ApiContracts records whose first part stands in ApiContracts*.cs: fields,
 // constructors and the equality / order members their interfaces name, field by field in
 // declaration order, as F# generates them.
 namespace FensaTor.Desktop
