@@ -6,7 +6,7 @@ public static partial class StackService
 {
     public sealed partial class SingleTileResult
     {
-        // The 39 fields of the record, under the names StackService.5 assigns.
+        // The 39 fields of the record, under the names StackService.TileLoading.cs assigns.
         public int Width { get; }
         public int Height { get; }
         public int NumSources { get; }
