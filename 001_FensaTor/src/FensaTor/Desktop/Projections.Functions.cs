@@ -9,7 +9,7 @@ namespace FensaTor.Desktop
     /// <summary>
     /// The Projections module functions: target list and detail, a target's frames, reference
     /// candidates, and calibration resolution, built over the catalogue and the stores through the
-    /// closures of Projections.cs … Projections.5.cs.
+    /// closures of the Projections pieces.
     /// </summary>
     public static partial class Projections
     {
