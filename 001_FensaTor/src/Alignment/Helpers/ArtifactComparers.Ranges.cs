@@ -7,7 +7,7 @@ namespace Alignment.Helpers
     internal static partial class ArtifactComparers
     {
         /// <summary>
-        /// Joins the comparer-taking head of the ArtifactRecord ordering (ArtifactComparers.2, bvb
+        /// Joins the comparer-taking head of the ArtifactRecord ordering (ArtifactComparers.ArtifactRecordOrdering, bvb
         /// to bwk) to its tail from bwl on (CompareRecordGeometry and the methods it leads to): a
         /// positive n decides, otherwise the tail fields do.
         /// </summary>

@@ -5,13 +5,13 @@ using ArtifactComparers = global::Alignment.Helpers.ArtifactComparers;
 
 namespace FensaTor.Desktop
 {
-// ArtifactRecord's ordering, in its own part: the field chain lives in ArtifactComparers.2 and
+// ArtifactRecord's ordering, in its own part: the field chain lives in ArtifactComparers.ArtifactRecordOrdering and
 // ArtifactComparers, which also hold the catalogue's module values.
 public sealed partial class ArtifactRecord : IComparable, IStructuralComparable
 {
     /// <summary>
     /// Structural order in field order: bux, buy, buz and bva here, then bvb to bwk
-    /// (ArtifactComparers.2) and bwl to bxu (ArtifactComparers); the first difference decides.
+    /// (ArtifactComparers.ArtifactRecordOrdering) and bwl to bxu (ArtifactComparers); the first difference decides.
     /// </summary>
     public int CompareTo(object obj, IComparer comp)
     {

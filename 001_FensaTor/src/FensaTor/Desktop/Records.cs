@@ -11,7 +11,7 @@ namespace FensaTor.Desktop
 {
 /// <summary>
 /// One catalogued file: the F# record behind every catalogue job, with its 76 fields in
-/// constructor order. Hash and the equality tail (bwp onward) are in ArtifactComparers.3.
+/// constructor order. Hash and the equality tail (bwp onward) are in ArtifactComparers.ArtifactRecordEquality.
 /// </summary>
 [Serializable]
 [CompilationMapping(SourceConstructFlags.RecordType)]
