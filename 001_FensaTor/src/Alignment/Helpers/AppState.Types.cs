@@ -1212,13 +1212,13 @@ namespace Alignment.Helpers
 
 
         /// <summary>
-        /// Takes an earlier result as n, and only a positive n is returned directly. bzl is not
+        /// Takes an earlier result as n, and a nonzero n is returned directly. bzl is not
         /// compared here. The order is bzm, bzn, then bzo and bzp by F# generic comparison, whose
         /// rules come from the types of those fields.
         /// </summary>
         internal static int CompareCatalogDiagnostics(CatalogDiagnostics @this, CatalogDiagnostics obj, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }

@@ -93,11 +93,11 @@ namespace Alignment.Helpers {
 
         /// <summary>
         /// Entry point of the artifact ordering: ceb, cec, ced and cee, then the
-        /// later stages. The n guard returns a positive n unchanged, so a caller can pass an
-        /// earlier result and only a zero or negative value goes on to the field keys.
+        /// later stages. The n guard returns a nonzero n unchanged, so a caller can pass an
+        /// earlier result and only zero goes on to the field keys.
         /// </summary>
         internal static int CompareArtifactsFirstKeys(IComparer comp, ArtifactProperties @this, ArtifactProperties objTemp, int n, Unit unitVar) {
-            if (n > 0) {
+            if (n != 0) {
                 return n;
             }
             int result = HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<double>>(comp, @this.ceb, objTemp.ceb);

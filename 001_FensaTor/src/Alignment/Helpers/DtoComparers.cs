@@ -298,12 +298,12 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// A positive n is returned unchanged as an earlier result in the chain; zero or a negative
-        /// n continues with TranslationX, TranslationY and then rotation, scale and skew.
+        /// A nonzero n is returned unchanged as an earlier result in the chain; zero continues with
+        /// TranslationX, TranslationY and then rotation, scale and skew.
         /// </summary>
         internal static int CompareTransformPrimaryFrom(AlignmentTransformDto @this, AlignmentTransformDto obj, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
@@ -340,7 +340,7 @@ namespace Alignment.Helpers
 
         internal static int CompareTransformPrimaryWithFrom(IComparer comp, AlignmentTransformDto @this, AlignmentTransformDto objTemp, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
@@ -572,12 +572,12 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// A positive n short-circuits; otherwise reference coordinates are compared before the
+        /// A nonzero n short-circuits; otherwise reference coordinates are compared before the
         /// target coordinates and the inlier flag.
         /// </summary>
         internal static int CompareMatchedPairPrimaryFrom(MatchedPairDto @this, MatchedPairDto obj, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
@@ -614,7 +614,7 @@ namespace Alignment.Helpers
 
         internal static int CompareMatchedPairPrimaryWithFrom(IComparer comp, MatchedPairDto @this, MatchedPairDto objTemp, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
@@ -668,12 +668,12 @@ namespace Alignment.Helpers
         }
 
         /// <summary>
-        /// Columns is not compared here but is in the variant with a comparer, so the two can order
-        /// grids differently.
+        /// Columns is not compared here: its result arrives as n and a nonzero n decides, so grids
+        /// order as in the variant with a comparer.
         /// </summary>
         internal static int CompareDisplacementGrid(DisplacementGridDto @this, DisplacementGridDto obj, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }

@@ -268,13 +268,13 @@ namespace Alignment.Helpers
         }
         
         /// <summary>
-        /// Entry point of the full ordering. n is a prior result from the caller, and a positive
+        /// Entry point of the full ordering. n is a prior result from the caller, and a nonzero
         /// value short-circuits. Otherwise the order is cvu (ordinal string), cvv, cvw, and then
         /// the core stages. cvr, cvs and cvt never take part in the ordering.
         /// </summary>
         internal static int CompareQualityConfigAll(IntegrationQualityConfigRecord @this, IntegrationQualityConfigRecord obj, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
@@ -578,7 +578,7 @@ namespace Alignment.Helpers
         /// </summary>
         internal static int CompareQualityConfigAllWith(IComparer comp, IntegrationQualityConfigRecord @this, IntegrationQualityConfigRecord objTemp, int n, Unit unitVar)
         {
-            if (n > 0)
+            if (n != 0)
             {
                 return n;
             }
